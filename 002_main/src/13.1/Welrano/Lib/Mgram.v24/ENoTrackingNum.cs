@@ -1,0 +1,11 @@
+using System;
+
+namespace Welrano.Client.Mgram
+{
+	public class ENoTrackingNum : System.Exception
+	{
+		public ENoTrackingNum()
+		{
+		}
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+namespace Welrano.Client.Evs.Cs
+{
+	internal sealed class EvsNetworkPortDataEvent:EvsPortEvent, IEvsNetworkPortDataEvent
+	{
+		private new EEvsIOException status;
+		private int bytesTransferred;
+		private System.Object object_Renamed;
+
+		private EvsNetworkPortDataEvent(int type, EvsPort port, EvsDispatcher dispatcher,
+		                                byte priority, System.Object object_Renamed, IEvsPortEventHandler portEventHandler, System.Object data)
+			:base(0, type, port, dispatcher, priority, portEventHandler, data)
+		{
+			this.object_Renamed = object_Renamed;
+		}
+
+		internal static EvsNetworkPortDataEvent create(int type, EvsPort port,
+		                                               EvsDispatcher dispatcher, byte priority, System.Object object_Renamed,
+		                                               IEvsPortEventHandler portEventHandler, System.Object data)
+		{
+			return new EvsNetworkPortDataEvent(type, port, dispatcher, priority, object_Renamed, portEventHandler, data);
+		}
+
+		internal void  setStatus(EEvsIOException status)
+		{
+			this.status = status;
+		}
+
+		internal void  setBytesTransferred(int bytesTransferred)
+		{
+			this.bytesTransferred = bytesTransferred;
+		}
+
+		public EEvsIOException getStatus()
+		{
+			return status;
+		}
+
+		public int getBytesTransferred()
+		{
+			return bytesTransferred;
+		}
+
+		public System.Object getDataObject()
+		{
+			return object_Renamed;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Client.Evs
+{
+	public interface IEvsTimerPortEvent:IEvsPortEvent
+	{
+	}
+}

@@ -1,0 +1,4 @@
+namespace Welrano.Client.Evs.Cs.Nwlink.Http.Auth
+{
+	// Contains classes associated with authentication of the HTTP network link.
+}

@@ -1,0 +1,10 @@
+namespace Welrano.Client.Security.Cs
+{
+    public enum KDF
+    {
+        SSL,
+        TLS,
+        PBKDF1,
+        PBKDF2
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections;
+
+namespace Welrano.Client.Util
+{
+    public interface ISizedEnumeration : IEnumerator
+    {
+        int size ();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Client.Util
+{
+    public interface IThreadRunnable
+    {
+        void Run();
+    }
+}

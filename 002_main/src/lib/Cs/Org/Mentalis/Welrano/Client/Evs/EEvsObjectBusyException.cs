@@ -1,0 +1,9 @@
+namespace Welrano.Client.Evs
+{
+	public class EEvsObjectBusyException:EEvsException
+	{
+		public EEvsObjectBusyException():base(E_OBJECT_BUSY)
+		{
+		}
+	}
+}

@@ -1,0 +1,17 @@
+using Welrano.Client.Security.Cs;
+
+namespace Welrano.Client.Mgram
+{
+    public interface IMgramConverterHandle
+    {
+        IDynamicHeader getInternalDynamicHeader ();
+
+        byte[] getInternalStaticHeader ();
+
+        IPayload getInternalPayload ();
+
+        void recalculatePad(IMessageProtection mp);
+
+        byte[] calculateMac(byte[] digest, IMessageProtection mp);
+    }
+}

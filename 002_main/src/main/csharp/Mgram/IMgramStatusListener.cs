@@ -1,0 +1,7 @@
+namespace Welrano.Client.Mgram
+{
+    public interface IMgramStatusListener
+    {
+        void setStatus(byte val);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Client.Mgram
+{
+    public interface IReplicatedMgramHandle
+    {
+        IMgram getReplicatedMgram ();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Client.Mgram
+{
+    public interface IStateEventHandle
+    {
+        IStateEvent getStateEvent ();
+    }
+}

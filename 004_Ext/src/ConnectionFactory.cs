@@ -1,0 +1,7 @@
+namespace Welrano.Jms {
+  public interface ConnectionFactory 
+  {
+    Connection createConnection();
+    Connection createConnection(string userName, string password);
+  }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms {
+  public interface ExceptionListener 
+  {
+    void onException(JMSException exception);
+  }
+}

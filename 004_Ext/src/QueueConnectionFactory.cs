@@ -1,0 +1,7 @@
+namespace Welrano.Jms {
+  public interface QueueConnectionFactory : ConnectionFactory 
+  {
+    QueueConnection createQueueConnection();
+    QueueConnection createQueueConnection(string userName, string password);
+  }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms {
+  public interface QueueReceiver : MessageConsumer 
+  {
+    Queue getQueue();
+  }
+}

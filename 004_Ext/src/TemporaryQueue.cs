@@ -1,0 +1,6 @@
+namespace Welrano.Jms {
+  public interface TemporaryQueue : Queue, Destination 
+	{
+    void delete();
+  }
+}

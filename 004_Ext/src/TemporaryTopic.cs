@@ -1,0 +1,6 @@
+namespace Welrano.Jms {
+  public interface TemporaryTopic : Topic, Destination 
+	{
+    void delete();
+  }
+}

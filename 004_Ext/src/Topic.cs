@@ -1,0 +1,8 @@
+namespace Welrano.Jms
+{
+    public interface Topic : Destination
+    {
+        string getTopicName();
+        string toString();
+    }
+}

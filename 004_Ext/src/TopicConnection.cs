@@ -1,0 +1,6 @@
+namespace Welrano.Jms {
+  public interface TopicConnection : Connection 
+  {
+    TopicSession createTopicSession(bool transacted, int acknowledgeMode);
+  }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Jms {
+  public interface TopicConnectionFactory : ConnectionFactory 
+  {
+    TopicConnection createTopicConnection();
+    TopicConnection createTopicConnection(string userName, string password);
+  }
+}

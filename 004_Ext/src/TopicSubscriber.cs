@@ -1,0 +1,7 @@
+namespace Welrano.Jms {
+  public interface TopicSubscriber : MessageConsumer 
+  {
+    Topic getTopic();
+    bool getNoLocal();
+  }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Jms {
+  public interface XAConnectionFactory 
+  {
+    XAConnection createXAConnection();
+    XAConnection createXAConnection(string userName, string password);
+  }
+}

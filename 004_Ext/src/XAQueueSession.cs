@@ -1,0 +1,7 @@
+namespace Welrano.Jms
+{
+    public interface XAQueueSession : XASession, Session
+    {
+        QueueSession getQueueSession();
+    }
+}

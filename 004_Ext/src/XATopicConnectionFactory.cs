@@ -1,0 +1,10 @@
+namespace Welrano.Jms {
+  public interface XATopicConnectionFactory : XAConnectionFactory,
+                                              TopicConnectionFactory,
+                                              ConnectionFactory
+  {
+          
+    XATopicConnection createXATopicConnection();
+    XATopicConnection createXATopicConnection(string userName, string password);
+  }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Jms
+{
+    public interface XATopicSession : XASession, Session
+    {
+        TopicSession getTopicSession();
+    }
+}

@@ -1,0 +1,38 @@
+using Welrano.Client.Util;
+
+namespace Welrano.Client.Jms.Impl
+{
+	class ConnectionSessionsAckProcessorQueue : Queue
+	{
+		// Add an MsgAckContext to the tail of the queue and 
+		// pulse the awaiting bits.
+		//
+		internal void addAckContext(MsgAckContext msgAckContext)
+		{
+			this.enqueue(msgAckContext);
+			lock (this)
+			{
+				System.Threading.Monitor.PulseAll(this);
+			}
+		}
+		
+		// Wait until the queue is not empty and then return
+		// the MsgAckContext object at the head of the queue.
+		//
+		internal MsgAckContext nextAckContext()
+		{
+			while (Empty)
+			{
+				try
+				{
+					lock (this)
+					{
+						System.Threading.Monitor.Wait(this); 
+					}
+				}
+				catch (System.Threading.ThreadInterruptedException) {}
+			}
+			return (MsgAckContext) this.dequeue();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Client.Jms.IO
+{
+  internal interface IJIOQuencher
+  {
+    void setMinEnqueuePriority(int priority);
+  }
+}
