@@ -229,7 +229,7 @@ namespace Welrano.Client.Mgram.V26
 				//WAY TOO COMPLICATED IF WILDGLOB IN MIDDLE OF SUBJEXP
 				if (ppos != 0)
 				{
-					throw new Welrano.Client.WelranoSystem.EInvalidSubjectSyntax(Welrano.Client.WelranoSystem.prAccessor.getString("STR175"));
+					throw new Welrano.Client.SonicSystem.EInvalidSubjectSyntax(Welrano.Client.SonicSystem.prAccessor.getString("STR175"));
 				}					
 				
 				return compareWildSharps(pcode, tcode);

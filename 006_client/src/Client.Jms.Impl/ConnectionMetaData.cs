@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 using Welrano.Jms;
 using ConnectionMetaDataInterface = Welrano.Jms.ConnectionMetaData;
 

@@ -6,7 +6,7 @@ namespace Welrano.Client.Jms.Impl
 {
 	public sealed class DeserializedTxnInfo
 	{
-        public static TxnInfo readFirst(IWelranoDataInput input)
+        public static TxnInfo readFirst(ISonicDataInput input)
         {
             // skip 184 bytes
             int skipBytes = 184;
@@ -39,7 +39,7 @@ namespace Welrano.Client.Jms.Impl
             return txnInfo; 
         } 
         
-        public static TxnInfo readNext(IWelranoDataInput  input)
+        public static TxnInfo readNext(ISonicDataInput  input)
         {
             // skip 6 bytes
             int skipBytes = 6;
@@ -72,7 +72,7 @@ namespace Welrano.Client.Jms.Impl
         } 
 
         // Reads len bytes, growing the buffer only as data actually arrives.
-        private static byte[] readBytes(IWelranoDataInput input, int len)
+        private static byte[] readBytes(ISonicDataInput input, int len)
         {
             if (len < 0)
                 throw new System.OverflowException("Negative length: " + len);

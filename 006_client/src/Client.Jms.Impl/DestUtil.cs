@@ -1,7 +1,7 @@
 using System;
 using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Client.Mgram.V26;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 using Welrano.Jms;
 
 namespace Welrano.Client.Jms.Impl
@@ -112,13 +112,13 @@ namespace Welrano.Client.Jms.Impl
 			int nameLen = (name == null)?0:name.Length;
 			
 			if (nameLen == 0)
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("QUEUE_EMPTY"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("QUEUE_EMPTY"));
 			
 			if (nameLen > MAX_QUEUE_LEN)
-				throw new InvalidDestinationException(string.Format((WelranoSystem.prAccessor.getString("QUEUE_NAME_TOO_LONG")), new object[] {System.Convert.ToString(MAX_QUEUE_LEN)}));
+				throw new InvalidDestinationException(string.Format((SonicSystem.prAccessor.getString("QUEUE_NAME_TOO_LONG")), new object[] {System.Convert.ToString(MAX_QUEUE_LEN)}));
 			
 			if (name.IndexOf("$") > - 1)
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("QUEUE_INVALID_CHARS"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("QUEUE_INVALID_CHARS"));
 			
 			System.Text.StringBuilder temp = new System.Text.StringBuilder(name);
 			
@@ -130,14 +130,14 @@ namespace Welrano.Client.Jms.Impl
 				if ((temp_char == '*') || (temp_char == '#'))
 				{
 					if ((prev != '.') || ((i + 1 < nameLen) && (temp[i + 1] != '.')))
-						throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("QUEUE_INVALID_CHARS"));
+						throw new InvalidDestinationException(SonicSystem.prAccessor.getString("QUEUE_INVALID_CHARS"));
 				}
 				
 				prev = temp_char;
 			}
 			
 			if (name.Equals("WelranoMQ.routingQueue"))
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("QUEUE_INVALID_ACCESS"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("QUEUE_INVALID_ACCESS"));
 			
 			return true;
 		}
@@ -147,13 +147,13 @@ namespace Welrano.Client.Jms.Impl
 			int nameLen = (name == null)?0:name.Length;
 			
 			if (nameLen == 0)
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_EMPTY"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_EMPTY"));
 			
 			if (nameLen > MAX_TOPIC_LEN)
-				throw new InvalidDestinationException(string.Format(WelranoSystem.prAccessor.getString("TOPIC_NAME_TOO_LONG"), MAX_TOPIC_LEN) );
+				throw new InvalidDestinationException(string.Format(SonicSystem.prAccessor.getString("TOPIC_NAME_TOO_LONG"), MAX_TOPIC_LEN) );
 			
 			if (name.IndexOf("$") > - 1)
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_INVALID_CHARS"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_INVALID_CHARS"));
 			
 			bool hasGroupPrefix = DestUtil.hasGroupPrefix(name, 0);
 			
@@ -175,7 +175,7 @@ namespace Welrano.Client.Jms.Impl
 				{
 					// if not '$aaa$.<name>.*.*'
 					if ((prev != '.') || ((i + 1 < nameLen) && (temp[i + 1] != '.')))
-						throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_INVALID_CHARS"));
+						throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_INVALID_CHARS"));
 				}
 				
 				prev = temp_char;
@@ -189,15 +189,15 @@ namespace Welrano.Client.Jms.Impl
 			int nameLen = (name == null)?0:name.Length;
 			
 			if (nameLen > MAX_ROUTING_LEN)
-				throw new InvalidDestinationException(string.Format(WelranoSystem.prAccessor.getString("ROUTING_NAME_TOO_LONG"), MAX_ROUTING_LEN));
+				throw new InvalidDestinationException(string.Format(SonicSystem.prAccessor.getString("ROUTING_NAME_TOO_LONG"), MAX_ROUTING_LEN));
 			
 			if (nameLen > 0)
 			{
 				if ((name.IndexOf("$") > - 1) || (name.IndexOf("\"") > - 1))
-					throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("ROUTING_NAME_INVALID_CHARS"));
+					throw new InvalidDestinationException(SonicSystem.prAccessor.getString("ROUTING_NAME_INVALID_CHARS"));
 
 				if (name.IndexOf("::") > - 1)
-					throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("ROUTING_NAME_MULTI_HOP"));
+					throw new InvalidDestinationException(SonicSystem.prAccessor.getString("ROUTING_NAME_MULTI_HOP"));
 			}
 			
 			return true;
@@ -219,17 +219,17 @@ namespace Welrano.Client.Jms.Impl
 			{
 				
 				case -1: 
-					throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_INVALID_GROUP_ROUTING_COMBINATION"));
+					throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_INVALID_GROUP_ROUTING_COMBINATION"));
 				
 				case -4: 
-					throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_GROUP_INVALID_CHARS"));
+					throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_GROUP_INVALID_CHARS"));
 				
 				case -3: 
-					String s = WelranoSystem.prAccessor.getString("TOPIC_GROUP_NAME_TOO_LONG");
+					String s = SonicSystem.prAccessor.getString("TOPIC_GROUP_NAME_TOO_LONG");
 					throw new InvalidDestinationException(string.Format(s, 64));
 				
 				default: 
-					throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("TOPIC_INVALID_GROUP_NAME"));							 					
+					throw new InvalidDestinationException(SonicSystem.prAccessor.getString("TOPIC_INVALID_GROUP_NAME"));							 					
 			}
 		}
 		
@@ -239,7 +239,7 @@ namespace Welrano.Client.Jms.Impl
 			
 			if (selectorLen > MAX_SELECTOR_LEN)
 			{
-				String s = WelranoSystem.prAccessor.getString("SELECTOR_TOO_LONG");		
+				String s = SonicSystem.prAccessor.getString("SELECTOR_TOO_LONG");		
 				throw new InvalidSelectorException(string.Format(s,MAX_SELECTOR_LEN));
 			}
 			

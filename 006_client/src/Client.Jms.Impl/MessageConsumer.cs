@@ -3,7 +3,7 @@ using System.Collections;
 using System.Threading;
 using Welrano.Client.Jms.IO;
 using Welrano.Client.Mgram;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 using Welrano.Client.Util;
 using Welrano.Jms;
 using Welrano.Jms.Ext;
@@ -153,7 +153,7 @@ namespace Welrano.Client.Jms.Impl
 						}
 						catch (ThreadInterruptedException e)
 						{
-							throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("STR006"), 
+							throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("STR006"), 
 								"" + (-24), e);
 						}
 					}
@@ -191,7 +191,7 @@ namespace Welrano.Client.Jms.Impl
 			}
 			catch (ThreadInterruptedException e)
 			{
-				throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("STR006"), 
+				throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("STR006"), 
 					"" + (-24), e);
 			}
 			catch (System.Exception e)

@@ -6,7 +6,7 @@ using Welrano.Client.IO.Broker;
 using Welrano.Jms;
 using Welrano.Client.Mgram;
 using Welrano.Client.Jms.IO;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 using Welrano.Client.Jms.Impl.Ext;
 
 namespace Welrano.Client.Jms.Impl 
@@ -103,9 +103,9 @@ namespace Welrano.Client.Jms.Impl
         {
             if (m_isBound && deliveryMode == Welrano.Jms.Ext.DeliveryMode.DISCARDABLE) {
                 if (m_jdest is Welrano.Jms.Queue) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 } else if ((m_jdest is Welrano.Jms.Topic) && m_jsession.getTransactedFlag()) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 }
             }
             checkIfClosingAndThrowException();                   
@@ -165,7 +165,7 @@ namespace Welrano.Client.Jms.Impl
             } 
             catch (System.InvalidCastException e) 
             {
-                throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("MSG_DEST_NOT_Q"));
+                throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("MSG_DEST_NOT_Q"));
             }
         }
 
@@ -179,7 +179,7 @@ namespace Welrano.Client.Jms.Impl
             }
             catch (System.InvalidCastException e) 
             {
-                throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("MSG_DEST_NOT_Q"));
+                throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("MSG_DEST_NOT_Q"));
             }
         }
 
@@ -272,12 +272,12 @@ namespace Welrano.Client.Jms.Impl
             checkIfClosingAndThrowException();      
                
             if (queue == null) {                
-                throw new NotSupportedException(WelranoSystem.prAccessor.getString("DEST_Q_NULL"));
+                throw new NotSupportedException(SonicSystem.prAccessor.getString("DEST_Q_NULL"));
             }
 
             if(priority < 0 || priority > 9) 
             {              
-                throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("PRI_OUT_RANGE"), null);                
+                throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("PRI_OUT_RANGE"), null);                
             }
 
             IMgram _mgram = null;            
@@ -324,7 +324,7 @@ namespace Welrano.Client.Jms.Impl
                             m_brokerID, m_jsession.m_jconnection.getNextMessageID(), m_brokerMIDPrefix);
 
                     } 
-                    catch (WelranoSystem.EGeneralException e) 
+                    catch (Welrano.Client.SonicSystem.EGeneralException e) 
                     {
                         throw JMSExceptionUtil.createJMSException(e);
                     }
@@ -453,7 +453,7 @@ namespace Welrano.Client.Jms.Impl
                 //--
 
             } catch (ESecurityPolicyViolation _se) {
-                throw JMSExceptionUtil.createJMSSecurityException(WelranoSystem.prAccessor.getString("NOT_AUTH_SEND")
+                throw JMSExceptionUtil.createJMSSecurityException(SonicSystem.prAccessor.getString("NOT_AUTH_SEND")
                     + queue.getQueueName(), _se);
 
             } catch (EParameterIsNull _se) {
@@ -558,16 +558,16 @@ namespace Welrano.Client.Jms.Impl
             checkIfClosingAndThrowException();            
 
             if (topic == null) {       
-                throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("TOP_PUB_UNIDENT_TOPIC"));
+                throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("TOP_PUB_UNIDENT_TOPIC"));
             }
 
             if (DestUtil.hasGroupPrefix(topic.getTopicName(), 0)) {
-                throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("TOP_PUB_INVALID_GROUP_PREFIX"));
+                throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("TOP_PUB_INVALID_GROUP_PREFIX"));
             }
 
             if (topic is TemporaryTopic && ((TemporaryTopic)topic).isDeleted()) 
             {
-                throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("TOP_PUB_DELETED_TEMPORARY_TOPIC"));
+                throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("TOP_PUB_DELETED_TEMPORARY_TOPIC"));
             }
                 
             String destName = (topic == null ? null : topic.getTopicName());
@@ -575,7 +575,7 @@ namespace Welrano.Client.Jms.Impl
             {
                 if ((destName.IndexOf("*") != -1) || (destName.IndexOf("#") != -1)) 
                 {
-                    throw new Welrano.Jms.InvalidDestinationException(WelranoSystem.prAccessor.getString("TOP_PUB_INVALID_CHARS"));
+                    throw new Welrano.Jms.InvalidDestinationException(SonicSystem.prAccessor.getString("TOP_PUB_INVALID_CHARS"));
                 }
             }            
 
@@ -811,7 +811,7 @@ namespace Welrano.Client.Jms.Impl
                 IMgram mgram = MgramFactory.getMgramFactory().createMgram(true);
                 mgram.setSubject(IOBrokerConnection.ADMIN_PREFIX + '.'
                                  + clientUID + '.' + appID + OPENSENDER);
-                IWelranoDataOutput payload = mgram.getPayloadOutputStreamHandle();
+                ISonicDataOutput payload = mgram.getPayloadOutputStreamHandle();
                 payload.WriteUTF(DestUtil.getDestinationName(m_jdest));
                 String route = DestUtil.getRoutingName(m_jdest);
                 if (null == route)
@@ -841,7 +841,7 @@ namespace Welrano.Client.Jms.Impl
                     IMgram repMgram = rep.getMgram();
                     if(null != repMgram)
                     {
-                        IWelranoDataInput replyPayload = repMgram.getPayloadInputStreamHandle();
+                        ISonicDataInput replyPayload = repMgram.getPayloadInputStreamHandle();
                         Boolean success = replyPayload.ReadBoolean();
                         if(!success)
                         {
@@ -882,7 +882,7 @@ namespace Welrano.Client.Jms.Impl
 
             if(priority < 0 || priority > 9) 
             {            
-                throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("PRI_OUT_RANGE"), null);
+                throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("PRI_OUT_RANGE"), null);
             }
             m_priority = priority;
         }
@@ -892,7 +892,7 @@ namespace Welrano.Client.Jms.Impl
         {         
             if(null == m_jdest)
             {
-                throw new NotSupportedException(WelranoSystem.prAccessor.getString("DEST_D_NULL"));
+                throw new NotSupportedException(SonicSystem.prAccessor.getString("DEST_D_NULL"));
             }
             if (m_jdest is Welrano.Jms.Topic) {
                 internalPublish((Welrano.Jms.Topic) m_jdest,  message, m_deliveryMode,   m_priority,  m_timeToLive ); 
@@ -909,18 +909,18 @@ namespace Welrano.Client.Jms.Impl
         {
             if(null == m_jdest)
             {
-                throw new NotSupportedException(WelranoSystem.prAccessor.getString("DEST_D_NULL"));
+                throw new NotSupportedException(SonicSystem.prAccessor.getString("DEST_D_NULL"));
             }
 
             if (m_jdest is Welrano.Jms.Topic) {
                 if (deliveryMode == Welrano.Jms.Ext.DeliveryMode.DISCARDABLE && m_jsession.getTransactedFlag()) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 }
                 internalPublish((Welrano.Jms.Topic)m_jdest, message, deliveryMode, priority, timeToLive);
 
             } else  { 
                 if (deliveryMode == Welrano.Jms.Ext.DeliveryMode.DISCARDABLE) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 }
                 internalSend((Welrano.Jms.Queue)m_jdest, message, deliveryMode, priority, timeToLive);
             }
@@ -931,7 +931,7 @@ namespace Welrano.Client.Jms.Impl
                        
             if(null != m_jdest)
             {
-                throw new NotSupportedException(WelranoSystem.prAccessor.getString("DEST_D_ALREADY_SET"));
+                throw new NotSupportedException(SonicSystem.prAccessor.getString("DEST_D_ALREADY_SET"));
             }
 
             if (destination is Welrano.Jms.Topic) 
@@ -950,18 +950,18 @@ namespace Welrano.Client.Jms.Impl
         {
             if(null != m_jdest)
             {
-                throw new NotSupportedException(WelranoSystem.prAccessor.getString("DEST_D_ALREADY_SET"));
+                throw new NotSupportedException(SonicSystem.prAccessor.getString("DEST_D_ALREADY_SET"));
             }
 
             if (destination is Welrano.Jms.Topic) {
                 if (deliveryMode == Welrano.Jms.Ext.DeliveryMode.DISCARDABLE && m_jsession.getTransactedFlag()) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 }
                 internalPublish((Welrano.Jms.Topic)destination, message, deliveryMode, priority, timeToLive);
 
             } else  { 
                 if (deliveryMode == Welrano.Jms.Ext.DeliveryMode.DISCARDABLE) {
-                    throw new IllegalStateException(WelranoSystem.prAccessor.getString("DISCARDABLE_INVALID"));
+                    throw new IllegalStateException(SonicSystem.prAccessor.getString("DISCARDABLE_INVALID"));
                 }
                 internalSend((Welrano.Jms.Queue)destination, message, deliveryMode, priority, timeToLive);
             }

@@ -53,7 +53,7 @@ namespace Welrano.Client.Jms.Impl
         { 
             if (m_msgConstructedFromMgram && m_obj == null) 
             {                          
-                Welrano.Client.Mgram.IWelranoDataInput _sdis = null;
+                Welrano.Client.Mgram.ISonicDataInput _sdis = null;
                 try 
                 {
                     _sdis = m_mgram.getPayloadInputStreamHandle();
@@ -100,7 +100,7 @@ namespace Welrano.Client.Jms.Impl
         {
             base.convertToMgram(mgram);
 
-            Welrano.Client.Mgram.IWelranoDataOutput _sdos = mgram.getPayloadOutputStreamHandle();
+            Welrano.Client.Mgram.ISonicDataOutput _sdos = mgram.getPayloadOutputStreamHandle();
                 
             if (m_obj != null)
                 _sdos.WriteObject(m_obj);

@@ -1,5 +1,4 @@
 using System;
-using Welrano.Client.Message;
 
 namespace Welrano.Client.SonicSystem
 {

@@ -1,4 +1,3 @@
-using Welrano.Client.Message;
 
 namespace Welrano.Client.SonicSystem
 {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Runtime.Serialization.Formatters.Binary;
-using MgramSupport;
 
 namespace Welrano.Client.Mgram.V26
 {
@@ -16,7 +15,7 @@ namespace Welrano.Client.Mgram.V26
 	/// buffer in any way.
     /// </p>
 	/// </summary>
-    public class DefaultPayloadInputWrapper : IWelranoDataInput
+    public class DefaultPayloadInputWrapper : ISonicDataInput
 	{
         private DefaultPayload m_pay;
         private System.IO.MemoryStream m_bais;

@@ -83,7 +83,7 @@ namespace Welrano.Client.Mgram.V26
 
 		internal virtual void initDynamicHeaderFromStream(Stream is_Renamed) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
@@ -110,7 +110,7 @@ namespace Welrano.Client.Mgram.V26
 		/// </returns>
 		public virtual byte getSecurity()
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
         public virtual object Clone()
@@ -132,7 +132,7 @@ namespace Welrano.Client.Mgram.V26
         /// </exception>
         public virtual byte[] getMessageKey()
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
        /// <summary>
@@ -149,7 +149,7 @@ namespace Welrano.Client.Mgram.V26
        /// </exception>
         public virtual void setMessageKey(byte[] val) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
         /// <summary>
@@ -161,7 +161,7 @@ namespace Welrano.Client.Mgram.V26
         /// </returns>
         public virtual byte[] getDigest() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Welrano.Client.Mgram.V26
         /// </exception>
         public virtual void setMessageDigest(byte[] val)
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
         /// <summary>
@@ -193,7 +193,7 @@ namespace Welrano.Client.Mgram.V26
         /// </param>
         internal virtual void setSecurityAttributeByte(byte val) //security attribute
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
         /// <summary>
@@ -217,53 +217,53 @@ namespace Welrano.Client.Mgram.V26
         /// </returns>
         internal virtual DynamicHeader getNonSecureDynamicHeader()
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 		public virtual int getMessageLength() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 		public virtual void setMessageLength(int length) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		public virtual int getMessagePad() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		internal virtual IMessageProtection getMessageProtection() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		public virtual byte[] toByteArray() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		internal virtual byte[] toByteArray(IMessageProtection mp) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		internal virtual int length() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		internal virtual int memoryLength() 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
@@ -274,19 +274,19 @@ namespace Welrano.Client.Mgram.V26
 
 		internal virtual void setMessagePad(int pad) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		internal virtual void writeToStream(Stream os, IMessageProtection mp) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
 		public virtual void writeToStream(Stream os, IMessageProtection mp, byte[] messageKey, byte[] digest) 
         {
-            throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+            throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
@@ -295,7 +295,7 @@ namespace Welrano.Client.Mgram.V26
 		/// </summary>
 		internal virtual void writeToStream(Stream os) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 
 
@@ -311,7 +311,7 @@ namespace Welrano.Client.Mgram.V26
 
 		internal virtual DynamicHeader getSecureDynamicHeader(IMessageProtection mp) 
         {
-			throw new Welrano.Client.Util.EAssertFailure(WelranoSystem.prAccessor.getString("INVALID_OPERATION"));
+			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}
 	}
 }

@@ -1,4 +1,3 @@
-using Welrano.Client.Connection;
 using Welrano.Client.Security.Cs;
 
 namespace Welrano.Client.Security.Cs

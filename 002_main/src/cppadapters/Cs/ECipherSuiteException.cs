@@ -1,5 +1,5 @@
 using System;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 
 namespace Welrano.Client.Security.Cs
 {

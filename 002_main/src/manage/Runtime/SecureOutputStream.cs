@@ -1,5 +1,4 @@
 using System.IO;
-using Org.Mentalis.Security.Cryptography;
 using Welrano.Client.Mgram;
 using Welrano.Client.Security;
 using Welrano.Client.Security.Cs;

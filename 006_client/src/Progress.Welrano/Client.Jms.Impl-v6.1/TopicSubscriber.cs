@@ -21,7 +21,7 @@ namespace Welrano.Client.Jms.Impl
 	/// </summary>
 	public class TopicSubscriber : MessageConsumer, Welrano.Jms.TopicSubscriber, Welrano.Jms.MessageConsumer
 	{
-		private static readonly string MESSAGE_SELECTOR_FACTORY_CLASS = "Sonic.Client.Jms.Impl.Parser.SelectorFactory";
+		private static readonly string MESSAGE_SELECTOR_FACTORY_CLASS = "Welrano.Client.Jms.Impl.Parser.SelectorFactory";
 
 		public static readonly string JMS_NONDURABLE_APPID_PREFIX = "$NONDURABLE$";
 

@@ -1,6 +1,5 @@
 using System;
 
-using Welrano.Client.Message;
 using Welrano.Client.Util;
 
 using Welrano.Jms;

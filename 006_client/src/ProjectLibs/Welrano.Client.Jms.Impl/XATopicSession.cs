@@ -1,4 +1,3 @@
-using Welrano.Client.Message;
 using Welrano.Client.Util;
 
 using Welrano.Jms;

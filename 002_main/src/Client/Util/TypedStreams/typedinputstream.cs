@@ -69,7 +69,7 @@ namespace Welrano.Client.Util
                     return false;
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     
@@ -87,7 +87,7 @@ namespace Welrano.Client.Util
                     return 0;
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
    
@@ -105,7 +105,7 @@ namespace Welrano.Client.Util
                 return retVal;
             }
 
-            throw new Welrano.Jms.EMessageFormatException("");
+            throw new Welrano.Client.Util.EMessageFormatException("");
         }
    
 
@@ -123,7 +123,7 @@ namespace Welrano.Client.Util
                     return (char)0;
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     
@@ -140,7 +140,7 @@ namespace Welrano.Client.Util
                     return m_datain.ReadSingle();
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     
@@ -153,7 +153,7 @@ namespace Welrano.Client.Util
                 return m_datain.ReadSingle();
             }
 
-            throw new Welrano.Jms.EMessageFormatException("");
+            throw new Welrano.Client.Util.EMessageFormatException("");
         }
     
         private int readIntInternal() 
@@ -264,7 +264,7 @@ namespace Welrano.Client.Util
                     return m_datain.ReadInt16();
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     
@@ -289,7 +289,7 @@ namespace Welrano.Client.Util
                     return m_datain.ReadInt32();
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
 
@@ -376,7 +376,7 @@ namespace Welrano.Client.Util
                     return m_datain.ReadByte();
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     
@@ -428,7 +428,7 @@ namespace Welrano.Client.Util
                     return "";
 
                 default:
-                    throw new Welrano.Jms.EMessageFormatException("");
+                    throw new Welrano.Client.Util.EMessageFormatException("");
             }
         }
     

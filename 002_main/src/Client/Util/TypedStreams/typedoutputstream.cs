@@ -204,7 +204,7 @@ namespace Welrano.Client.Util
 			    return;
 		    }
 
-		    throw new Welrano.Jms.EMessageFormatException("");
+		    throw new Welrano.Client.Util.EMessageFormatException("");
 	    }
     
 	    private void write(short val) 

@@ -1,4 +1,3 @@
-using Welrano.Client.Administration;
 using Welrano.Client.Security;
 using Welrano.Client.Util;
 using System;

@@ -53,7 +53,7 @@ namespace Welrano.Client.Resources
 				return null;
 			}
 			className = o.GetType().FullName;
-			if (className.Equals("Sonic.Client.Resources.TranslatableString"))
+			if (className.Equals("Welrano.Client.Resources.TranslatableString"))
 			{
 				return ((TranslatableString) o).String;
 			}
@@ -85,7 +85,7 @@ namespace Welrano.Client.Resources
 				return null;
 			}
 			className = o.GetType().FullName;
-			if (className.Equals("Sonic.Client.Resources.TranslatableString"))
+			if (className.Equals("Welrano.Client.Resources.TranslatableString"))
 			{
 				return ((TranslatableString) o).String;
 			}

@@ -2,7 +2,6 @@ using System;
 using Welrano.Client.Security.Cs;
 using Welrano.Client.Xa;
 using Welrano.Client.Util;
-using Welrano.Client.Exception;
 
 
 

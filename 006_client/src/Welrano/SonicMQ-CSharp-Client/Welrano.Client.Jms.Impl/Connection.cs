@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Welrano.Client;
-using Welrano.Client.Log;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;
 using Welrano.Client.Security.Pass.Client;
@@ -13,11 +12,9 @@ using Welrano.Client.SonicSystem;
 using Welrano.Client.IO;
 using Welrano.Client.IO.Broker;
 using Welrano.Client.Util;
-using Welrano.Client.Protocol;
 
 using Welrano.Jms;
 using Welrano.Jms.Ext;
-using Welrano.Jms.Trans;
 using Welrano.Client.Evs.Cs.Nwlink.Http.Auth;
 using System.Security;
 using System.IO;

@@ -1,7 +1,5 @@
 using System;
-using Welrano.Client.JDBC;
 using Welrano.Client.IO;
-using Welrano.Client.Support;
 
 namespace Welrano.Client.Jms.Impl
 {

@@ -1,6 +1,5 @@
 using System;
 using Welrano.Client.IO;
-using Welrano.Client.Support;
 using Welrano.Client.Mgram;
 using Welrano.Client.Jms;
 namespace Welrano.Client.Jms.Impl

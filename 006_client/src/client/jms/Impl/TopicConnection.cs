@@ -1,18 +1,9 @@
 using System;
 using System.Collections;
-using Welrano.Client.JDBC;
-using Welrano.Client.Support;
 
-using Welrano.Client.Broker;
-using Welrano.Client.Mtf;
 using Welrano.Client.IO;
 using Welrano.Client.Mgram;
 using Welrano.Client.IO.Broker;
-using Welrano.Client.Messages;
-using DurableSubAttributes = Welrano.Client.Messages.DestinationAttributes.DurableSubAttributes;
-using Sonic.UMessaging.ConnFactory;
-using LogCommand = Progress.SonicMQ.AppLog.LogCommand;
-using Welrano.Client.Messages.Admin;
 namespace Welrano.Client.Jms.Impl
 {
     public class TopicConnection : Connection, Welrano.Jms.TopicConnection, Welrano.Jms.Ext.TopicConnection

@@ -1,16 +1,7 @@
 using System;
 using Welrano.Client.IO;
-using Welrano.Client.Messages;
-using Welrano.Client.Messages.Admin;
-using Welrano.Client.Broker;
-using Welrano.Client.Support;
-using DurableSubAttributes = Welrano.Client.Messages.DestinationAttributes.DurableSubAttributes;
 using Welrano.Client.Mgram;
-using Welrano.Client.JDBC;
-using Welrano.Client.Mtf;
 using Welrano.Client.IO.Broker;
-using Sonic.UMessaging.ConnFactory;
-using LogCommand = Progress.SonicMQ.AppLog.LogCommand;
 
 namespace Welrano.Client.Jms.Impl
 {

@@ -1,7 +1,7 @@
 using System;
 using Welrano.Client.Mgram;
-using Welrano.Client.WelranoSystem;
-using Welrano.Client.Jms.WelranoSystem;
+using Welrano.Client.SonicSystem;
+using Welrano.Client.SonicSystem;
 namespace Welrano.Client.Jms.IO
 {
 	public sealed class JIOChannelRequest

@@ -1,4 +1,4 @@
-using Welrano.Client.Jms.WelranoSystem;
+using Welrano.Client.SonicSystem;
 using Welrano.Client.Sys;
 
 namespace Welrano.Client.Jms.IO

@@ -2,16 +2,9 @@ namespace Welrano.Client.Jms.Impl
 {
 	using System;
 	using Welrano.Client;
-	using Welrano.Client.Dictionary;
-	using Welrano.Client.Event;
-	using Welrano.Client.Jms.Admin;
-	using Welrano.Client.Jms.Ext;
 	using Welrano.Client.Mgram;
 	using Welrano.Client.Security;
 	using Welrano.Client.Util;
-	using Welrano.Client.Wire.Connection.Transport;
-	using Welrano.Client.Wire.Marshalling;
-	using Welrano.Client.Wire.Marshalling.Factory;
 
 	/// <summary>
 	/// The central JMS concept, a JMS message is used to send information
@@ -43,7 +36,7 @@ namespace Welrano.Client.Jms.Impl
 
 		private static long UNSET_TIMESTAMP = -333;
 
-		private static readonly string XMESSAGE_FACTORY_CLASS = "Sonic.Client.Jms.Impl.Ext.ExtMessageFactory";
+		private static readonly string XMESSAGE_FACTORY_CLASS = "Welrano.Client.Jms.Impl.Ext.ExtMessageFactory";
 
 		private static string SEP = ":";
 

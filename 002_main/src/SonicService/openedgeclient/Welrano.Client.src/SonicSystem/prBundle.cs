@@ -30,7 +30,7 @@ namespace Welrano.Client.SonicSystem
             {
                 // Yes, we should use fully qualified name (the prBundle is in the root folder)
                 //   this is the name of the progress resource for NET reflection
-                ProResBundle = getResource("Sonic.Client.SonicSystem.prBundle");
+                ProResBundle = getResource("Welrano.Client.SonicSystem.prBundle");
                 if (loadFailure)
                     return key;
             }

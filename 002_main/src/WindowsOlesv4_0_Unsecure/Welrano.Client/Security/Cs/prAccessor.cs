@@ -40,7 +40,7 @@ namespace Welrano.Client.Security.Cs
 			}
 			if (ProResBundle == null)
 			{
-				ProResBundle = getResource("Sonic.Client.Security.Cs.prBundle");
+				ProResBundle = getResource("Welrano.Client.Security.Cs.prBundle");
 				if (loadFailure)
 				{
 					return key;

@@ -92,7 +92,7 @@ namespace Welrano.Client.Jms.Impl
 
 			if (null == jsession)
 			{
-				throw new Welrano.Jms.IllegalStateException(Welrano.Client.WelranoSystem.prAccessor.getString("SESSION_CLOSED"));
+				throw new Welrano.Jms.IllegalStateException(Welrano.Client.SonicSystem.prAccessor.getString("SESSION_CLOSED"));
 			}
 			Welrano.Client.Mgram.IMgram mgram = Welrano.Client.Mgram.MgramFactory.getMgramFactory().createMgram(true);
 
@@ -100,7 +100,7 @@ namespace Welrano.Client.Jms.Impl
 				priority = 4;
 			if ((priority < 0) || (priority > 9))
 				throw JMSExceptionUtil.createJMSException
-					(Welrano.Client.WelranoSystem.prAccessor.getString("PRI_OUT_RANGE"), (Exception) null);
+					(Welrano.Client.SonicSystem.prAccessor.getString("PRI_OUT_RANGE"), (Exception) null);
 			try
 			{
 				mgram.setType(11);
@@ -117,28 +117,28 @@ namespace Welrano.Client.Jms.Impl
            
 				jsession.m_ioChannel.write(null, mgram, true/*Flushable*/);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				throw JMSExceptionUtil.createJMSSecurityException
-					(Welrano.Client.WelranoSystem.prAccessor.getString("NOT_AUTH_SEND")+queue.getQueueName(), e);
+					(Welrano.Client.SonicSystem.prAccessor.getString("NOT_AUTH_SEND")+queue.getQueueName(), e);
 			}
-			catch (Welrano.Client.WelranoSystem.EParameterIsNull e)
+			catch (Welrano.Client.SonicSystem.EParameterIsNull e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESubjectNotSet e)
+			catch (Welrano.Client.SonicSystem.ESubjectNotSet e)
 			{
 				throw new Welrano.Jms.InvalidDestinationException(e.Message);
 			}
-			catch (Welrano.Client.WelranoSystem.ETransactionFailure ef)
+			catch (Welrano.Client.SonicSystem.ETransactionFailure ef)
 			{
 				throw JMSExceptionUtil.createJMSException(ef);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure ef)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure ef)
 			{
 				throw JMSExceptionUtil.createJMSException(ef);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException ef)
+			catch (Welrano.Client.SonicSystem.EGeneralException ef)
 			{
 				if (ef.getErrorId () == 3004) {
 					throw JMSExceptionUtil.createJMSException(ef.Message, Convert.ToString(-17), ef);

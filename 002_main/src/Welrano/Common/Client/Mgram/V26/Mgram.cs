@@ -943,7 +943,7 @@ namespace Welrano.Client.Mgram.V26
 		{
 			csc.getSessionKey(); // trigger session key negotiation -- must happen here 
 			byte security = dh.getSecurity();
-			if (Welrano.Client.Mgram.V26.SecurityLogic.isMKeyDigest(security) || Welrano.Client.Mgram.V26.SecurityLogic.isMKeyMacHeader(security))
+			if (Welrano.Client.Mgram.SecurityLogic.isMKeyDigest(security) || Welrano.Client.Mgram.SecurityLogic.isMKeyMacHeader(security))
 			{
 				// decrypt message key
 				int messageKeyLen = mp.getSecretKeyLength();
@@ -953,7 +953,7 @@ namespace Welrano.Client.Mgram.V26
 				
 				dh.setMessageKey(clearMessageKey);
 				
-				if (Welrano.Client.Mgram.V26.SecurityLogic.isMKeyEncryption(security))
+				if (Welrano.Client.Mgram.SecurityLogic.isMKeyEncryption(security))
 				{
 					int clearMkeyLen = dh.getMessageKey().Length;
 					byte[] clearMkey = new byte[clearMkeyLen];
@@ -967,7 +967,7 @@ namespace Welrano.Client.Mgram.V26
 				} // Ends if
 			} // Ends if
 			else  // use or decrypt with session key
-			if (Welrano.Client.Mgram.V26.SecurityLogic.isSKeyEncryption(security))
+			if (Welrano.Client.Mgram.SecurityLogic.isSKeyEncryption(security))
 			{
 				sis.useSessionKey();
 				sis.bytesExpected(dh.getMessageLength() + dh.getMessagePad());
@@ -986,12 +986,12 @@ namespace Welrano.Client.Mgram.V26
 			CryptoInfoLinkedList cil = null;
 			byte securityByte = dh.getSecurity();
 			
-			if (Welrano.Client.Mgram.V26.SecurityLogic.isSKeyDigest(securityByte) || Welrano.Client.Mgram.V26.SecurityLogic.isMKeyDigest(securityByte))
+			if (Welrano.Client.Mgram.SecurityLogic.isSKeyDigest(securityByte) || Welrano.Client.Mgram.SecurityLogic.isMKeyDigest(securityByte))
 			{
 				cil = createMacInfoLinkedList(p);
 			} // Ends if
 			
-			if (Welrano.Client.Mgram.V26.SecurityLogic.isSKeyDigest(securityByte))
+			if (Welrano.Client.Mgram.SecurityLogic.isSKeyDigest(securityByte))
 			{
 				byte[] digestKey = csc.getDigestKey();
 				
@@ -1002,7 +1002,7 @@ namespace Welrano.Client.Mgram.V26
 					throw new Welrano.Client.SonicSystem.EIntegrityCompromised();
 				} // Ends if
 			}
-			else if (Welrano.Client.Mgram.V26.SecurityLogic.isMKeyDigest(securityByte))
+			else if (Welrano.Client.Mgram.SecurityLogic.isMKeyDigest(securityByte))
 			{
 				bool goodmac = mp.verifyMac(dh.getMessageKey(), 0, dh.getMessageKey().Length, cil, dh.getDigest(), 0, dh.getDigest().Length);
 				
@@ -1011,7 +1011,7 @@ namespace Welrano.Client.Mgram.V26
 					throw new Welrano.Client.SonicSystem.EIntegrityCompromised();
 				} // Ends if
 			}
-			else if (Welrano.Client.Mgram.V26.SecurityLogic.isMKeyMacHeader(securityByte))
+			else if (Welrano.Client.Mgram.SecurityLogic.isMKeyMacHeader(securityByte))
 			{
 				bool goodmac = mp.verifyMac(dh.getMessageKey(), 0, dh.getMessageKey().Length, staticHeader, 0, PROTECTED_HEADER_LEN, dh.getDigest(), 0, dh.getDigest().Length);
 				
@@ -2371,7 +2371,7 @@ namespace Welrano.Client.Mgram.V26
 				
 				if ((!Welrano.Client.Mgram.V26.StaticHeader.canHaveReplyTracking(m_staticHeader)) || (!m_payload.canHaveReplyTracking()))
 				{
-					throw new Welrano.Client.Mgram.V26.ENoTrackingNum();
+					throw new Welrano.Client.Mgram.ENoTrackingNum();
 				}
 				
 				byte[] rda = m_payload.getDestinationAddress();
@@ -2493,7 +2493,7 @@ namespace Welrano.Client.Mgram.V26
 				createDynamicHeader();
 
 				// create new Message Digest for this mgram
-				if (Welrano.Client.Mgram.V26.SecurityLogic.isSKeyDigest(getSecurity()))
+				if (Welrano.Client.Mgram.SecurityLogic.isSKeyDigest(getSecurity()))
 				{
 					byte[] messageDigest = calculateMac(digestKey, mp);
 					m_dynamicHeader.setMessageDigest(messageDigest);
@@ -2535,7 +2535,7 @@ namespace Welrano.Client.Mgram.V26
 				m_payload.writePreSecureData(os);
 				
 				// encrypt and mac with session key
-				if (Welrano.Client.Mgram.V26.SecurityLogic.isSKeyEncryption(getSecurity()) && sos != null)
+				if (Welrano.Client.Mgram.SecurityLogic.isSKeyEncryption(getSecurity()) && sos != null)
 				{
 					System.IO.Stream secureOutputStream = sos.getOutputStream();
 					m_payload.writeToStream(secureOutputStream);

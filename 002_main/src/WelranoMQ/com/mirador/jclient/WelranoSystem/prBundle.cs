@@ -4,7 +4,7 @@ using System.Globalization;
 
 using Welrano.Client.Resources;
 
-namespace Welrano.Client.WelranoSystem
+namespace Welrano.Client.SonicSystem
 {
 	/// <summary>
 	/// This class is used to hold translatable strings.	

@@ -8,11 +8,10 @@ using Welrano.Client.Evs.Cs.Nwlink;
 using Welrano.Client.IO.Evs;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;
-using Welrano.Client.Security.X509;
 using Welrano.Client.Util;
 using Welrano.Client.Security.Cs;
 using Welrano.Client.Security.Pass.Client;
-using Welrano.Client.WelranoSystem;
+using Welrano.Client.SonicSystem;
 
 namespace Welrano.Client.IO.Broker
 {
@@ -1601,7 +1600,7 @@ namespace Welrano.Client.IO.Broker
 								
 								long replyTracking = mgram.getReplyTracking();
 								
-								IWelranoDataInput sIS = mgram.getPayloadInputStreamHandle();
+								ISonicDataInput sIS = mgram.getPayloadInputStreamHandle();
 								byte isNull = sIS.ReadByte();
 								bool hasReply = (isNull == 0x01 ? true : false);
 								if (hasReply)
@@ -1917,7 +1916,7 @@ namespace Welrano.Client.IO.Broker
 				m_clientResumeSeqNr = clientResumeSeqNr;
 			}
 			
-			public static ClientConnectParms unserialize(IWelranoDataInput datainput)
+			public static ClientConnectParms unserialize(ISonicDataInput datainput)
 			{
 				ClientConnectParms parms = new ClientConnectParms();
 				datainput.ReadInt16();

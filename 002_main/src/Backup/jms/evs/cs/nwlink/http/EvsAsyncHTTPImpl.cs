@@ -2,7 +2,6 @@ using System;
 using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Collections;
-using Welrano.Jms.Impl;
 using Welrano.Client.Evs.Cs.Nwlink;
 namespace Welrano.Client.Evs.Cs.Nwlink.Http
 {

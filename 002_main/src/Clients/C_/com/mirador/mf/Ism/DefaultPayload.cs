@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using Welrano.Client.Security;
 using Welrano.Client.Security.Cs;
-using Welrano.Client.Support;
 using Welrano.Client.Util;
 
 namespace Welrano.Client.Mgram.V26
@@ -376,12 +375,12 @@ namespace Welrano.Client.Mgram.V26
       return m_preBodyLength;
     }
 
-    override public IWelranoDataInput getPayloadInputStreamHandle()
+    override public ISonicDataInput getPayloadInputStreamHandle()
     {
       return new DefaultPayloadInputWrapper(this);
     }
 
-    override public IWelranoDataOutput getPayloadOutputStreamHandle()
+    override public ISonicDataOutput getPayloadOutputStreamHandle()
     {
       return new DefaultPayloadOutputWrapper(this);
     }

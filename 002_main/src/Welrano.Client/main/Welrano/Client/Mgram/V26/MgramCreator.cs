@@ -6,7 +6,6 @@ using System.IO;
 using Welrano.Client.Xa;
 using Welrano.Client.Util;
 using Welrano.Client.Security.Cs;
-using Welrano.Client.Mgram.Support;
 using Welrano.Client.Mgram;
 
 namespace Welrano.Client.Mgram.V26

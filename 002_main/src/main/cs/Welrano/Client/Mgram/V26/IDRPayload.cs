@@ -2,7 +2,6 @@ namespace Welrano.Client.Mgram.V26 {
 
   using System;
   using System.Collections;
-  using Welrano.Common;
 
   internal sealed class IDRPayload : DefaultPayload, IIDRHandle {
     public byte getSubType() {
@@ -134,7 +133,7 @@ namespace Welrano.Client.Mgram.V26 {
 
     internal override protected void initPayloadFromStream(System.IO.Stream inStr, StreamUtilCounter sc) {
       base.initPayloadFromStream(inStr, sc);
-      IWelranoDataInput sdo = getPayloadInputStreamHandle();
+      ISonicDataInput sdo = getPayloadInputStreamHandle();
       m_more = false;
       m_senderHasDoubt = false;
       m_responseRequired = false;
@@ -183,7 +182,7 @@ namespace Welrano.Client.Mgram.V26 {
       if(m_syncd) {
         return;
       }
-      IWelranoDataOutput sdo = getPayloadOutputStreamHandle();
+      ISonicDataOutput sdo = getPayloadOutputStreamHandle();
       IEnumerator itr = null;
       byte categoryByte = 0;
       long longVal = 0;

@@ -91,7 +91,7 @@ public 	class SelectorParser : antlr.LLkParser
 		returnAST = null;
 		antlr.ASTPair currentAST = new antlr.ASTPair();
 		antlr.collections.AST expr_AST = null;
-		getASTFactory().setASTNodeType("Sonic.Client.Jms.Impl.Parser.ParserNode");
+		getASTFactory().setASTNodeType("Welrano.Client.Jms.Impl.Parser.ParserNode");
 
 		try {      // for error handling
 			boolexpr();
@@ -1543,7 +1543,7 @@ public 	class SelectorParser : antlr.LLkParser
 				case MINUS:
 				{
 					OpSign tmp52_AST = null;
-					tmp52_AST = (OpSign) astFactory.create(LT(1), "Sonic.Jms.Impl.parser.OpSign");
+					tmp52_AST = (OpSign) astFactory.create(LT(1), "Welrano.Client.Jms.Impl.Parser.OpSign");
 					astFactory.makeASTRoot(currentAST, (AST) tmp52_AST);
 					match(MINUS);
 					break;
@@ -1694,7 +1694,7 @@ public 	class SelectorParser : antlr.LLkParser
 			case PLUS:
 			{
 				OpSign tmp57_AST = null;
-				tmp57_AST = (OpSign) astFactory.create(LT(1), "Sonic.Jms.Impl.parser.OpSign");
+				tmp57_AST = (OpSign) astFactory.create(LT(1), "Welrano.Client.Jms.Impl.Parser.OpSign");
 				astFactory.addASTChild(currentAST, tmp57_AST);
 				match(PLUS);
 				break;
@@ -1734,32 +1734,32 @@ public 	class SelectorParser : antlr.LLkParser
 	public static void initializeASTFactory( antlr.ASTFactory factory )
 	{
 		factory.setMaxNodeType(44);
-		factory.setTokenTypeASTNodeType(4, "Sonic.Client.Jms.Impl.Parser.ValNull");
-		factory.setTokenTypeASTNodeType(5, "Sonic.Client.Jms.Impl.Parser.ValBool");
-		factory.setTokenTypeASTNodeType(6, "Sonic.Client.Jms.Impl.Parser.OpBinBool");
-		factory.setTokenTypeASTNodeType(7, "Sonic.Client.Jms.Impl.Parser.OpBinBool");
-		factory.setTokenTypeASTNodeType(8, "Sonic.Client.Jms.Impl.Parser.OpBool");
-		factory.setTokenTypeASTNodeType(9, "Sonic.Client.Jms.Impl.Parser.OpBool");
-		factory.setTokenTypeASTNodeType(11, "Sonic.Client.Jms.Impl.Parser.OpBool");
-		factory.setTokenTypeASTNodeType(12, "Sonic.Client.Jms.Impl.Parser.OpBool");
-		factory.setTokenTypeASTNodeType(13, "Sonic.Client.Jms.Impl.Parser.OpMath");
-		factory.setTokenTypeASTNodeType(14, "Sonic.Client.Jms.Impl.Parser.OpMath");
-		factory.setTokenTypeASTNodeType(15, "Sonic.Client.Jms.Impl.Parser.OpMath");
-		factory.setTokenTypeASTNodeType(16, "Sonic.Client.Jms.Impl.Parser.OpMath");
-		factory.setTokenTypeASTNodeType(17, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(18, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(19, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(20, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(21, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(22, "Sonic.Client.Jms.Impl.Parser.BoolComp");
-		factory.setTokenTypeASTNodeType(23, "Sonic.Client.Jms.Impl.Parser.NumOct");
-		factory.setTokenTypeASTNodeType(24, "Sonic.Client.Jms.Impl.Parser.NumInt");
-		factory.setTokenTypeASTNodeType(25, "Sonic.Client.Jms.Impl.Parser.NumReal");
-		factory.setTokenTypeASTNodeType(26, "Sonic.Client.Jms.Impl.Parser.ValChar");
-		factory.setTokenTypeASTNodeType(27, "Sonic.Client.Jms.Impl.Parser.ValString");
-		factory.setTokenTypeASTNodeType(28, "Sonic.Client.Jms.Impl.Parser.NumHex");
-		factory.setTokenTypeASTNodeType(29, "Sonic.Client.Jms.Impl.Parser.OpSign");
-		factory.setTokenTypeASTNodeType(30, "Sonic.Client.Jms.Impl.Parser.Iden");
+		factory.setTokenTypeASTNodeType(4, "Welrano.Client.Jms.Impl.Parser.ValNull");
+		factory.setTokenTypeASTNodeType(5, "Welrano.Client.Jms.Impl.Parser.ValBool");
+		factory.setTokenTypeASTNodeType(6, "Welrano.Client.Jms.Impl.Parser.OpBinBool");
+		factory.setTokenTypeASTNodeType(7, "Welrano.Client.Jms.Impl.Parser.OpBinBool");
+		factory.setTokenTypeASTNodeType(8, "Welrano.Client.Jms.Impl.Parser.OpBool");
+		factory.setTokenTypeASTNodeType(9, "Welrano.Client.Jms.Impl.Parser.OpBool");
+		factory.setTokenTypeASTNodeType(11, "Welrano.Client.Jms.Impl.Parser.OpBool");
+		factory.setTokenTypeASTNodeType(12, "Welrano.Client.Jms.Impl.Parser.OpBool");
+		factory.setTokenTypeASTNodeType(13, "Welrano.Client.Jms.Impl.Parser.OpMath");
+		factory.setTokenTypeASTNodeType(14, "Welrano.Client.Jms.Impl.Parser.OpMath");
+		factory.setTokenTypeASTNodeType(15, "Welrano.Client.Jms.Impl.Parser.OpMath");
+		factory.setTokenTypeASTNodeType(16, "Welrano.Client.Jms.Impl.Parser.OpMath");
+		factory.setTokenTypeASTNodeType(17, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(18, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(19, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(20, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(21, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(22, "Welrano.Client.Jms.Impl.Parser.BoolComp");
+		factory.setTokenTypeASTNodeType(23, "Welrano.Client.Jms.Impl.Parser.NumOct");
+		factory.setTokenTypeASTNodeType(24, "Welrano.Client.Jms.Impl.Parser.NumInt");
+		factory.setTokenTypeASTNodeType(25, "Welrano.Client.Jms.Impl.Parser.NumReal");
+		factory.setTokenTypeASTNodeType(26, "Welrano.Client.Jms.Impl.Parser.ValChar");
+		factory.setTokenTypeASTNodeType(27, "Welrano.Client.Jms.Impl.Parser.ValString");
+		factory.setTokenTypeASTNodeType(28, "Welrano.Client.Jms.Impl.Parser.NumHex");
+		factory.setTokenTypeASTNodeType(29, "Welrano.Client.Jms.Impl.Parser.OpSign");
+		factory.setTokenTypeASTNodeType(30, "Welrano.Client.Jms.Impl.Parser.Iden");
 	}
 	public static readonly string[] tokenNames_ = new string[] {
 		@"""<0>""",

@@ -10,14 +10,14 @@ using Welrano.Client.IO.Broker;
 using Welrano.Client.Util;
 using Welrano.Client.Mgram;
 using System.Threading;
-using EGeneralException = Welrano.Client.WelranoSystem.EGeneralException;
-using ENotConnected = Welrano.Client.WelranoSystem.ENotConnected;
-using EUnknownTransaction = Welrano.Client.WelranoSystem.EUnknownTransaction;
-using ETransactionFailure = Welrano.Client.WelranoSystem.ETransactionFailure;
-using ETransactionRollbackByBroker = Welrano.Client.WelranoSystem.ETransactionRollbackByBroker;
-using EChannelTransactionFailure = Welrano.Client.WelranoSystem.EChannelTransactionFailure;
-using EXADuplicateXidException = Welrano.Client.WelranoSystem.EXADuplicateXidException;
-using EXAThereIsNoXidException = Welrano.Client.WelranoSystem.EXAThereIsNoXidException;
+using EGeneralException = Welrano.Client.SonicSystem.EGeneralException;
+using ENotConnected = Welrano.Client.SonicSystem.ENotConnected;
+using EUnknownTransaction = Welrano.Client.SonicSystem.EUnknownTransaction;
+using ETransactionFailure = Welrano.Client.SonicSystem.ETransactionFailure;
+using ETransactionRollbackByBroker = Welrano.Client.SonicSystem.ETransactionRollbackByBroker;
+using EChannelTransactionFailure = Welrano.Client.SonicSystem.EChannelTransactionFailure;
+using EXADuplicateXidException = Welrano.Client.SonicSystem.EXADuplicateXidException;
+using EXAThereIsNoXidException = Welrano.Client.SonicSystem.EXAThereIsNoXidException;
 
 namespace Welrano.Client.Jms.Impl
 {
@@ -31,7 +31,7 @@ namespace Welrano.Client.Jms.Impl
 		private static string TEMP_TOPIC_PREFIX = "$ISYS.USERS.TemporaryTopics";
 		#endregion
 		#region Fields
-		public string ERRMSG_TXN_ACC_VIOL = WelranoSystem.prAccessor.getString("STR160");
+		public string ERRMSG_TXN_ACC_VIOL = SonicSystem.prAccessor.getString("STR160");
 		public const String JMS_SESSION_APPID_SUFFIX = "$SESSION$";
 
 		public const short TXN_SUCCESS = (short)0;
@@ -185,7 +185,7 @@ namespace Welrano.Client.Jms.Impl
 				&& m_acknowledgeMode != (int)AckMode.WELRANO_CLIENT_ACKNOWLEDGE)
 			{
 				throw JMSExceptionUtil.createJMSException(
-					WelranoSystem.prAccessor.getString("INVALID_ACKMODE"), null);
+					SonicSystem.prAccessor.getString("INVALID_ACKMODE"), null);
 			}
 			setFlowToDisk(m_jconnection.getFlowToDisk());
 			ioc = connection.m_jioConnection;
@@ -211,43 +211,43 @@ namespace Welrano.Client.Jms.Impl
 				if (m_transacted)
 					beginTxn();
 			}
-			catch (Welrano.Client.WelranoSystem.EUnusableConnection e)
+			catch (Welrano.Client.SonicSystem.EUnusableConnection e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EParameterIsNull e)
+			catch (Welrano.Client.SonicSystem.EParameterIsNull e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EAlreadyConnected e)
+			catch (Welrano.Client.SonicSystem.EAlreadyConnected e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EAnonymousConnectionDisallowed e)
+			catch (Welrano.Client.SonicSystem.EAnonymousConnectionDisallowed e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EConnectionLimitExceeded e)
+			catch (Welrano.Client.SonicSystem.EConnectionLimitExceeded e)
 			{
 				throw JMSExceptionUtil.createJMSException(e.Message, "-26", e);
 			}
-			catch (Welrano.Client.WelranoSystem.EUserAlreadyConnected e)
+			catch (Welrano.Client.SonicSystem.EUserAlreadyConnected e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENoSubscribersFound e)
+			catch (Welrano.Client.SonicSystem.ENoSubscribersFound e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure e)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
@@ -415,7 +415,7 @@ namespace Welrano.Client.Jms.Impl
 				bool isUniqueName = TemporaryQueue.isNameUnique(queueName, m_jconnection);
 				if(isUniqueName)
 					throw JMSExceptionUtil.createJMSSecurityException(
-						WelranoSystem.prAccessor.getString("TEMPORARY_QUEUE_INVALID_ACCESS"), null);
+						SonicSystem.prAccessor.getString("TEMPORARY_QUEUE_INVALID_ACCESS"), null);
 			}
 		}
 		
@@ -427,7 +427,7 @@ namespace Welrano.Client.Jms.Impl
 				bool isUniqueName = TemporaryTopic.isNameUnique(topicName, m_jconnection);
 				if(isUniqueName)
 					throw JMSExceptionUtil.createJMSSecurityException(
-						WelranoSystem.prAccessor.getString("TEMPORARY_QUEUE_INVALID_ACCESS"), null);
+						SonicSystem.prAccessor.getString("TEMPORARY_QUEUE_INVALID_ACCESS"), null);
 			}
 		}
 
@@ -535,9 +535,9 @@ namespace Welrano.Client.Jms.Impl
 				throw new IllegalStateException("Cannot create DurableSubscriber from a QueueSession");
 			checkClosingAndThrowException();
 			if (topic == null)
-				throw new InvalidDestinationException(WelranoSystem.prAccessor.getString("DEST_T_NULL"));
+				throw new InvalidDestinationException(SonicSystem.prAccessor.getString("DEST_T_NULL"));
 			if (topic.getTopicName().StartsWith(TEMP_TOPIC_PREFIX))
-				throw JMSExceptionUtil.createJMSSecurityException(WelranoSystem.prAccessor.getString("TEMPORARY_TOPIC_INVALID_DURABLE_SUBSCRIPTION"), null);
+				throw JMSExceptionUtil.createJMSSecurityException(SonicSystem.prAccessor.getString("TEMPORARY_TOPIC_INVALID_DURABLE_SUBSCRIPTION"), null);
 		}
 
 		public Welrano.Jms.TopicSubscriber createDurableSubscriber(
@@ -625,31 +625,31 @@ namespace Welrano.Client.Jms.Impl
 				}
 
 			}
-			catch (Welrano.Client.WelranoSystem.EUserAlreadyConnected e)
+			catch (Welrano.Client.SonicSystem.EUserAlreadyConnected e)
 			{
 				if (chnl != null)
 					jconn.destroyChannel(chnl);
 				throw JMSExceptionUtil.createJMSException("DUR_SUB_ALREADY_ACTIVE", e);
 			}
-			catch (Welrano.Client.WelranoSystem.EInvalidApplicationId e)
+			catch (Welrano.Client.SonicSystem.EInvalidApplicationId e)
 			{
 				if (chnl != null)
 					jconn.destroyChannel(chnl);
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EDefaultHandlerNotSet e)
+			catch (Welrano.Client.SonicSystem.EDefaultHandlerNotSet e)
 			{
 				if (chnl != null)
 					jconn.destroyChannel(chnl);
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EInvalidUserId e)
+			catch (Welrano.Client.SonicSystem.EInvalidUserId e)
 			{
 				if (chnl != null)
 					jconn.destroyChannel(chnl);
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				if (chnl != null)
 					jconn.destroyChannel(chnl);
@@ -667,7 +667,7 @@ namespace Welrano.Client.Jms.Impl
 			}
 			catch (System.Exception e)
 			{
-				JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("LOAD_CLASS_FAILED") + XMESSAGE_FACTORY_CLASS, e);
+				JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("LOAD_CLASS_FAILED") + XMESSAGE_FACTORY_CLASS, e);
 			}
 			return factory;
 		}
@@ -800,7 +800,7 @@ namespace Welrano.Client.Jms.Impl
 		{
 			if (!m_transacted)
 			{
-				throw new IllegalStateException(WelranoSystem.prAccessor.getString("NON_TRANSACTED"));
+				throw new IllegalStateException(SonicSystem.prAccessor.getString("NON_TRANSACTED"));
 			}
 			if (isClosing())
 			{
@@ -832,7 +832,7 @@ namespace Welrano.Client.Jms.Impl
 		{
 			if (!m_transacted)
 			{
-				throw new IllegalStateException(WelranoSystem.prAccessor.getString("NON_TRANSACTED"));
+				throw new IllegalStateException(SonicSystem.prAccessor.getString("NON_TRANSACTED"));
 			}
 			if (isClosing())
 			{
@@ -882,19 +882,19 @@ namespace Welrano.Client.Jms.Impl
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure e)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ETransactionFailure e)
+			catch (Welrano.Client.SonicSystem.ETransactionFailure e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				throw JMSExceptionUtil.createJMSSecurityException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
@@ -1008,7 +1008,7 @@ namespace Welrano.Client.Jms.Impl
 		{
 			if (!m_transacted)
 			{
-				throw new IllegalStateException(WelranoSystem.prAccessor.getString("NON_TRANSACTED"));
+				throw new IllegalStateException(SonicSystem.prAccessor.getString("NON_TRANSACTED"));
 			}
 			if (isClosing())
 			{
@@ -1083,8 +1083,8 @@ namespace Welrano.Client.Jms.Impl
 			bool setNewTid = false;
 			short retVal;
 
-			String errorMsg_commitFailure = WelranoSystem.prAccessor.getString("STR135");
-			String alreadyCommitted = WelranoSystem.prAccessor.getString("STR136");
+			String errorMsg_commitFailure = SonicSystem.prAccessor.getString("STR135");
+			String alreadyCommitted = SonicSystem.prAccessor.getString("STR136");
 
 
 			long trackNum = m_ioChannel.generateTrackingNumber();
@@ -1229,7 +1229,7 @@ namespace Welrano.Client.Jms.Impl
 		public void rollback()
 		{
 			if (!m_transacted)
-				throw new IllegalStateException(WelranoSystem.prAccessor.getString("NON_TRANSACTED"));
+				throw new IllegalStateException(SonicSystem.prAccessor.getString("NON_TRANSACTED"));
 			if (isClosing())
 				throw getJMSObjectClosedException();
 
@@ -1433,9 +1433,9 @@ namespace Welrano.Client.Jms.Impl
 			{
 				m_jconnection.m_jioConnection.destroyChannel(m_ioChannel);
 			}
-			catch (Welrano.Client.WelranoSystem.ENotConnected)
+			catch (Welrano.Client.SonicSystem.ENotConnected)
 			{ }
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				if (jmsExc == null)
 				{
@@ -1460,10 +1460,10 @@ namespace Welrano.Client.Jms.Impl
 		internal JMSException getJMSObjectClosedException()
 		{
 			if (closedInternally())
-				return new IllegalStateException(WelranoSystem.prAccessor.getString("SESSION_CLOSED_TXN_TIMEOUT"),
+				return new IllegalStateException(SonicSystem.prAccessor.getString("SESSION_CLOSED_TXN_TIMEOUT"),
 							                     Convert.ToString(-23));
 			else
-				return new IllegalStateException(WelranoSystem.prAccessor.getString("SESSION_CLOSED"),
+				return new IllegalStateException(SonicSystem.prAccessor.getString("SESSION_CLOSED"),
 				                                 Convert.ToString(-22));
 		}
 
@@ -1480,7 +1480,7 @@ namespace Welrano.Client.Jms.Impl
 
 			if (m_transacted)
 				throw new IllegalStateException(
-					WelranoSystem.prAccessor.getString("TRANSACTED"));
+					SonicSystem.prAccessor.getString("TRANSACTED"));
 
 			if (m_deliveryMode == SESSION_DELIVERYMODE_ASYNC &&
 				m_sessionDeliveryThread.m_thread == Thread.CurrentThread &&
@@ -1686,10 +1686,10 @@ namespace Welrano.Client.Jms.Impl
 							{
 								System.Exception lnkExc = e.getLinkedException();
 								if (lnkExc != null && lnkExc is
-													  Welrano.Client.WelranoSystem.ENetworkFailure)
+													  Welrano.Client.SonicSystem.ENetworkFailure)
 									ackFailureIndicatesConnectionFailure = false;
 								if (lnkExc != null && lnkExc is
-													  Welrano.Client.WelranoSystem.EInterrupted)
+													  Welrano.Client.SonicSystem.EInterrupted)
 									ackFailureIndicatesConnectionFailure = false;
 							}
 							if (ackFailureIndicatesConnectionFailure)
@@ -1758,19 +1758,19 @@ namespace Welrano.Client.Jms.Impl
 					m_deliveryStarted[0] = true;
 				}
 			}
-			catch (Welrano.Client.WelranoSystem.EUnusableConnection e)
+			catch (Welrano.Client.SonicSystem.EUnusableConnection e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure e)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSSecurityException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
@@ -1831,19 +1831,19 @@ namespace Welrano.Client.Jms.Impl
 					}
 				}
 			}
-			catch (Welrano.Client.WelranoSystem.EUnusableConnection e)
+			catch (Welrano.Client.SonicSystem.EUnusableConnection e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure e)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSSecurityException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				jmsExList = JMSExceptionUtil.createJMSException(e);
 			}
@@ -1965,11 +1965,11 @@ namespace Welrano.Client.Jms.Impl
 			{
 				if (m_deliveryMode == SESSION_DELIVERYMODE_SYNC)
 				{
-					throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("SESSION_IS_SYNC"), null);
+					throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("SESSION_IS_SYNC"), null);
 				}
 				else if (m_deliveryMode == SESSION_DELIVERYMODE_ASYNC)
 				{
-					throw JMSExceptionUtil.createJMSException(WelranoSystem.prAccessor.getString("SESSION_IS_ASYNC"), null);
+					throw JMSExceptionUtil.createJMSException(SonicSystem.prAccessor.getString("SESSION_IS_ASYNC"), null);
 				}
 			}
 
@@ -2050,19 +2050,19 @@ namespace Welrano.Client.Jms.Impl
 			{
 				sub.unsubscribe();
 			}
-			catch (Welrano.Client.WelranoSystem.ENotConnected e)
+			catch (Welrano.Client.SonicSystem.ENotConnected e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ENetworkFailure e)
+			catch (Welrano.Client.SonicSystem.ENetworkFailure e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.ESecurityPolicyViolation e)
+			catch (Welrano.Client.SonicSystem.ESecurityPolicyViolation e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
-			catch (Welrano.Client.WelranoSystem.EGeneralException e)
+			catch (Welrano.Client.SonicSystem.EGeneralException e)
 			{
 				throw JMSExceptionUtil.createJMSException(e);
 			}
@@ -2391,7 +2391,7 @@ namespace Welrano.Client.Jms.Impl
 						throw new EUnknownTransaction("");
 
 					case TXN_SEQ_ERR:
-						throw new ETransactionFailure(125, WelranoSystem.prAccessor.getString("STR132"));
+						throw new ETransactionFailure(125, SonicSystem.prAccessor.getString("STR132"));
 
 					case TXN_ACC_VIOL:
 						throw new ETransactionFailure(158, ERRMSG_TXN_ACC_VIOL);
@@ -2802,8 +2802,8 @@ namespace Welrano.Client.Jms.Impl
 		public void prepareGlobalTransaction(XidImpl xid)
 		{
 			JIOChannelRequest request = buildXAExtendedTxnRequest(xid, 2);
-			String errorMsg_commitFailure = WelranoSystem.prAccessor.getString("STR135");
-			String alreadyCommitted = WelranoSystem.prAccessor.getString("STR136");
+			String errorMsg_commitFailure = SonicSystem.prAccessor.getString("STR135");
+			String alreadyCommitted = SonicSystem.prAccessor.getString("STR136");
 			try
 			{
 				JIOChannelReply reply = m_ioChannel.sendRequestNoSubject(request);
@@ -2845,8 +2845,8 @@ namespace Welrano.Client.Jms.Impl
 			JIOChannelRequest request = buildXAExtendedTxnRequest(xid, 3);
 			try
 			{
-				String alreadyCommitted = WelranoSystem.prAccessor.getString("STR136");
-				String errorMsg_commitFailure = WelranoSystem.prAccessor.getString("STR135");
+				String alreadyCommitted = SonicSystem.prAccessor.getString("STR136");
+				String errorMsg_commitFailure = SonicSystem.prAccessor.getString("STR135");
 
 				JIOChannelReply reply = m_ioChannel.sendRequestNoSubject(request);
 
@@ -2934,7 +2934,7 @@ namespace Welrano.Client.Jms.Impl
 			JIOChannelRequest request = buildXAExtendedTxnRequest(xid, 7);
 			try
 			{
-				String errorMsg_rollbackFailure = WelranoSystem.prAccessor.getString("STR135");
+				String errorMsg_rollbackFailure = SonicSystem.prAccessor.getString("STR135");
 				JIOChannelReply reply = m_ioChannel.sendRequestNoSubject(request);
 
 				IMgram replyMsg = reply.getMgram();
@@ -2948,7 +2948,7 @@ namespace Welrano.Client.Jms.Impl
 				switch (retVal)
 				{
 					case TXN_SEQ_ERR:
-						throw new ETransactionFailure(125, WelranoSystem.prAccessor.getString("STR132"));
+						throw new ETransactionFailure(125, SonicSystem.prAccessor.getString("STR132"));
 
 					case TXN_XA_NO_XID:
 						if (xid == null)
@@ -3001,7 +3001,7 @@ namespace Welrano.Client.Jms.Impl
 				JIOChannelReply reply = m_ioChannel.sendRequest(request);
 				// now parse the received data
 				IMgram replyMsg = reply.getMgram();
-				Mgram.IWelranoDataInput sdi = replyMsg.getPayloadInputStreamHandle();
+				Mgram.ISonicDataInput sdi = replyMsg.getPayloadInputStreamHandle();
 				int nItems = sdi.ReadInt32();
 				txnList = new ArrayList(nItems);
 				if (nItems > 0)

@@ -39,7 +39,7 @@ namespace Welrano.Client.Jms.Impl
 		/// </summary>
 		public const int AppIdMaxLength = 1024;
 
-		private const string MESSAGE_SELECTOR_FACTORY_CLASS = "Sonic.Client.Jms.Impl.Parser.SelectorFactory";
+		private const string MESSAGE_SELECTOR_FACTORY_CLASS = "Welrano.Client.Jms.Impl.Parser.SelectorFactory";
 
 		public static string JMS_DURABLE_APPID_PREFIX = "$DURABLE$";
 

@@ -4,7 +4,6 @@ using System.Collections;
 using Welrano.Client.Evs;
 using Welrano.Client.Evs.Cs;
 using Welrano.Client.Sys;
-using Welrano.Client.Log;
 
 namespace Welrano.Client.Evs.Cs.Nwlink
 {

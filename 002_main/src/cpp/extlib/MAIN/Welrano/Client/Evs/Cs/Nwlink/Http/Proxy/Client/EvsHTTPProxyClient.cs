@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 
 using Welrano.Client.Sys;
-using Welrano.Client.Log;
 using Welrano.Client.Evs;
 using Welrano.Client.Evs.Cs.Nwlink.Http.IO;
 
