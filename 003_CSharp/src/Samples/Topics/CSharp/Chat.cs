@@ -2,6 +2,7 @@ using System;
 
     using Welrano.Jms;
     using Welrano.Jms.Cf.Impl;
+    using TopicConnectionFactory = Welrano.Jms.Cf.Impl.TopicConnectionFactory;
 
 
     /// <summary> Chat
@@ -235,6 +236,17 @@ using System;
         {
             public ChatMessageListener()
             {
+            }
+            public void onMessage(Message aMessage)
+            {
+                try
+                {
+                    System.Console.WriteLine(((TextMessage)aMessage).getText());
+                }
+                catch (System.Exception exc)
+                {
+                    System.Console.Error.WriteLine(exc.Message);
+                }
             }
         }
     }
