@@ -33,8 +33,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 			}
 			catch (Exception ex)
 			{
-				System.Console.Error.WriteLine("exception: " + ex);
-				System.Console.Error.WriteLine(ex.StackTrace);
+				throw new Welrano.Jms.InvalidSelectorException(ex.Message);
 			}
 			return selector;
 

@@ -1760,6 +1760,9 @@ public 	class SelectorParser : antlr.LLkParser
 		factory.setTokenTypeASTNodeType(28, "Welrano.Client.Jms.Impl.Parser.NumHex");
 		factory.setTokenTypeASTNodeType(29, "Welrano.Client.Jms.Impl.Parser.OpSign");
 		factory.setTokenTypeASTNodeType(30, "Welrano.Client.Jms.Impl.Parser.Iden");
+		factory.setTokenTypeASTNodeType(42, "Welrano.Client.Jms.Impl.Parser.ValBool");
+		factory.setTokenTypeASTNodeType(43, "Welrano.Client.Jms.Impl.Parser.ValBool");
+		factory.setTokenTypeASTNodeType(44, "Welrano.Client.Jms.Impl.Parser.OpBool");
 	}
 	public static readonly string[] tokenNames_ = new string[] {
 		@"""<0>""",
