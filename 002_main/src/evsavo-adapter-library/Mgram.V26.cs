@@ -1,5 +1,5 @@
 using Org.Mentalis.Security.Certificates;
-using Welrano.Client.MsgSupport;
+using static Welrano.Client.MsgSupport;
 using Welrano.Client.Security.Cs;
 using Welrano.Client.Util;
 using System;

@@ -1,5 +1,5 @@
 using Welrano.Client.Security.Cs;
-using Welrano.Client.MsgSupport;
+using static Welrano.Client.MsgSupport;
 
 namespace Welrano.Client.Mgram
 {
