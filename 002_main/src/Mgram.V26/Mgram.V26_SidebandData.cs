@@ -453,7 +453,7 @@ public class SidebandData : ISidebandData, ICloneable {
          bos.Flush();
       }   
       catch(System.Exception e) {
-         Welrano.Client.Mgram.V26.MsgSupport.WriteStackTrace(e,Console.Error);
+         MsgSupport.WriteStackTrace(e,Console.Error);
       }
 
       // Get the sideband data out and fix the length field.
@@ -771,7 +771,7 @@ public class SidebandData : ISidebandData, ICloneable {
          }
       }
       catch(System.Exception e) {
-         Welrano.Client.Mgram.V26.MsgSupport.WriteStackTrace(e,Console.Error);
+         MsgSupport.WriteStackTrace(e,Console.Error);
       }
       
       m_serializedLength = serializationLength;

@@ -1,4 +1,3 @@
-using Org.Mentalis.Security.Certificates;
 using static Welrano.Client.MsgSupport;
 using Welrano.Client.Security.Cs;
 using Welrano.Client.Util;

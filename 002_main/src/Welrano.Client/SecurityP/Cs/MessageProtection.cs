@@ -173,6 +173,14 @@ namespace Welrano.Client.Security.Cs
 			m_tempMacBuffer = new byte[m_hashLength];
 		}
 
+		/// <summary>The front of the master secret; generateDigestKey takes the part after it.</summary>
+		public byte[] generateSessionKey(byte[] masterSecret, int bits)
+		{
+			byte[] key = new byte[m_secretKeyLength];
+			System.Array.Copy(masterSecret, 0, key, 0, System.Math.Min(key.Length, masterSecret.Length));
+			return key;
+		}
+
 		public byte[] generateDigestKey(byte[] masterSecret)
 		{			
 			byte[] masterAndPad;

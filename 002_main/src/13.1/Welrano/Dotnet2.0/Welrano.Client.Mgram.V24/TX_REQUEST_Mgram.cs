@@ -127,7 +127,7 @@ namespace Welrano.Client.Mgram.V26
 			int stype = getType();
 			if (stype == MgramConstants.TX_REQUEST_COMMIT_NO_DUP_SUBTYPE || stype == MgramConstants.TX_REQUEST_COMMIT_CHANNEL_NO_DUP_SUBTYPE || stype == MgramConstants.TX_REQUEST_UPDATE_CHANNEL_NO_DUP_SUBTYPE || stype == MgramConstants.TX_REQUEST_DELETE_CHANNEL_NO_DUP_SUBTYPE)
 			{
-				m_transactionId = dis.ReadString();
+				m_transactionId = dis.ReadShortUTF();
 				m_lifespan = dis.ReadInt64();
 			}
 			

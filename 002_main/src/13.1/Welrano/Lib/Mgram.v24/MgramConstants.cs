@@ -3,7 +3,7 @@ using System;
 
 namespace Welrano.Client.Mgram
 {
-	public class MgramConstants
+	public partial class MgramConstants
 	{
 		
 		// Mgram version

@@ -24,7 +24,7 @@ namespace Welrano.Client.Mgram.V26
 	/// PAYLOAD_INITIALIZED
 	/// 
 	/// </summary>
-	public sealed class Mgram:System.ICloneable, IMgram, IContains, IMgramConverterHandle, IBrokerHandle, IJMSClientHandle
+	public sealed partial class Mgram:System.ICloneable, IMgram, IContains, IMgramConverterHandle, IBrokerHandle, IJMSClientHandle
     {
 		private void  InitBlock()
 		{
