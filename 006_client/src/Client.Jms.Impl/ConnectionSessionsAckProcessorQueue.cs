@@ -2,7 +2,7 @@ using Welrano.Client.Util;
 
 namespace Welrano.Client.Jms.Impl
 {
-	class ConnectionSessionsAckProcessorQueue : Queue
+	class ConnectionSessionsAckProcessorQueue : Util.Queue
 	{
 		// Add an MsgAckContext to the tail of the queue and 
 		// pulse the awaiting bits.

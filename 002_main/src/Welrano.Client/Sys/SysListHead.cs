@@ -20,6 +20,8 @@ namespace Welrano.Client.Sys {
 			size = 0;
 		}
 
+		public int getListSize () { return size; }
+
 		#endregion
 	}
 }

@@ -11,7 +11,7 @@ namespace Welrano.Client.Jms.IO
 
 		protected JIOObject(bool threaded) : this()
 		{
-			this.threaded = threaded;
+			this.q = threaded;
 		}
 	}
 }

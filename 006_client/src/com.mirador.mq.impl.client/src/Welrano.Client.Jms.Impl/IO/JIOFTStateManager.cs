@@ -440,7 +440,7 @@ namespace Welrano.Client.Jms.IO
 
                                     // do not fire application resolution here because it gets fired in the post IDR processing
                                     // thread for each channel.
-                                    IEvsPort port = EvsDPCPort.create(true);
+                                    IEvsDPCPort port = EvsDPCPort.create(true);
                                     port.post(m_jioConnection.getConnection().getClient().getDispatcher(),
                                         15, (IEvsPortEventHandler)this, data);
                                     break;

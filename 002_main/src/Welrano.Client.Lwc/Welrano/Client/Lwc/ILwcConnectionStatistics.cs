@@ -1,0 +1,11 @@
+namespace Welrano.Client.Lwc
+{
+    using Welrano.Client.Sys;
+
+    /// <summary>
+    /// Statistics dump control, see ISysStatistics.
+    /// </summary>
+    public interface ILwcConnectionStatistics : ISysStatistics
+    {
+    }
+}
