@@ -58,6 +58,7 @@ namespace Welrano.Client.IO.Evs
 		private IEvsIOBuf readBuf;
 		private IIOConnectionMgramHandler handler;
 		private bool inboundOpen;
+		private bool readPending;
 		private InputStream input = new InputStream();
 
 		private MemoryStream output = new MemoryStream();
@@ -114,7 +115,7 @@ namespace Welrano.Client.IO.Evs
 			this.handler = handler;
 			if (handler == null)
 			{
-				if (inboundOpen)
+				if (readPending)
 					port.readCancel(readBuf);
 			}
 			else if (!inboundOpen)
@@ -127,6 +128,7 @@ namespace Welrano.Client.IO.Evs
 		private void postRead(IEvsDispatcher dispatcher)
 		{
 			readBuf.reset();
+			readPending = true;
 			port.readPost(readBuf, dispatcher, IEvsPortEventConstants.NORMAL_EVENT_PRIORITY, this, null, 0);
 		}
 
@@ -134,6 +136,7 @@ namespace Welrano.Client.IO.Evs
 		{
 			IEvsNetworkPortDataEvent data = (IEvsNetworkPortDataEvent) evnt;
 			EEvsIOException status = data.getStatus();
+			readPending = false;
 			if (status != null || data.getBytesTransferred() <= 0)
 			{
 				inboundOpen = false;
@@ -142,9 +145,18 @@ namespace Welrano.Client.IO.Evs
 				return;
 			}
 			input.append(((EvsIOBuf) readBuf).getUnderlyingBuffer(), readBuf.getPos());
-			IMgram mgram;
-			while (handler != null && (mgram = parseMgram()) != null)
-				handler.handleMgram(null, mgram);
+			try
+			{
+				IMgram mgram;
+				while (handler != null && (mgram = parseMgram()) != null)
+					handler.handleMgram(null, mgram);
+			}
+			catch (EIOIOException e)
+			{
+				inboundOpen = false;
+				handler.handleMgram(e, null);
+				return;
+			}
 			input.compact();
 			if (handler != null)
 				postRead(evnt.getDispatcher());
