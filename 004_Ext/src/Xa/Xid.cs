@@ -7,3 +7,16 @@ namespace Welrano.Jms.Xa
     }
         
 }
+
+namespace Welrano.Jms.Xa
+{
+    /**
+     * A global transaction identifier (X/Open XID).
+     */
+    public interface Xid
+    {
+        int getFormatId();
+        byte[] getGlobalTransactionId();
+        byte[] getBranchQualifier();
+    }
+}

@@ -22,7 +22,7 @@ namespace Welrano.Client.Jms.Impl
 		internal Connection m_jconnection = null;
 		internal MessageListener m_jlistener = null;
 		internal String m_selectorString = null;
-		internal int m_ackMode = Session.AUTO_ACKNOWLEDGE;
+		internal int m_ackMode = AckMode.AUTO_ACKNOWLEDGE;
 		
 		internal bool m_started = false;
 		internal bool m_closing = false;
@@ -212,7 +212,7 @@ namespace Welrano.Client.Jms.Impl
 			// Used for setting acknowledge only for content
 			((Message) msg).setConsumer(this);
 			
-			if (m_ackMode == Session.CLIENT_ACKNOWLEDGE || m_ackMode == Session.INDIVIDUAL_ACKNOWLEDGE || m_jsession.getTransactedFlag())
+			if (m_ackMode == AckMode.CLIENT_ACKNOWLEDGE || m_ackMode == AckMode.WELRANO_CLIENT_ACKNOWLEDGE || m_jsession.getTransactedFlag())
 			{
 				m_jsession.getUnacknowledgedMessagesQueue().addMessage((Message) msg);
 			}
@@ -225,7 +225,7 @@ namespace Welrano.Client.Jms.Impl
 			else
 			{                
 				// In AUTO_ACKNOWLEDGE and DUPS_OK mode messages are not explictily ack'ed.
-				if (m_ackMode != Session.CLIENT_ACKNOWLEDGE && m_ackMode != Session.INDIVIDUAL_ACKNOWLEDGE)
+				if (m_ackMode != AckMode.CLIENT_ACKNOWLEDGE && m_ackMode != AckMode.WELRANO_CLIENT_ACKNOWLEDGE)
 				{
                     m_jsession.setDelayedAcknowledgeMessage(msg,mgram);
 				} 

@@ -18,16 +18,16 @@ namespace Welrano.Client.Jms.Impl
         private const int T2_ASSOC_SUSPENDED = 2;
 
         // XA Resource flags and return values
-        private const int TMNOFLAGS = 0x00000000;
-        private const int TMENDRSCAN = 0x00800000;
-        private const int TMSTARTRSCAN = 0x01000000;
-        private const int TMJOIN = 0x00200000;
-        private const int TMSUSPEND = 0x02000000;
-        private const int TMSUCCESS = 0x04000000;
-        private const int TMRESUME = 0x08000000;
-        private const int TMFAIL = 0x20000000;
-        private const int TMONEPHASE = 0x40000000;
-        private const int XA_OK = 0;
+        public const int TMNOFLAGS = 0x00000000;
+        public const int TMENDRSCAN = 0x00800000;
+        public const int TMSTARTRSCAN = 0x01000000;
+        public const int TMJOIN = 0x00200000;
+        public const int TMSUSPEND = 0x02000000;
+        public const int TMSUCCESS = 0x04000000;
+        public const int TMRESUME = 0x08000000;
+        public const int TMFAIL = 0x20000000;
+        public const int TMONEPHASE = 0x40000000;
+        public const int XA_OK = 0;
 
         internal virtual Session getJsession() {
             if (m_xaSession == null)

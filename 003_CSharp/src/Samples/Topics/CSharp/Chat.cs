@@ -21,7 +21,7 @@ using System;
         private static string password = DEFAULT_PASSWORD;
         private static string pubtopicname = DEFAULT_PUB_TOPIC;
         private static string subtopicname = DEFAULT_SUB_TOPIC;
-        private static TopicConnectionFactory ConnectionFactory;
+        private static Welrano.Jms.TopicConnectionFactory ConnectionFactory;
         private static TopicConnection Connection;
         private static TopicSession Session;
         private static Topic PubDestination;
@@ -166,9 +166,9 @@ using System;
         {
             try
             {
-                ConnectionFactory = new TopicConnectionFactory(broker);
+                ConnectionFactory = new Welrano.Jms.Cf.Impl.TopicConnectionFactory(broker);
                 Connection = ConnectionFactory.createTopicConnection(username, password);
-                Session = Connection.createTopicSession(false, Welrano.Jms.Session.AUTO_ACKNOWLEDGE);
+                Session = Connection.createTopicSession(false, Welrano.Jms.SessionMode.AUTO_ACKNOWLEDGE);
                 PubDestination = Session.createTopic(pubtopicname);
                 SubDestination = Session.createTopic(subtopicname);
                 Consumer = Session.createSubscriber(SubDestination);

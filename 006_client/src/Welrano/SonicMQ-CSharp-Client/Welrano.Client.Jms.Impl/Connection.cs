@@ -1012,12 +1012,12 @@ namespace Welrano.Client.Jms.Impl
 			    if(e is EIOIOException)
 			    {
                     EIOIOException unnesTopLayerException = (EIOIOException)e;
-                    jmsException = JMSExceptionUtil.createJMSException(e.Message, System.Convert.ToString(ErrorCodes.ERR_CONNECTION_DROPPED), unnesTopLayerException);
+                    jmsException = JMSExceptionUtil.createJMSException(e.Message, System.Convert.ToString(Welrano.Jms.Ext.ErrorCodes.ERR_CONNECTION_DROPPED), unnesTopLayerException);
 			    }
 			    else if(e is EGeneralException)
 			    {
                     EGeneralException unnesTopLayerException = (EGeneralException)e;
-                    jmsException = JMSExceptionUtil.createJMSException(e.Message, System.Convert.ToString(ErrorCodes.ERR_CONNECTION_DROPPED), unnesTopLayerException);
+                    jmsException = JMSExceptionUtil.createJMSException(e.Message, System.Convert.ToString(Welrano.Jms.Ext.ErrorCodes.ERR_CONNECTION_DROPPED), unnesTopLayerException);
 			    }
 			    else
 			    {

@@ -4,7 +4,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 {
   public interface IMessageSelector 
   {
-    bool match(Message m);
+    bool match(Welrano.Jms.Message m);
 		
     //Display useful information for debugging
     void display();

@@ -100,13 +100,13 @@ public class ReliableChat : MessageListener, ExceptionListener
         try
         {
           // Get a Session object for the Connection.
-          pubSession = connect.createSession(false, Session.CLIENT_ACKNOWLEDGE);
+          pubSession = connect.createSession(false, SessionMode.CLIENT_ACKNOWLEDGE);
 
           testTopic = pubSession.createTopic(APP_TOPIC);
           publisher = pubSession.createProducer(testTopic);
 
           // Create a session for subscribing.
-          subSession = connect.createSession(false, Session.CLIENT_ACKNOWLEDGE);
+          subSession = connect.createSession(false, SessionMode.CLIENT_ACKNOWLEDGE);
           // Create durable subscriber (specifying client ID).
           subscriber = subSession.createDurableSubscriber(testTopic, "SampleSubscription");
           subscriber.setMessageListener(this);
@@ -180,7 +180,7 @@ public class ReliableChat : MessageListener, ExceptionListener
           textMessage.setText(username + ": " + userinput);
 
           // Publish the message and set the message delivery mode to persistent
-          publisher.send(textMessage, DeliveryMode.PERSISTENT, Message.DEFAULT_PRIORITY, MESSAGE_LIFESPAN);
+          publisher.send(textMessage, DeliveryMode.PERSISTENT, DefaultMessageProperties.DEFAULT_PRIORITY, MESSAGE_LIFESPAN);
         }
       }
     }

@@ -43,11 +43,11 @@ public class QueueRoundTrip
         try
         {
             sendSession = connection.createSession(false,
-                                                   Session.AUTO_ACKNOWLEDGE);
+                                                   SessionMode.AUTO_ACKNOWLEDGE);
             TemporaryQueue temporaryQueue = sendSession.createTemporaryQueue();
             sender = sendSession.createProducer(temporaryQueue);
             receiveSession = connection.createSession(false,
-                                                      Session.AUTO_ACKNOWLEDGE);
+                                                      SessionMode.AUTO_ACKNOWLEDGE);
             receiver = receiveSession.createConsumer(temporaryQueue);
         }
         catch (Welrano.Jms.JMSException e)

@@ -35,7 +35,7 @@ public class TransactedChat : MessageListener {
     try {
       subscribeSession = 
         connect.createSession( false, 
-                               Session.AUTO_ACKNOWLEDGE );
+                               SessionMode.AUTO_ACKNOWLEDGE );
       Topic topic = subscribeSession.createTopic( APP_TOPIC );
       MessageConsumer subscriber = 
         subscribeSession.createConsumer( topic );
@@ -43,7 +43,7 @@ public class TransactedChat : MessageListener {
   
       publishSession = 
         connect.createSession( true, 
-                               Session.AUTO_ACKNOWLEDGE );
+                               SessionMode.AUTO_ACKNOWLEDGE );
       publisher = publishSession.createProducer( topic );
     } catch ( JMSException ex ) {
       Console.Error.WriteLine( "Failed to setup sessions, publisher and subscriber - " +

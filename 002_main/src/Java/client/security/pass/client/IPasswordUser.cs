@@ -1,0 +1,9 @@
+namespace Sonic.Security.Pass.Client
+{
+    /// <summary> A user name with its (transformed) password.</summary>
+    public interface IPasswordUser
+    {
+        string getName();
+        byte[] getPassword();
+    }
+}

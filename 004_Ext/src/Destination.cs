@@ -1,0 +1,8 @@
+namespace Welrano.Jms {
+  /**
+   * The parent interface of Queue and Topic.
+   */
+  public interface Destination
+  {
+  }
+}

@@ -1,0 +1,7 @@
+namespace Welrano.Jms.Ext
+{
+    public interface MessagePart : Part
+    {
+        Welrano.Jms.Message getMessage();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface QueueConnection : Connection, Welrano.Jms.QueueConnection
+    {
+    }
+}

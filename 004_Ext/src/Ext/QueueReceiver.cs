@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface QueueReceiver : MessageConsumer, Welrano.Jms.QueueReceiver
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface QueueSession : Session, Welrano.Jms.QueueSession
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface TopicConnection : Connection, Welrano.Jms.TopicConnection
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface TopicSession : Session, Welrano.Jms.TopicSession
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XAConnection : Connection, Welrano.Jms.XAConnection
+    {
+    }
+}

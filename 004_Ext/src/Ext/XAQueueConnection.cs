@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XAQueueConnection : XAConnection, QueueConnection, Welrano.Jms.XAQueueConnection
+    {
+    }
+}

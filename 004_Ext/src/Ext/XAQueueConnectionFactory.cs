@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XAQueueConnectionFactory : ConnectionFactory, Welrano.Jms.XAQueueConnectionFactory
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XAQueueSession : XASession, Welrano.Jms.XAQueueSession
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XASession : Session, Welrano.Jms.XASession
+    {
+    }
+}

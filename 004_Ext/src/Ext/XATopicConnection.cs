@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XATopicConnection : XAConnection, TopicConnection, Welrano.Jms.XATopicConnection
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XATopicConnectionFactory : ConnectionFactory, Welrano.Jms.XATopicConnectionFactory
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Welrano.Jms.Ext
+{
+    public interface XATopicSession : XASession, Welrano.Jms.XATopicSession
+    {
+    }
+}
