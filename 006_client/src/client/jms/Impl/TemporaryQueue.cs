@@ -98,7 +98,7 @@ namespace Welrano.Client.Jms.Impl
             }
             if (m_isGlobal)
             {
-                IO.Broker.IOBrokerConnection brokerConn = (IO.Broker.IOBrokerConnection) qSession.m_connection.m_ioChannel.m_brokerConnection;
+                Welrano.Client.IO.Broker.IOBrokerConnection brokerConn = (Welrano.Client.IO.Broker.IOBrokerConnection) qSession.m_connection.m_ioChannel.m_brokerConnection;
                 m_routingNodeName = brokerConn.getRoutingNodeName();
             }
             m_connection.addTemporaryQueue(qName, this, maxSize);

@@ -42,7 +42,7 @@ namespace Welrano.Client.Jms.Impl
         {
             m_connection = session.m_connection;
             m_connection.addTemporaryTopic(getTopicName(), this);
-            IO.Broker.IOBrokerConnection brokerConn = (IO.Broker.IOBrokerConnection) m_connection.m_ioChannel.m_brokerConnection;
+            Welrano.Client.IO.Broker.IOBrokerConnection brokerConn = (Welrano.Client.IO.Broker.IOBrokerConnection) m_connection.m_ioChannel.m_brokerConnection;
             m_routingNodeName = brokerConn.getRoutingNodeName();
         }
 
