@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using Welrano.Client.Jms.Impl.Parser;
 using Xunit;
 
@@ -7,26 +5,13 @@ namespace Welrano.Client.Tests
 {
 	public class SelectorTests
 	{
-		/// <summary>A message whose properties and headers come from a table.</summary>
-		public class TableMessage : DispatchProxy
-		{
-			internal Dictionary<string, object> values = new Dictionary<string, object>();
-
-			protected override object Invoke(MethodInfo method, object[] args)
-			{
-				values.TryGetValue(method.Name == "getObjectProperty" ? (string) args[0] : method.Name, out object v);
-				return v;
-			}
-		}
-
 		[Fact]
 		public void selectorsMatchAndRejectMessagesAndReportSyntaxErrors()
 		{
-			Welrano.Jms.Message m = DispatchProxy.Create<Welrano.Jms.Message, TableMessage>();
-			Dictionary<string, object> values = ((TableMessage) (object) m).values;
-			values["color"] = "red";
-			values["size"] = 12;
-			values["getJMSType"] = "order";
+			Welrano.Client.Jms.Impl.TextMessage m = new Welrano.Client.Jms.Impl.TextMessage("hello");
+			m.setStringProperty("color", "red");
+			m.setIntProperty("size", 12);
+			m.setJMSType("order");
 			ISelectorFactory factory = new SelectorFactory();
 
 			Assert.True(factory.createMessageSelector("(color = 'red' OR size < 3) AND color LIKE 'r%' AND color IN ('blue', 'red')"
