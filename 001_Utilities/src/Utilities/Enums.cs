@@ -158,6 +158,10 @@ namespace mirador.garnovex.utilities
         /// <summary>
         /// The connection has been closed.
         /// </summary>
-        CLOSED = 3
+        CLOSED = 3,
+        // the names MessageGeneratorForm compares with, for the same states
+        Connecting = RECONNECTING,
+        DisConnecting = FAILED,
+        Disconnected = CLOSED
     }
 }
