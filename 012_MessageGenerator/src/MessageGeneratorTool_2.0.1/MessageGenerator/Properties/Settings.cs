@@ -1,5 +1,10 @@
+using System;
 using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Configuration;
+using System.IO;
+using System.Xml.Linq;
+using System.Xml.Serialization;
 
 namespace mirador.garnovex.message.generator.Properties
 {
@@ -7,9 +12,21 @@ namespace mirador.garnovex.message.generator.Properties
 	/// The form's settings, user-scoped so that Save() keeps them. Numbers are decimal, as the
 	/// NumericUpDowns bound to them (range -1..100, MaxLogSize 1..1024 KB).
 	/// </summary>
+	[SettingsProvider(typeof(SettingsFileProvider))]
 	internal sealed class Settings : ApplicationSettingsBase
 	{
 		public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+		/// <summary>
+		/// Saves every change made outside Init: the bound controls write their value into the settings
+		/// before the form's ValueChanged sees it, so the form's own Save() is skipped for them.
+		/// </summary>
+		protected override void OnPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			base.OnPropertyChanged(sender, e);
+			if (!Init)
+				Save();
+		}
 
 		[UserScopedSetting, DefaultSettingValue(@"False")]
 		public bool Init { get { return (bool)this["Init"]; } set { this["Init"] = value; } }
@@ -118,5 +135,55 @@ namespace mirador.garnovex.message.generator.Properties
 
 		[UserScopedSetting, DefaultSettingValue(@"64")]
 		public decimal MaxLogSize { get { return (decimal)this["MaxLogSize"]; } set { this["MaxLogSize"] = value; } }
+	}
+
+	/// <summary>
+	/// Keeps the settings in MessageGenerator/settings.xml in the user's application data folder, each
+	/// value as text (through its type's converter, else as XML). Mono's own provider saves them empty.
+	/// </summary>
+	internal class SettingsFileProvider : SettingsProvider
+	{
+		static readonly string file = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "MessageGenerator", "settings.xml");
+
+		public override string ApplicationName { get { return "MessageGenerator"; } set { } }
+
+		public override void Initialize(string name, NameValueCollection config)
+		{
+			base.Initialize(ApplicationName, config);
+		}
+
+		public override SettingsPropertyValueCollection GetPropertyValues(SettingsContext context, SettingsPropertyCollection properties)
+		{
+			XElement saved = File.Exists(file) ? XElement.Load(file) : new XElement("settings");
+			SettingsPropertyValueCollection values = new SettingsPropertyValueCollection();
+			foreach (SettingsProperty p in properties)
+			{
+				SettingsPropertyValue v = new SettingsPropertyValue(p);
+				XElement e = saved.Element(p.Name);
+				if (e != null)
+				{
+					TypeConverter c = TypeDescriptor.GetConverter(p.PropertyType);
+					v.PropertyValue = c.CanConvertFrom(typeof(string)) ? c.ConvertFromInvariantString(e.Value)
+						: new XmlSerializer(p.PropertyType).Deserialize(new StringReader(e.Value));
+				}
+				values.Add(v);
+			}
+			return values;
+		}
+
+		public override void SetPropertyValues(SettingsContext context, SettingsPropertyValueCollection values)
+		{
+			XElement root = new XElement("settings");
+			foreach (SettingsPropertyValue v in values)
+			{
+				TypeConverter c = TypeDescriptor.GetConverter(v.Property.PropertyType);
+				StringWriter xml = new StringWriter();
+				if (!c.CanConvertFrom(typeof(string)))
+					new XmlSerializer(v.Property.PropertyType).Serialize(xml, v.PropertyValue);
+				root.Add(new XElement(v.Name, c.CanConvertFrom(typeof(string)) ? c.ConvertToInvariantString(v.PropertyValue) : xml.ToString()));
+			}
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			root.Save(file);
+		}
 	}
 }
