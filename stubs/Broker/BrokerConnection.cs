@@ -1,0 +1,269 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Net.Sockets;
+using System.Threading;
+using Welrano.Client.Mgram;
+using Welrano.Client.Mgram.V26;
+using Welrano.Client.Util;
+
+namespace Welrano.Broker
+{
+	/// <summary>One client connection: a reader thread that answers the handshake, the admin requests
+	/// ($ISYS.admin.&lt;uid&gt;.&lt;appid&gt;.&lt;op&gt;) and hands publishes to the router.</summary>
+	internal sealed class BrokerConnection
+	{
+		private const string NODE_NAME = "Broker1";
+		private const long BROKER_ID = 1;
+		private const byte SESSION_VERSION = 27;
+		private const int FSN_STANDALONE = 1;
+		private const byte HELLO_SUBTYPE = 1;
+		private const byte CLIENT_ID_SUBTYPE = 3;
+		private const byte SUCCESS_SUBTYPE = 7;
+		private const string ADMIN_PREFIX = "$ISYS.admin.";
+
+		private static int s_lastSocketId;
+		private static long s_lastClientId;
+		private static long s_lastConnectionId;
+
+		private readonly TcpClient m_client;
+		private readonly NetworkStream m_out;
+		private readonly Stream m_in;
+		private readonly MgramCreator m_creator = new MgramCreator();
+		private readonly Router m_router;
+		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
+		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
+		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
+		private string m_user;
+
+		internal BrokerConnection(TcpClient client, Router router)
+		{
+			m_client = client;
+			m_client.NoDelay = true;
+			m_out = client.GetStream();
+			m_in = new BufferedStream(m_out);
+			m_router = router;
+			Hashtable properties = new Hashtable();
+			properties[MgramConstants.TTE_TTL_CONVERT] = true;
+			m_creator.initializeConverter(properties);
+		}
+
+		internal void run()
+		{
+			string reason = "";
+			try
+			{
+				while (true)
+					handleMgram(m_creator.createMgram(m_in));
+			}
+			catch (Exception e)
+			{
+				if (!(e is IOException || e is EndOfStreamException || e is ObjectDisposedException))
+					reason = ": " + e;
+			}
+			m_router.removeConnection(this);
+			m_client.Close();
+			if (m_user != null)
+				Console.WriteLine("connection " + m_socketId + " closed, user " + m_user + reason);
+		}
+
+		internal void write(IMgram mgram, int channel)
+		{
+			MemoryStream os = new MemoryStream();
+			lock (mgram)
+				m_creator.deliver(mgram, channel, os);
+			lock (m_out)
+				m_out.Write(os.GetBuffer(), 0, (int) os.Length);
+		}
+
+		private void handleMgram(IMgram mgram)
+		{
+			switch (mgram.getType())
+			{
+				case MgramConstants.VERSION_TYPE:
+					write(MgramCreator.buildVersionMgram(0, Mgram.CURR_VERSION, SESSION_VERSION), 0);
+					break;
+				case MgramConstants.CONNECT_TYPE:
+					handleConnect(mgram);
+					break;
+				case MgramConstants.PING_TYPE:
+					if (mgram.isRequest())
+						write(MgramCreator.buildPingReply(mgram), mgram.getChannel());
+					break;
+				case MgramConstants.NORMAL_TYPE:
+					string subject = mgram.getSubject();
+					if (subject.StartsWith(ADMIN_PREFIX))
+						handleAdmin(mgram, subject.Substring(subject.LastIndexOf('.') + 1));
+					else
+					{
+						m_router.publish(mgram);
+						if (mgram.isGuarenteed())
+							write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
+					}
+					break;
+				case MgramConstants.DISCONNECT_TYPE:
+					handleDisconnect(mgram.getChannel());
+					break;
+			}
+		}
+
+		/// <summary>Client hello: failover status "standalone". Client id: SUCCESS (security off), then the
+		/// ping the client waits for.</summary>
+		private void handleConnect(IMgram mgram)
+		{
+			byte[] body = mgram.getRawBody();
+			if (body[0] == HELLO_SUBTYPE)
+				write(m_creator.buildFailoverStatusNotification(FSN_STANDALONE, null, null), 0);
+			else if (body[0] == CLIENT_ID_SUBTYPE)
+			{
+				MemoryStream input = new MemoryStream(body, 1, mgram.getBodyLength() - 1);
+				m_user = StreamUtil.readUTF(input);
+				string appId = StreamUtil.readUTF(input);
+				Console.WriteLine("connection " + m_socketId + " opened, user " + m_user);
+				write(MgramCreator.buildConnectMgram(buildSuccessBody(appId), 0), 0);
+				write(MgramCreator.buildPingRequest(new byte[8], 0), 0);
+			}
+		}
+
+		/// <summary>SUCCESS body in stream format (2-byte UTF lengths): subtype, key bits, broker and
+		/// collective name, socket id, client security context, broker connect parameters.</summary>
+		private byte[] buildSuccessBody(string appId)
+		{
+			MemoryStream os = new MemoryStream();
+			StreamUtil.writeByte(SUCCESS_SUBTYPE, os);
+			StreamUtil.writeInt(0, os);
+			StreamUtil.writeUTF(NODE_NAME, os);
+			StreamUtil.writeUTF("", os);
+			StreamUtil.writeLong(m_socketId, os);
+			StreamUtil.writeUTF(m_user, os);
+			StreamUtil.writeUTF(appId, os);
+			StreamUtil.writeLong(m_clientId, os);
+			byte[] addr = getDirectedAddr(appId);
+			StreamUtil.writeShort((short) addr.Length, os);
+			os.Write(addr, 0, addr.Length);
+			StreamUtil.writeUTF(getDirectedAddrString(appId), os);
+			StreamUtil.writeLong(m_clientId, os);
+			os.Write(new byte[3], 0, 3); // anonymous, security, QoP security: all false
+			StreamUtil.writeShort(0, os);
+			StreamUtil.writeLong(0, os);
+			StreamUtil.writeBoolean(false, os);
+			return os.ToArray();
+		}
+
+		/// <summary>Reply-to prefix of a channel: the match vector of this subject (level 2 is "reply").</summary>
+		private byte[] getDirectedAddr(string appId)
+		{
+			return SubjectUtil.IntToByte(SubjectUtil.computeMatchVector(getDirectedAddrString(appId)));
+		}
+
+		private string getDirectedAddrString(string appId)
+		{
+			return "$ISYS.client.reply." + m_user + "." + appId + "." + NODE_NAME;
+		}
+
+		/// <summary>Answers an admin request on its channel; the reply's destination is the request's
+		/// reply-to address, whose last 4 bytes are the client's reply tracking.</summary>
+		private void handleAdmin(IMgram request, string op)
+		{
+			int id = request.getChannel();
+			IMgram reply = new Mgram(true);
+			reply.setType(MgramConstants.NORMAL_TYPE);
+			reply.setReply(request);
+			reply.setPriority((byte) request.getReplyPriority());
+			ISonicDataInput input = request.getPayloadInputStreamHandle();
+			ISonicDataOutput output = reply.getPayloadOutputStreamHandle();
+			switch (op)
+			{
+				case "getRoutingNodeName":
+					output.WriteByte(1);
+					output.WriteInt(NODE_NAME.Length);
+					output.WriteBytes(NODE_NAME);
+					break;
+				case "tunnelingChannel":
+					openChannel(input, output);
+					break;
+				case "subscribe":
+					output.WriteInt(m_router.subscribe(getChannel(id), input.ReadUTF()));
+					break;
+				case "unsubscribe":
+					input.ReadInt32();
+					m_router.unsubscribe(getChannel(id), input.ReadUTF());
+					output.WriteInt(0);
+					break;
+				case "getConnectionID":
+					output.WriteLong(BROKER_ID);
+					output.WriteLong(Interlocked.Increment(ref s_lastConnectionId));
+					break;
+				case "startDelivery":
+				case "stopDelivery":
+					break;
+				default:
+					Console.WriteLine("connection " + m_socketId + ": " + op + " is not served, empty reply");
+					break;
+			}
+			write(reply, id);
+			if (op == "startDelivery" || op == "stopDelivery")
+				getChannel(id).setStarted(op == "startDelivery");
+		}
+
+		/// <summary>tunnelingChannel: opens channel &lt;channelId&gt; and returns its client security context
+		/// in payload format (4-byte UTF lengths).</summary>
+		private void openChannel(ISonicDataInput input, ISonicDataOutput output)
+		{
+			input.ReadInt64();
+			string uid = input.ReadUTF();
+			string appId = input.ReadUTF();
+			int id = input.ReadInt32();
+			closeChannel(id);
+			getChannel(id);
+			byte[] addr = getDirectedAddr(appId);
+			output.WriteBoolean(true);
+			output.WriteUTF(uid);
+			output.WriteUTF(appId);
+			output.WriteLong(Interlocked.Increment(ref s_lastClientId));
+			output.WriteShort((short) addr.Length);
+			output.Write(addr);
+			output.WriteUTF(getDirectedAddrString(appId));
+			output.WriteLong(m_clientId);
+			output.WriteBoolean(false);
+			output.WriteBoolean(false);
+			output.WriteBoolean(false);
+		}
+
+		private Channel getChannel(int id)
+		{
+			lock (m_channels)
+			{
+				Channel channel;
+				if (!m_channels.TryGetValue(id, out channel))
+					m_channels[id] = channel = new Channel(this, id);
+				return channel;
+			}
+		}
+
+		private void closeChannel(int id)
+		{
+			lock (m_channels)
+			{
+				Channel channel;
+				if (m_channels.Remove(id, out channel))
+					m_router.removeChannel(channel);
+			}
+		}
+
+		/// <summary>Closes the channel and confirms with a DISCONNECT reply on it; after channel 0 the
+		/// broker stops sending, and the client closes the socket.</summary>
+		private void handleDisconnect(int id)
+		{
+			closeChannel(id);
+			IMgram reply = new Mgram(true);
+			reply.setType(MgramConstants.DISCONNECT_TYPE);
+			reply.setRequestReplyType(Mgram.RRS_REPLY);
+			reply.setPriority(MgramConstants.DISCONNECT_PRIORITY);
+			write(reply, id);
+			if (id == 0)
+				m_client.Client.Shutdown(SocketShutdown.Send);
+		}
+	}
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using Welrano.Client.Mgram;
+using Welrano.Client.Mgram.V26;
+
+namespace Welrano.Broker
+{
+	/// <summary>The subscription table: topic patterns (wildcards * and #) per subscriber channel.</summary>
+	internal sealed class Router
+	{
+		private sealed class Subscription
+		{
+			internal Channel channel;
+			internal string pattern;
+			internal int[] vector;
+		}
+
+		private readonly List<Subscription> m_subscriptions = new List<Subscription>();
+
+		/// <returns>0, or -1 (bad subject) if the pattern does not parse.</returns>
+		internal int subscribe(Channel channel, string pattern)
+		{
+			int[] vector;
+			try
+			{
+				vector = SubjectUtil.computeMatchVector(pattern, true);
+			}
+			catch (Exception)
+			{
+				return -1;
+			}
+			lock (m_subscriptions)
+			{
+				unsubscribe(channel, pattern);
+				m_subscriptions.Add(new Subscription { channel = channel, pattern = pattern, vector = vector });
+			}
+			return 0;
+		}
+
+		internal void unsubscribe(Channel channel, string pattern)
+		{
+			lock (m_subscriptions)
+				m_subscriptions.RemoveAll(s => s.channel == channel && s.pattern == pattern);
+		}
+
+		internal void removeChannel(Channel channel)
+		{
+			lock (m_subscriptions)
+				m_subscriptions.RemoveAll(s => s.channel == channel);
+		}
+
+		internal void removeConnection(BrokerConnection connection)
+		{
+			lock (m_subscriptions)
+				m_subscriptions.RemoveAll(s => s.channel.getConnection() == connection);
+		}
+
+		/// <summary>Delivers a published mgram once to every channel with a matching subscription, without
+		/// guarantee (non-durable subscribers do not acknowledge such deliveries).</summary>
+		internal void publish(IMgram mgram)
+		{
+			int[] topic = SubjectUtil.computeMatchVector(mgram.getSubject(), true);
+			HashSet<Channel> targets = new HashSet<Channel>();
+			lock (m_subscriptions)
+			{
+				foreach (Subscription s in m_subscriptions)
+				{
+					if (SubjectUtil.isSubset(topic, s.vector))
+						targets.Add(s.channel);
+				}
+			}
+			if (targets.Count == 0)
+				return;
+			IMgram delivery = (IMgram) mgram.Clone();
+			delivery.setReliable();
+			foreach (Channel channel in targets)
+			{
+				try
+				{
+					channel.deliver(delivery);
+				}
+				catch (Exception)
+				{
+					// the subscriber's connection is going away; its reader cleans up
+				}
+			}
+		}
+	}
+}
