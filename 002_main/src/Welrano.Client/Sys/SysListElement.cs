@@ -24,6 +24,8 @@ namespace Welrano.Client.Sys {
 
 		/// <summary> Unlinks this element from its list.</summary>
 		public void remove () {
+			if (head == null)
+				return;
 			prev.next = next;
 			next.prev = prev;
 			head.size--;
