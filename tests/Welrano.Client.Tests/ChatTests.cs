@@ -1,0 +1,36 @@
+using Xunit;
+
+namespace Welrano.Client.Tests
+{
+	public class ChatTests
+	{
+		[Fact]
+		public void twoChatsSeeEachOthersLines()
+		{
+			using (RunningProgram broker = RunningProgram.startBroker(out int port))
+			using (RunningProgram alice = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:" + port))
+			using (RunningProgram bob = new RunningProgram("003_CSharp/Chat.csproj", "-u", "bob", "-b", "localhost:" + port))
+			{
+				alice.waitFor("Press Enter with no text to exit.");
+				bob.waitFor("Press Enter with no text to exit.");
+				alice.writeLine("hello from alice");
+				bob.waitFor("hello from alice");
+				bob.writeLine("hi from bob");
+				alice.waitFor("hi from bob");
+				alice.closeInput();
+				bob.closeInput();
+				broker.waitFor("closed, user alice");
+			}
+		}
+
+		[Fact]
+		public void chatReportsABrokerThatIsNotThere()
+		{
+			using (RunningProgram chat = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:1"))
+			{
+				chat.waitFor("Failed to setup connection to broker - localhost:1");
+				chat.closeInput();
+			}
+		}
+	}
+}
