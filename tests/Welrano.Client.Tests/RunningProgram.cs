@@ -20,7 +20,7 @@ namespace Welrano.Client.Tests
 
 		public RunningProgram(string project, params string[] args)
 		{
-			string dll = Path.Combine(root, Path.GetDirectoryName(project), "bin", configuration(), "net10.0", Path.GetFileNameWithoutExtension(project) + ".dll");
+			string dll = assemblyOf(project, "net10.0");
 			ProcessStartInfo info = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true };
 			info.ArgumentList.Add(dll);
 			foreach (string arg in args)
@@ -90,9 +90,11 @@ namespace Welrano.Client.Tests
 					output.AppendLine(line);
 		}
 
-		private static string configuration()
+		/// <summary>The assembly that the build of a project of the solution makes for a framework.</summary>
+		public static string assemblyOf(string project, string framework)
 		{
-			return new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+			string configuration = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+			return Path.Combine(root, Path.GetDirectoryName(project), "bin", configuration, framework, Path.GetFileNameWithoutExtension(project) + ".dll");
 		}
 
 		private static string findRoot()

@@ -245,7 +245,7 @@ namespace Welrano.Client.Jms.Impl
 		
             Hashtable connectionProperties = new Hashtable();
             connectionProperties.Add(IIOBrokerConnectionProperties.APPID, connectID);
-            connectionProperties.Add(IIOBrokerConnectionProperties.USERNAME, username2);
+            connectionProperties.Add(IIOBrokerConnectionProperties.USERNAME, Creds.getName());
 	        connectionProperties.Add(IIOBrokerConnectionProperties.PASSWORD, password);
 		    connectionProperties.Add(IIOBrokerConnectionProperties.CLIENT_CREDS, Creds);
             if (loginAgent != null)
