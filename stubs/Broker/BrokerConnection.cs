@@ -32,6 +32,7 @@ namespace Welrano.Broker
 		private readonly Stream m_in;
 		private readonly MgramCreator m_creator = new MgramCreator();
 		private readonly Router m_router;
+		private readonly Transactions m_transactions;
 		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
 		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
 		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
@@ -44,6 +45,7 @@ namespace Welrano.Broker
 			m_out = client.GetStream();
 			m_in = new BufferedStream(m_out);
 			m_router = router;
+			m_transactions = new Transactions(router);
 			Hashtable properties = new Hashtable();
 			properties[MgramConstants.TTE_TTL_CONVERT] = true;
 			m_creator.initializeConverter(properties);
@@ -101,6 +103,16 @@ namespace Welrano.Broker
 						if (mgram.isGuarenteed())
 							write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 					}
+					break;
+				case MgramConstants.MGRAM_TXN_REQUEST:
+					write(m_transactions.request(mgram), mgram.getChannel());
+					break;
+				case MgramConstants.MGRAM_BATCH:
+				case MgramConstants.MGRAM_ACKLIST:
+					if (mgram.getType() == MgramConstants.MGRAM_BATCH)
+						m_transactions.batch(mgram);
+					if (mgram.isGuarenteed())
+						write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 					break;
 				case MgramConstants.DISCONNECT_TYPE:
 					handleDisconnect(mgram.getChannel());

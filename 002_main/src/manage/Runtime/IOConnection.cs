@@ -5,6 +5,7 @@ using Welrano.Client.Evs;
 using Welrano.Client.Evs.Cs;
 using Welrano.Client.Evs.Cs.Nwlink;
 using Welrano.Client.Mgram;
+using Welrano.Client.Mgram.V26;
 using Welrano.Client.Security.Cs;
 
 namespace Welrano.Client.IO.Evs
@@ -165,7 +166,7 @@ namespace Welrano.Client.IO.Evs
 		}
 
 		// reads one mgram from the buffered bytes: the version byte selects the converter;
-		// null (nothing consumed) if the bytes end before the mgram does
+		// null (nothing consumed) if the bytes end before the mgram does (or a payload finds it too short)
 		private IMgram parseMgram()
 		{
 			if (input.available() == 0)
@@ -178,7 +179,7 @@ namespace Welrano.Client.IO.Evs
 			}
 			catch (Exception e)
 			{
-				if (input.Position < input.Length)
+				if (input.Position < input.Length && !(e is EMgramUnknownBufferSizeException || e is EMgramNotEnoughBufferException))
 					throw new EIOIOException("bad mgram: " + e.Message);
 				input.Position = start;
 				return null;
