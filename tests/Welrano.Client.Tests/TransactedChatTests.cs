@@ -1,3 +1,4 @@
+using Welrano.Jms;
 using Xunit;
 
 namespace Welrano.Client.Tests
@@ -39,6 +40,32 @@ namespace Welrano.Client.Tests
 				Assert.DoesNotContain("cancelled", alice.getOutput());
 				alice.closeInput();
 				bob.closeInput();
+			}
+		}
+
+		/// <summary>A message received in a transacted session comes again after rollback, marked
+		/// redelivered, and is gone after commit.</summary>
+		[Fact]
+		public void rollbackRedeliversWhatTheSessionReceived()
+		{
+			using (RunningProgram broker = RunningProgram.startBroker(out int port))
+			{
+				Connection connection = new Welrano.Jms.Cf.Impl.ConnectionFactory("localhost:" + port).createConnection("carol", "password");
+				Session transacted = connection.createSession(true, SessionMode.AUTO_ACKNOWLEDGE);
+				Session plain = connection.createSession(false, SessionMode.AUTO_ACKNOWLEDGE);
+				Topic topic = plain.createTopic("jms.samples.chat");
+				MessageConsumer consumer = transacted.createConsumer(topic);
+				connection.start();
+				plain.createProducer(topic).send(plain.createTextMessage("one"));
+				Message first = consumer.receive(30000);
+				Assert.False(first.getJMSRedelivered());
+				transacted.rollback();
+				Message again = consumer.receive(30000);
+				Assert.Equal("one", ((TextMessage) again).getText());
+				Assert.True(again.getJMSRedelivered());
+				transacted.commit();
+				Assert.Null(consumer.receive(500));
+				connection.close();
 			}
 		}
 	}
