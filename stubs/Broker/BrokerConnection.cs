@@ -32,18 +32,20 @@ namespace Welrano.Broker
 		private readonly Stream m_in;
 		private readonly MgramCreator m_creator = new MgramCreator();
 		private readonly Router m_router;
+		private readonly Queues m_queues;
 		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
 		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
 		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
 		private string m_user;
 
-		internal BrokerConnection(TcpClient client, Router router)
+		internal BrokerConnection(TcpClient client, Router router, Queues queues)
 		{
 			m_client = client;
 			m_client.NoDelay = true;
 			m_out = client.GetStream();
 			m_in = new BufferedStream(m_out);
 			m_router = router;
+			m_queues = queues;
 			Hashtable properties = new Hashtable();
 			properties[MgramConstants.TTE_TTL_CONVERT] = true;
 			m_creator.initializeConverter(properties);
@@ -63,6 +65,7 @@ namespace Welrano.Broker
 					reason = ": " + e;
 			}
 			m_router.removeConnection(this);
+			m_queues.removeConnection(this);
 			m_client.Close();
 			if (m_user != null)
 				Console.WriteLine("connection " + m_socketId + " closed, user " + m_user + reason);
@@ -101,6 +104,18 @@ namespace Welrano.Broker
 						if (mgram.isGuarenteed())
 							write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 					}
+					break;
+				case MgramConstants.QUEUE_NORMAL_TYPE:
+					m_queues.send(mgram);
+					write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
+					break;
+				case MgramConstants.QUEUE_GET_TYPE:
+					m_queues.get(getChannel(mgram.getChannel()), mgram);
+					break;
+				case MgramConstants.ACK_TYPE:
+				case MgramConstants.QUEUE_ACK_TYPE:
+				case MgramConstants.ACK_LIST_TYPE:
+					handleAck(mgram);
 					break;
 				case MgramConstants.DISCONNECT_TYPE:
 					handleDisconnect(mgram.getChannel());
@@ -198,6 +213,14 @@ namespace Welrano.Broker
 				case "startDelivery":
 				case "stopDelivery":
 					break;
+				case "openSender":
+				case "openReceiver":
+				case "setTempQueue":
+				case "delTempQueue":
+					string subject = request.getSubject();
+					m_queues.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
+					output.WriteBoolean(true);
+					break;
 				default:
 					Console.WriteLine("connection " + m_socketId + ": " + op + " is not served, empty reply");
 					break;
@@ -248,8 +271,22 @@ namespace Welrano.Broker
 			{
 				Channel channel;
 				if (m_channels.Remove(id, out channel))
+				{
 					m_router.removeChannel(channel);
+					m_queues.removeChannel(channel);
+				}
 			}
+		}
+
+		/// <summary>Queue acks (a QACK, an ACK or the ptp entries of an ACK_LIST) consume their deliveries;
+		/// a guaranteed ack is acknowledged in turn (ack-ack).</summary>
+		private void handleAck(IMgram mgram)
+		{
+			IList acks = mgram.getType() == MgramConstants.ACK_LIST_TYPE ? mgram.getAckListHandle().getPtpList() : new ArrayList { mgram };
+			foreach (IMgram ack in acks ?? new ArrayList())
+				m_queues.ack(getChannel(ack.getChannel()), ack.getAckHandle().getTrackingNumber());
+			if (mgram.isGuarenteed())
+				write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 		}
 
 		/// <summary>Closes the channel and confirms with a DISCONNECT reply on it; after channel 0 the

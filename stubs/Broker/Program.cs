@@ -18,9 +18,10 @@ namespace Welrano.Broker
 			listener.Start();
 			Console.WriteLine("Welrano stand-in broker listening on 127.0.0.1:" + port);
 			Router router = new Router();
+			Queues queues = new Queues();
 			while (true)
 			{
-				BrokerConnection connection = new BrokerConnection(listener.AcceptTcpClient(), router);
+				BrokerConnection connection = new BrokerConnection(listener.AcceptTcpClient(), router, queues);
 				new Thread(connection.run) { IsBackground = true }.Start();
 			}
 		}

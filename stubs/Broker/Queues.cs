@@ -1,0 +1,189 @@
+using System.Collections.Generic;
+using System.Linq;
+using Welrano.Client.Mgram;
+using Welrano.Client.Mgram.V26;
+
+namespace Welrano.Broker
+{
+	/// <summary>The queues (created on first use; temporary ones belong to a connection) and their receiver
+	/// channels: credit from QUEUE_GET, deliveries tracked until acknowledged, each message to one receiver.</summary>
+	internal sealed class Queues
+	{
+		private const short GET_NO_WAIT = 2;
+
+		private sealed class Queue
+		{
+			internal readonly LinkedList<IMgram> messages = new LinkedList<IMgram>();
+			internal readonly List<Receiver> receivers = new List<Receiver>();
+			internal BrokerConnection owner;
+		}
+
+		private sealed class Receiver
+		{
+			internal Channel channel;
+			internal Queue queue;
+			internal string notifyPrefix;
+			internal int credit;
+			internal long lastTracking;
+			internal readonly SortedDictionary<long, IMgram> unacked = new SortedDictionary<long, IMgram>();
+		}
+
+		private readonly Dictionary<string, Queue> m_queues = new Dictionary<string, Queue>();
+		private readonly Dictionary<Channel, Receiver> m_receivers = new Dictionary<Channel, Receiver>();
+
+		private Queue getQueue(string name)
+		{
+			Queue queue;
+			if (!m_queues.TryGetValue(name, out queue))
+				m_queues[name] = queue = new Queue();
+			return queue;
+		}
+
+		/// <summary>openSender, openReceiver, setTempQueue, delTempQueue: the body starts with the queue
+		/// name; uidAppId is "&lt;uid&gt;.&lt;appid&gt;" of the request's channel.</summary>
+		internal void admin(string op, Channel channel, string uidAppId, string name)
+		{
+			lock (this)
+			{
+				if (op == "delTempQueue")
+				{
+					deleteQueue(name);
+					return;
+				}
+				Queue queue = getQueue(name);
+				if (op == "setTempQueue")
+					queue.owner = channel.getConnection();
+				else if (op == "openReceiver")
+				{
+					removeChannel(channel);
+					Receiver r = new Receiver { channel = channel, queue = queue, notifyPrefix = "$QSYS.client." + uidAppId + "." };
+					m_receivers[channel] = r;
+					queue.receivers.Add(r);
+				}
+			}
+		}
+
+		/// <summary>A queue send (subject $Q.&lt;queue&gt;).</summary>
+		internal void send(IMgram mgram)
+		{
+			lock (this)
+			{
+				Queue queue = getQueue(mgram.getSubject().Substring(3));
+				queue.messages.AddLast(mgram);
+				dispatch(queue);
+			}
+		}
+
+		/// <summary>QUEUE_GET: body short kind, int count. Receive adds credit; receive-no-wait delivers
+		/// what there is now and answers queueNotEmpty or queueEmpty.</summary>
+		internal void get(Channel channel, IMgram mgram)
+		{
+			ISonicDataInput input = mgram.getPayloadInputStreamHandle();
+			short kind = input.ReadInt16();
+			int count = input.ReadInt32();
+			lock (this)
+			{
+				Receiver r;
+				if (!m_receivers.TryGetValue(channel, out r))
+					return;
+				if (kind != GET_NO_WAIT)
+				{
+					r.credit += count;
+					dispatch(r.queue);
+					return;
+				}
+				bool any = r.queue.messages.Count > 0;
+				for (int i = 0; i < count && r.queue.messages.Count > 0; i++)
+				{
+					deliver(r, r.queue.messages.First.Value);
+					r.queue.messages.RemoveFirst();
+				}
+				Mgram notice = new Mgram(true);
+				notice.setType(MgramConstants.NORMAL_TYPE);
+				notice.setSubject(r.notifyPrefix + (any ? "queueNotEmpty" : "queueEmpty"));
+				channel.deliver(notice);
+			}
+		}
+
+		/// <summary>The delivery of this tracking on this channel is consumed.</summary>
+		internal void ack(Channel channel, long tracking)
+		{
+			lock (this)
+			{
+				Receiver r;
+				if (m_receivers.TryGetValue(channel, out r))
+					r.unacked.Remove(tracking);
+			}
+		}
+
+		/// <summary>A receiver channel closes: its unacknowledged messages go back to the front of the queue.</summary>
+		internal void removeChannel(Channel channel)
+		{
+			lock (this)
+			{
+				Receiver r;
+				if (!m_receivers.Remove(channel, out r))
+					return;
+				r.queue.receivers.Remove(r);
+				foreach (IMgram mgram in r.unacked.Values.Reverse())
+				{
+					mgram.setSuccessor(true);
+					r.queue.messages.AddFirst(mgram);
+				}
+				dispatch(r.queue);
+			}
+		}
+
+		internal void removeConnection(BrokerConnection connection)
+		{
+			lock (this)
+			{
+				foreach (Channel channel in m_receivers.Keys.Where(c => c.getConnection() == connection).ToList())
+					removeChannel(channel);
+				foreach (string name in m_queues.Where(q => q.Value.owner == connection).Select(q => q.Key).ToList())
+					deleteQueue(name);
+			}
+		}
+
+		private void deleteQueue(string name)
+		{
+			Queue queue;
+			if (!m_queues.Remove(name, out queue))
+				return;
+			foreach (Receiver r in queue.receivers)
+				m_receivers.Remove(r.channel);
+		}
+
+		/// <summary>Hands the queue's messages to its receivers with credit, in turn.</summary>
+		private void dispatch(Queue queue)
+		{
+			while (queue.messages.Count > 0)
+			{
+				Receiver r = queue.receivers.FirstOrDefault(x => x.credit > 0);
+				if (r == null)
+					return;
+				queue.receivers.Remove(r);
+				queue.receivers.Add(r);
+				r.credit--;
+				deliver(r, queue.messages.First.Value);
+				queue.messages.RemoveFirst();
+			}
+		}
+
+		/// <summary>A copy of the message on the receiver's channel, guaranteed with the channel's next tracking.</summary>
+		private void deliver(Receiver r, IMgram mgram)
+		{
+			IMgram delivery = (IMgram) mgram.Clone();
+			delivery.setGuarenteed(++r.lastTracking);
+			r.unacked[r.lastTracking] = mgram;
+			try
+			{
+				r.channel.deliver(delivery);
+			}
+			catch (System.Exception)
+			{
+				// the receiver's connection is going away; its reader gives the message back
+			}
+		}
+	}
+}
