@@ -284,7 +284,7 @@ namespace Welrano.Broker
 		{
 			IList acks = mgram.getType() == MgramConstants.ACK_LIST_TYPE ? mgram.getAckListHandle().getPtpList() : new ArrayList { mgram };
 			foreach (IMgram ack in acks ?? new ArrayList())
-				m_queues.ack(getChannel(ack.getChannel()), ack.getAckHandle().getTrackingNumber());
+				m_queues.ack(ack.getAckHandle().getTrackingNumber());
 			if (mgram.isGuarenteed())
 				write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 		}

@@ -24,12 +24,12 @@ namespace Welrano.Broker
 			internal Queue queue;
 			internal string notifyPrefix;
 			internal int credit;
-			internal long lastTracking;
 			internal readonly SortedDictionary<long, IMgram> unacked = new SortedDictionary<long, IMgram>();
 		}
 
 		private readonly Dictionary<string, Queue> m_queues = new Dictionary<string, Queue>();
 		private readonly Dictionary<Channel, Receiver> m_receivers = new Dictionary<Channel, Receiver>();
+		private long m_lastTracking;
 
 		private Queue getQueue(string name)
 		{
@@ -55,6 +55,8 @@ namespace Welrano.Broker
 					queue.owner = channel.getConnection();
 				else if (op == "openReceiver")
 				{
+					// the client asks for messages (QUEUE_GET) only while started, also when it opens the receiver later
+					channel.setStarted(true);
 					removeChannel(channel);
 					Receiver r = new Receiver { channel = channel, queue = queue, notifyPrefix = "$QSYS.client." + uidAppId + "." };
 					m_receivers[channel] = r;
@@ -105,15 +107,11 @@ namespace Welrano.Broker
 			}
 		}
 
-		/// <summary>The delivery of this tracking on this channel is consumed.</summary>
-		internal void ack(Channel channel, long tracking)
+		/// <summary>The delivery of this tracking is consumed (acks in a list name the session's channel).</summary>
+		internal void ack(long tracking)
 		{
 			lock (this)
-			{
-				Receiver r;
-				if (m_receivers.TryGetValue(channel, out r))
-					r.unacked.Remove(tracking);
-			}
+				m_receivers.Values.Any(r => r.unacked.Remove(tracking));
 		}
 
 		/// <summary>A receiver channel closes: its unacknowledged messages go back to the front of the queue.</summary>
@@ -170,12 +168,12 @@ namespace Welrano.Broker
 			}
 		}
 
-		/// <summary>A copy of the message on the receiver's channel, guaranteed with the channel's next tracking.</summary>
+		/// <summary>A copy of the message on the receiver's channel, guaranteed with the broker's next tracking.</summary>
 		private void deliver(Receiver r, IMgram mgram)
 		{
 			IMgram delivery = (IMgram) mgram.Clone();
-			delivery.setGuarenteed(++r.lastTracking);
-			r.unacked[r.lastTracking] = mgram;
+			delivery.setGuarenteed(++m_lastTracking);
+			r.unacked[m_lastTracking] = mgram;
 			try
 			{
 				r.channel.deliver(delivery);
