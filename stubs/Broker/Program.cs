@@ -1,7 +1,7 @@
 // A stand-in for the Welrano broker, which no registry serves. It speaks the client's wire protocol
 // (handshake, the admin requests of connections, sessions and topic subscribers, topic publish and
-// subscribe, queues and temporary queues) with the client library's own mgram classes, keeps its state in memory and listens on
-// 127.0.0.1 only. Usage: dotnet run --project stubs/Broker -- [port]   (default 2506)
+// subscribe, queues and temporary queues) with the client library's own mgram classes, keeps its state
+// in memory and listens on 127.0.0.1 only. Usage: dotnet run --project stubs/Broker -- [port]   (default 2506)
 using System;
 using System.Net;
 using System.Net.Sockets;
