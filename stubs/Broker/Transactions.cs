@@ -14,11 +14,13 @@ namespace Welrano.Broker
 		private static int s_lastTid;
 
 		private readonly Router m_router;
+		private readonly Queues m_queues;
 		private readonly Dictionary<int, List<IMgram>> m_batches = new Dictionary<int, List<IMgram>>();
 
-		internal Transactions(Router router)
+		internal Transactions(Router router, Queues queues)
 		{
 			m_router = router;
+			m_queues = queues;
 		}
 
 		/// <summary>A BATCH without txn bit is a whole transaction kept by the client: publish it now.</summary>
@@ -51,13 +53,23 @@ namespace Welrano.Broker
 			return MgramCreator.buildTxnReply(TXN_SUCCESS, Interlocked.Increment(ref s_lastTid), txn.getReplyTracking(), request.getChannel());
 		}
 
-		/// <summary>Subscribers get the batch whole, its children without guarantee (they take the batch's subject).</summary>
+		/// <summary>Topic subscribers get the batch whole, its children without guarantee (they take the
+		/// batch's subject); a queue batch puts each child on the queue.</summary>
 		private void publish(IMgram batch)
 		{
 			batch.removeTxn();
+			bool queue = batch.getSubject().StartsWith("$Q.");
 			foreach (IMgram child in batch.getOperationHandle().getMgramList())
+			{
 				child.setReliable();
-			m_router.publish(batch);
+				if (queue)
+				{
+					child.setSubject(batch.getSubject());
+					m_queues.send(child);
+				}
+			}
+			if (!queue)
+				m_router.publish(batch);
 		}
 	}
 }
