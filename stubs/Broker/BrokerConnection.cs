@@ -27,8 +27,8 @@ namespace Welrano.Broker
 		private static long s_lastClientId;
 		private static long s_lastConnectionId;
 
-		private readonly TcpClient m_client;
-		private readonly NetworkStream m_out;
+		private readonly Stream m_out;
+		private readonly Action m_shutdown;
 		private readonly Stream m_in;
 		private readonly MgramCreator m_creator = new MgramCreator();
 		private readonly Router m_router;
@@ -38,10 +38,16 @@ namespace Welrano.Broker
 		private string m_user;
 
 		internal BrokerConnection(TcpClient client, Router router)
+			: this(client.GetStream(), router, () => client.Client.Shutdown(SocketShutdown.Send))
 		{
-			m_client = client;
-			m_client.NoDelay = true;
-			m_out = client.GetStream();
+			client.NoDelay = true;
+		}
+
+		/// <summary>A connection over any stream (TLS, HTTP tunnel); shutdown stops the sending side.</summary>
+		internal BrokerConnection(Stream stream, Router router, Action shutdown)
+		{
+			m_out = stream;
+			m_shutdown = shutdown;
 			m_in = new BufferedStream(m_out);
 			m_router = router;
 			Hashtable properties = new Hashtable();
@@ -63,7 +69,7 @@ namespace Welrano.Broker
 					reason = ": " + e;
 			}
 			m_router.removeConnection(this);
-			m_client.Close();
+			m_out.Close();
 			if (m_user != null)
 				Console.WriteLine("connection " + m_socketId + " closed, user " + m_user + reason);
 		}
@@ -263,7 +269,7 @@ namespace Welrano.Broker
 			reply.setPriority(MgramConstants.DISCONNECT_PRIORITY);
 			write(reply, id);
 			if (id == 0)
-				m_client.Client.Shutdown(SocketShutdown.Send);
+				m_shutdown();
 		}
 	}
 }

@@ -32,14 +32,14 @@ namespace Welrano.Client.Tests
 			process.BeginErrorReadLine();
 		}
 
-		/// <summary>Starts the stand-in broker on a free port.</summary>
+		/// <summary>Starts the stand-in broker on a free port, its TLS and HTTP listeners on any free ports.</summary>
 		public static RunningProgram startBroker(out int port)
 		{
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
 			listener.Start();
 			port = ((IPEndPoint) listener.LocalEndpoint).Port;
 			listener.Stop();
-			RunningProgram broker = new RunningProgram("stubs/Broker/Broker.csproj", port.ToString());
+			RunningProgram broker = new RunningProgram("stubs/Broker/Broker.csproj", port.ToString(), "-ssl", "0", "-http", "0");
 			broker.waitFor("listening");
 			return broker;
 		}

@@ -137,7 +137,7 @@ namespace Welrano.Client.IO.Evs
 			IEvsNetworkPortDataEvent data = (IEvsNetworkPortDataEvent) evnt;
 			EEvsIOException status = data.getStatus();
 			readPending = false;
-			if (status != null || data.getBytesTransferred() <= 0)
+			if (status != null || data.getBytesTransferred() < 0)
 			{
 				inboundOpen = false;
 				if (handler != null && !(status is EEvsIOCancelledException))
