@@ -342,7 +342,7 @@ namespace Welrano.Client.Lwc.IO
 
 						lock(flushContext)
 						{
-							if (flushContext.lastWriteTime > flushContext.lastFlushTime)
+							if (flushContext.lastWriteTime >= flushContext.lastFlushTime)
 							{
 								try
 								{
