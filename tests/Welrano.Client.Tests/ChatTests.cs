@@ -8,8 +8,14 @@ namespace Welrano.Client.Tests
 		public void twoChatsSeeEachOthersLines()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram alice = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:" + port))
-			using (RunningProgram bob = new RunningProgram("003_CSharp/Chat.csproj", "-u", "bob", "-b", "localhost:" + port))
+				chat(broker, "localhost:" + port);
+		}
+
+		/// <summary>Two Chats with the broker at url: each prints the other's line.</summary>
+		internal static void chat(RunningProgram broker, string url)
+		{
+			using (RunningProgram alice = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", url))
+			using (RunningProgram bob = new RunningProgram("003_CSharp/Chat.csproj", "-u", "bob", "-b", url))
 			{
 				alice.waitFor("Press Enter with no text to exit.");
 				bob.waitFor("Press Enter with no text to exit.");

@@ -19,7 +19,7 @@ namespace Welrano.Client.Tests
 					store.Add(certificate);
 					try
 					{
-						chat(broker, "ssl://localhost:" + tls.Groups[1].Value);
+						ChatTests.chat(broker, "ssl://localhost:" + tls.Groups[1].Value);
 					}
 					finally
 					{
@@ -33,24 +33,7 @@ namespace Welrano.Client.Tests
 		public void twoChatsSeeEachOthersLinesOverHttp()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-				chat(broker, "http://localhost:" + Regex.Match(broker.getOutput(), @"HTTP tunnelling on 127\.0\.0\.1:(\d+)").Groups[1].Value);
-		}
-
-		private static void chat(RunningProgram broker, string url)
-		{
-			using (RunningProgram alice = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", url))
-			using (RunningProgram bob = new RunningProgram("003_CSharp/Chat.csproj", "-u", "bob", "-b", url))
-			{
-				alice.waitFor("Press Enter with no text to exit.");
-				bob.waitFor("Press Enter with no text to exit.");
-				alice.writeLine("hello from alice");
-				bob.waitFor("hello from alice");
-				bob.writeLine("hi from bob");
-				alice.waitFor("hi from bob");
-				alice.closeInput();
-				bob.closeInput();
-				broker.waitFor("closed, user alice");
-			}
+				ChatTests.chat(broker, "http://localhost:" + Regex.Match(broker.getOutput(), @"HTTP tunnelling on 127\.0\.0\.1:(\d+)").Groups[1].Value);
 		}
 	}
 }
