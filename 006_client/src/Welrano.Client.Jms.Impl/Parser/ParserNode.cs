@@ -237,6 +237,8 @@ namespace Welrano.Client.Jms.Impl.Parser
 			else if ((ParserNode.isInt(o1) || ParserNode.isUInt(o1)) &&
 				(ParserNode.isInt(o2) || ParserNode.isUInt(o2)))
 			{
+				o1 = System.Convert.ToInt64(o1);
+				o2 = System.Convert.ToInt64(o2);
 				if (m_ttype == PLUS)
 					return ((long) o1) + ((long) o2);
 				else if (m_ttype == MINUS)
@@ -250,6 +252,8 @@ namespace Welrano.Client.Jms.Impl.Parser
 			}
 			else
 			{
+				o1 = System.Convert.ToDouble(o1);
+				o2 = System.Convert.ToDouble(o2);
 				if (m_ttype == PLUS)
 					return ((double) o1) + ((double) o2);
 				else if (m_ttype == MINUS)
@@ -442,10 +446,10 @@ namespace Welrano.Client.Jms.Impl.Parser
 				}
 				else
 				{
-					l1 = (long)o1;
+					l1 = isInt(o1) ? System.Convert.ToInt64(o1) : 0;
 				}
 				
-				if (o2 is long && o3 is long)
+				if (isInt(o1) && o2 is long && o3 is long)
 				{	//All three are ints
 					ret = (l1 >= ((long)o2) && l1 <= ((long)o3));
 					if (wthNot)
@@ -455,7 +459,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 				}
 				else
 				{	// A float or Int.
-					ret = ((double)o1 >= ((double)o2) && ((double)o1 <= ((double)o3)));
+					ret = (System.Convert.ToDouble(o1) >= System.Convert.ToDouble(o2) && System.Convert.ToDouble(o1) <= System.Convert.ToDouble(o3));
 					if (wthNot)
 						return (!ret);
 					else
@@ -568,7 +572,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 			// the matching with reg ex actually happens here.
 			try{
 				System.Text.RegularExpressions.Regex exp
-					= new System.Text.RegularExpressions.Regex(res.ToString());
+					= new System.Text.RegularExpressions.Regex("^" + res + "$");
 				
 				ret = exp.IsMatch((String) o1);
 			}
@@ -787,7 +791,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 					l1 = v1;
 				}
 				l2 = v2;
-				if (l1.Equals(l2))
+				if (l1.Equals(l2) || ((isInt(l1) || isReal(l1)) && (isInt(l2) || isReal(l2)) && System.Convert.ToDouble(l1) == System.Convert.ToDouble(l2)))
 				{
 					return true;
 				}
@@ -860,11 +864,11 @@ namespace Welrano.Client.Jms.Impl.Parser
 				{
 					if (op == GE)
 					{
-						return ((double)v1 >= (double) v2);
+						return (System.Convert.ToDouble(v1) >= System.Convert.ToDouble(v2));
 					}
 					if (op == GT)
 					{
-						return ((double)v1 > (double) v2);
+						return (System.Convert.ToDouble(v1) > System.Convert.ToDouble(v2));
 					}
 				}
 			}

@@ -941,6 +941,7 @@ public 	class SelectorParser : antlr.LLkParser
 			match(LPAREN);
 			s1 = LT(1);
 			s1_AST = (ValString) astFactory.create(s1);
+			antlr.collections.AST last = s1_AST;
 			match(StringLiteral);
 			{    // ( ... )*
 				for (;;)
@@ -950,6 +951,8 @@ public 	class SelectorParser : antlr.LLkParser
 						match(COMMA);
 						s2 = LT(1);
 						s2_AST = (ValString) astFactory.create(s2);
+						last.setNextSibling(s2_AST);
+						last = s2_AST;
 						match(StringLiteral);
 					}
 					else
@@ -963,7 +966,7 @@ public 	class SelectorParser : antlr.LLkParser
 			if ( 0==inputState.guessing )
 			{
 				inPredicate_AST = currentAST.root;
-				inPredicate_AST = (antlr.collections.AST)astFactory.make( (new antlr.collections.impl.ASTArray(2)).add((antlr.collections.AST)n_AST).add(astFactory.make( (new antlr.collections.impl.ASTArray(4)).add(tmp37_AST).add(id_AST).add((antlr.collections.AST)s1_AST).add((antlr.collections.AST)s2_AST)))) ;
+				inPredicate_AST = (antlr.collections.AST)astFactory.make( (new antlr.collections.impl.ASTArray(2)).add((antlr.collections.AST)n_AST).add(astFactory.make( (new antlr.collections.impl.ASTArray(3)).add(tmp37_AST).add(id_AST).add((antlr.collections.AST)s1_AST)))) ;
 				currentAST.root = inPredicate_AST;
 				currentAST.child = inPredicate_AST!=null &&inPredicate_AST.getFirstChild()!=null ?
 					inPredicate_AST.getFirstChild() : inPredicate_AST;
