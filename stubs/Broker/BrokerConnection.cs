@@ -215,7 +215,7 @@ namespace Welrano.Broker
 					openChannel(input, output);
 					break;
 				case "subscribe":
-					output.WriteInt(m_router.subscribe(getChannel(id), input.ReadUTF()));
+					output.WriteInt(m_router.subscribe(getChannel(id), input.ReadUTF(), Selectors.readSubscription(input)));
 					break;
 				case "unsubscribe":
 					input.ReadInt32();
@@ -235,6 +235,8 @@ namespace Welrano.Broker
 				case "delTempQueue":
 					string subject = request.getSubject();
 					m_queues.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
+					if (op == "openReceiver")
+						m_queues.setSelector(getChannel(id), Selectors.create(input.ReadUTF()));
 					output.WriteBoolean(true);
 					break;
 				default:

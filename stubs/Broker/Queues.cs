@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;
 
@@ -24,6 +25,7 @@ namespace Welrano.Broker
 			internal Queue queue;
 			internal string notifyPrefix;
 			internal int credit;
+			internal IMessageSelector selector;
 			internal readonly SortedDictionary<long, IMgram> unacked = new SortedDictionary<long, IMgram>();
 		}
 
@@ -65,6 +67,13 @@ namespace Welrano.Broker
 			}
 		}
 
+		/// <summary>The receiver on this channel takes only the messages its selector matches.</summary>
+		internal void setSelector(Channel channel, IMessageSelector selector)
+		{
+			lock (this)
+				m_receivers[channel].selector = selector;
+		}
+
 		/// <summary>A queue send (subject $Q.&lt;queue&gt;).</summary>
 		internal void send(IMgram mgram)
 		{
@@ -94,12 +103,13 @@ namespace Welrano.Broker
 					dispatch(r.queue);
 					return;
 				}
-				bool any = r.queue.messages.Count > 0;
-				for (int i = 0; i < count && r.queue.messages.Count > 0; i++)
+				List<IMgram> matching = r.queue.messages.Where(m => Selectors.matches(r.selector, m)).Take(count).ToList();
+				foreach (IMgram m in matching)
 				{
-					deliver(r, r.queue.messages.First.Value);
-					r.queue.messages.RemoveFirst();
+					deliver(r, m);
+					r.queue.messages.Remove(m);
 				}
+				bool any = matching.Count > 0;
 				Mgram notice = new Mgram(true);
 				notice.setType(MgramConstants.NORMAL_TYPE);
 				notice.setSubject(r.notifyPrefix + (any ? "queueNotEmpty" : "queueEmpty"));
@@ -152,19 +162,19 @@ namespace Welrano.Broker
 				m_receivers.Remove(r.channel);
 		}
 
-		/// <summary>Hands the queue's messages to its receivers with credit, in turn.</summary>
+		/// <summary>Hands each of the queue's messages to the first receiver in turn with credit whose selector matches it.</summary>
 		private void dispatch(Queue queue)
 		{
-			while (queue.messages.Count > 0)
+			foreach (IMgram mgram in queue.messages.ToList())
 			{
-				Receiver r = queue.receivers.FirstOrDefault(x => x.credit > 0);
+				Receiver r = queue.receivers.FirstOrDefault(x => x.credit > 0 && Selectors.matches(x.selector, mgram));
 				if (r == null)
-					return;
+					continue;
 				queue.receivers.Remove(r);
 				queue.receivers.Add(r);
 				r.credit--;
-				deliver(r, queue.messages.First.Value);
-				queue.messages.RemoveFirst();
+				deliver(r, mgram);
+				queue.messages.Remove(mgram);
 			}
 		}
 

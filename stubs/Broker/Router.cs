@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;
 
@@ -13,12 +14,13 @@ namespace Welrano.Broker
 			internal Channel channel;
 			internal string pattern;
 			internal int[] vector;
+			internal IMessageSelector selector;
 		}
 
 		private readonly List<Subscription> m_subscriptions = new List<Subscription>();
 
 		/// <returns>0, or -1 (bad subject) if the pattern does not parse.</returns>
-		internal int subscribe(Channel channel, string pattern)
+		internal int subscribe(Channel channel, string pattern, IMessageSelector selector = null)
 		{
 			int[] vector;
 			try
@@ -32,7 +34,7 @@ namespace Welrano.Broker
 			lock (m_subscriptions)
 			{
 				unsubscribe(channel, pattern);
-				m_subscriptions.Add(new Subscription { channel = channel, pattern = pattern, vector = vector });
+				m_subscriptions.Add(new Subscription { channel = channel, pattern = pattern, vector = vector, selector = selector });
 			}
 			return 0;
 		}
@@ -65,7 +67,7 @@ namespace Welrano.Broker
 			{
 				foreach (Subscription s in m_subscriptions)
 				{
-					if (SubjectUtil.isSubset(topic, s.vector))
+					if (SubjectUtil.isSubset(topic, s.vector) && Selectors.matches(s.selector, mgram))
 						targets.Add(s.channel);
 				}
 			}

@@ -1,4 +1,5 @@
 using Welrano.Client.Jms.Impl.Parser;
+using Welrano.Jms;
 using Xunit;
 
 namespace Welrano.Client.Tests
@@ -35,6 +36,38 @@ namespace Welrano.Client.Tests
 			m.setIntProperty("size", 12);
 			m.setDoubleProperty("w", 2.5);
 			Assert.Equal(expected, new SelectorFactory().createMessageSelector(selector).match(m));
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void consumersGetOnlyTheMessagesTheirSelectorsMatch(bool atBroker)
+		{
+			using (RunningProgram broker = RunningProgram.startBroker(out int port))
+			{
+				Welrano.Jms.Cf.Impl.ConnectionFactory factory = new Welrano.Jms.Cf.Impl.ConnectionFactory("localhost:" + port);
+				factory.setSelectorAtBroker(atBroker);
+				Connection connection = factory.createConnection("alice", "password");
+				Session session = connection.createSession(false, SessionMode.AUTO_ACKNOWLEDGE);
+				Topic topic = session.createTopic("Colors");
+				Queue queue = session.createQueue("ColorQ");
+				MessageConsumer subscriber = session.createConsumer(topic, "color IN ('green', 'red') AND size > 10");
+				MessageConsumer receiver = session.createConsumer(queue, "color = 'red'");
+				connection.start();
+				foreach (string color in new[] { "blue", "red" })
+				{
+					Message message = session.createTextMessage(color);
+					message.setStringProperty("color", color);
+					message.setIntProperty("size", 12);
+					session.createProducer(topic).send(message);
+					session.createProducer(queue).send(message);
+				}
+				Assert.Equal("red", ((TextMessage) subscriber.receive(10000)).getText());
+				Assert.Equal("red", ((TextMessage) receiver.receive(10000)).getText());
+				Assert.Null(subscriber.receive(500));
+				Assert.Equal("blue", ((TextMessage) session.createConsumer(queue).receive(10000)).getText());
+				connection.close();
+			}
 		}
 	}
 }
