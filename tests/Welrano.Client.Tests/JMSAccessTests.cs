@@ -93,7 +93,7 @@ namespace Welrano.Client.Tests
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
 			{
 				Display display = new Display();
-				display.Props = props(port, false);
+				display.Props = props(port, true);
 				JMSAccess access = new JMSAccess(display, null);
 				access.connect();
 				MessageRoot root = new MessageRoot("key 1-" + DateTime.Now.Ticks, "hello");
