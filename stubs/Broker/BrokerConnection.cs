@@ -215,12 +215,18 @@ namespace Welrano.Broker
 					openChannel(input, output);
 					break;
 				case "subscribe":
-					output.WriteInt(m_router.subscribe(getChannel(id), input.ReadUTF()));
+					string pattern = input.ReadUTF();
+					output.WriteInt(m_router.durables.subscribe(getChannel(id), pattern, input) ?? m_router.subscribe(getChannel(id), pattern));
 					break;
 				case "unsubscribe":
 					input.ReadInt32();
-					m_router.unsubscribe(getChannel(id), input.ReadUTF());
+					pattern = input.ReadUTF();
+					if (!m_router.durables.unsubscribe(getChannel(id)))
+						m_router.unsubscribe(getChannel(id), pattern);
 					output.WriteInt(0);
+					break;
+				case "getSubscriptionsInfo":
+					m_router.durables.getInfo(getChannel(id), output);
 					break;
 				case "getConnectionID":
 					output.WriteLong(BROKER_ID);
@@ -255,7 +261,7 @@ namespace Welrano.Broker
 			string appId = input.ReadUTF();
 			int id = input.ReadInt32();
 			closeChannel(id);
-			getChannel(id);
+			m_router.durables.attach(getChannel(id), appId);
 			byte[] addr = getDirectedAddr(appId);
 			output.WriteBoolean(true);
 			output.WriteUTF(uid);
@@ -298,9 +304,17 @@ namespace Welrano.Broker
 		/// a guaranteed ack is acknowledged in turn (ack-ack).</summary>
 		private void handleAck(IMgram mgram)
 		{
-			IList acks = mgram.getType() == MgramConstants.ACK_LIST_TYPE ? mgram.getAckListHandle().getPtpList() : new ArrayList { mgram };
+			Channel channel = getChannel(mgram.getChannel());
+			bool durable = m_router.durables.isDurable(channel);
+			IList acks = mgram.getType() != MgramConstants.ACK_LIST_TYPE ? new ArrayList { mgram }
+				: durable ? mgram.getAckListHandle().getPubSubList() : mgram.getAckListHandle().getPtpList();
 			foreach (IMgram ack in acks ?? new ArrayList())
-				m_queues.ack(ack.getAckHandle().getTrackingNumber());
+			{
+				if (durable)
+					m_router.durables.ack(channel, ack.getAckHandle().getTrackingNumber());
+				else
+					m_queues.ack(ack.getAckHandle().getTrackingNumber());
+			}
 			if (mgram.isGuarenteed())
 				write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 		}

@@ -5,7 +5,8 @@ using Welrano.Client.Mgram.V26;
 
 namespace Welrano.Broker
 {
-	/// <summary>The subscription table: topic patterns (wildcards * and #) per subscriber channel.</summary>
+	/// <summary>The subscription table: topic patterns (wildcards * and #) per subscriber channel; group and
+	/// durable subscriptions are kept apart.</summary>
 	internal sealed class Router
 	{
 		private sealed class Subscription
@@ -16,10 +17,14 @@ namespace Welrano.Broker
 		}
 
 		private readonly List<Subscription> m_subscriptions = new List<Subscription>();
+		internal readonly Durables durables = new Durables();
+		private readonly SharedGroups m_groups = new SharedGroups();
 
 		/// <returns>0, or -1 (bad subject) if the pattern does not parse.</returns>
 		internal int subscribe(Channel channel, string pattern)
 		{
+			if (SharedGroups.isGroup(pattern))
+				return m_groups.subscribe(channel, pattern);
 			int[] vector;
 			try
 			{
@@ -39,18 +44,23 @@ namespace Welrano.Broker
 
 		internal void unsubscribe(Channel channel, string pattern)
 		{
+			m_groups.unsubscribe(channel, pattern);
 			lock (m_subscriptions)
 				m_subscriptions.RemoveAll(s => s.channel == channel && s.pattern == pattern);
 		}
 
 		internal void removeChannel(Channel channel)
 		{
+			durables.detach(c => c == channel);
+			m_groups.remove(c => c == channel);
 			lock (m_subscriptions)
 				m_subscriptions.RemoveAll(s => s.channel == channel);
 		}
 
 		internal void removeConnection(BrokerConnection connection)
 		{
+			durables.detach(c => c.getConnection() == connection);
+			m_groups.remove(c => c.getConnection() == connection);
 			lock (m_subscriptions)
 				m_subscriptions.RemoveAll(s => s.channel.getConnection() == connection);
 		}
@@ -69,6 +79,8 @@ namespace Welrano.Broker
 						targets.Add(s.channel);
 				}
 			}
+			targets.UnionWith(m_groups.pick(topic));
+			durables.publish(mgram, topic);
 			if (targets.Count == 0)
 				return;
 			IMgram delivery = (IMgram) mgram.Clone();

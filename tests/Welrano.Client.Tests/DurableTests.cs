@@ -1,0 +1,79 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading;
+using Welrano.Jms;
+using Xunit;
+
+namespace Welrano.Client.Tests
+{
+	public class DurableTests
+	{
+		private const string READY = "Press Enter to publish each message.";
+
+		/// <summary>Persistent messages published while ReliableChat is away wait in its durable
+		/// subscription; it prints them when it comes back.</summary>
+		[Fact]
+		public void reliableChatGetsWhatWasPublishedWhileItWasAway()
+		{
+			using (RunningProgram broker = RunningProgram.startBroker(out int port))
+			{
+				using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port))
+				{
+					alice.waitFor(READY);
+					alice.writeLine("first");
+					alice.waitFor("[ MESSAGE RECEIVED ] alice: first");
+					alice.closeInput();
+				}
+				Connection connection = new Welrano.Jms.Cf.Impl.ConnectionFactory("localhost:" + port).createConnection("bob", "password");
+				Session session = connection.createSession(false, SessionMode.AUTO_ACKNOWLEDGE);
+				MessageProducer producer = session.createProducer(session.createTopic("jms.samples.durablechat"));
+				producer.send(session.createTextMessage("bob: while away"), DeliveryMode.PERSISTENT, 4, 0);
+				producer.send(session.createTextMessage("bob: still away"), DeliveryMode.PERSISTENT, 4, 0);
+				connection.close();
+				using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
+				{
+					alice.waitFor("[ MESSAGE RECEIVED ] bob: still away");
+					Assert.Contains("[ MESSAGE RECEIVED ] bob: while away", alice.getOutput());
+					Assert.DoesNotContain("alice: first", alice.getOutput());
+					alice.closeInput();
+				}
+			}
+		}
+
+		/// <summary>Two SharedSubscriptions processes in one group split what Chat publishes to
+		/// jms.samples.chat; Chat, a plain subscriber, gets every message.</summary>
+		[Fact]
+		public void sharedSubscriptionsSplitTheMessages()
+		{
+			using (RunningProgram broker = RunningProgram.startBroker(out int port))
+			using (RunningProgram first = new RunningProgram("011_part/SharedSubscriptions.csproj", "-b", "localhost:" + port))
+			using (RunningProgram second = new RunningProgram("011_part/SharedSubscriptions.csproj", "-b", "localhost:" + port))
+			using (RunningProgram chat = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:" + port, "-t", "jms.samples.chat", "-s", "jms.samples.chat"))
+			{
+				first.waitFor("To exit");
+				second.waitFor("To exit");
+				chat.waitFor("Press Enter with no text to exit.");
+				for (int i = 0; i < 6; i++)
+					chat.writeLine("line " + i);
+				chat.waitFor("line 5");
+				for (int i = 0; i < 6; i++)
+					Assert.Equal(1, printers("[Received message] line " + i + "\n", first, second));
+				Assert.Equal(3, Regex.Matches(first.getOutput(), "Received message").Count);
+				Assert.Equal(3, Regex.Matches(second.getOutput(), "Received message").Count);
+				first.writeLine("exit");
+				second.writeLine("exit");
+				chat.closeInput();
+			}
+		}
+
+		/// <summary>How many of the programs print the line, once one does.</summary>
+		private static int printers(string line, params RunningProgram[] programs)
+		{
+			DateTime end = DateTime.Now.AddSeconds(30);
+			while (!programs.Any(p => p.getOutput().Contains(line)) && DateTime.Now < end)
+				Thread.Sleep(50);
+			return programs.Count(p => p.getOutput().Contains(line));
+		}
+	}
+}
