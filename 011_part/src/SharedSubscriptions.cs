@@ -79,6 +79,10 @@ public class SharedSubscriptions : MessageListener
                         exit();
                     }
                 }
+                else
+                {
+                    exit();
+                }
             }
         }
         catch (IOException e)

@@ -21,6 +21,9 @@ namespace Welrano.Broker
 		private const byte HELLO_SUBTYPE = 1;
 		private const byte CLIENT_ID_SUBTYPE = 3;
 		private const byte SUCCESS_SUBTYPE = 7;
+		private const int HELLO_RESUME = 4;
+		private const int ERR_NOT_RESUMABLE = -39;
+		private const int INFO_STATE_DISCARDED = 126;
 		private const string ADMIN_PREFIX = "$ISYS.admin.";
 
 		private static int s_lastSocketId;
@@ -139,12 +142,15 @@ namespace Welrano.Broker
 			}
 		}
 
-		/// <summary>Client hello: failover status "standalone". Client id: SUCCESS (security off), then the
-		/// ping the client waits for.</summary>
+		/// <summary>Client hello: failover status "standalone"; a hello that asks to resume a connection is
+		/// refused (this broker is not fault tolerant). Client id: SUCCESS (security off), then the ping the
+		/// client waits for.</summary>
 		private void handleConnect(IMgram mgram)
 		{
 			byte[] body = mgram.getRawBody();
-			if (body[0] == HELLO_SUBTYPE)
+			if (body[0] == HELLO_SUBTYPE && body.Length > 3 && (body[3] & HELLO_RESUME) != 0)
+				write(MgramCreator.buildErrorMgram(ERR_NOT_RESUMABLE, INFO_STATE_DISCARDED, null, 0), 0);
+			else if (body[0] == HELLO_SUBTYPE)
 				write(m_creator.buildFailoverStatusNotification(FSN_STANDALONE, null, null), 0);
 			else if (body[0] == CLIENT_ID_SUBTYPE)
 			{

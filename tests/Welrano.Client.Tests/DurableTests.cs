@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Welrano.Jms;
@@ -41,6 +40,27 @@ namespace Welrano.Client.Tests
 			}
 		}
 
+		/// <summary>The broker goes away and comes back: it refuses to resume the fault tolerant connection
+		/// (it keeps no state for it), and ReliableChat's reconnect loop connects again.</summary>
+		[Fact]
+		public void reliableChatConnectsAgainToABrokerThatCameBack()
+		{
+			RunningProgram broker = RunningProgram.startBroker(out int port);
+			using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
+			{
+				alice.waitFor(READY);
+				broker.Dispose();
+				using (broker = new RunningProgram("stubs/Broker/Broker.csproj", port.ToString(), "-ssl", "0", "-http", "0"))
+				{
+					alice.waitFor("NOT Resumable");
+					waitUntil(() => Regex.Matches(alice.getOutput(), "Connection started").Count == 2);
+					alice.writeLine("back again");
+					alice.waitFor("[ MESSAGE RECEIVED ] alice: back again");
+					alice.closeInput();
+				}
+			}
+		}
+
 		/// <summary>Two SharedSubscriptions processes in one group split what Chat publishes to
 		/// jms.samples.chat; Chat, a plain subscriber, gets every message.</summary>
 		[Fact]
@@ -58,7 +78,11 @@ namespace Welrano.Client.Tests
 					chat.writeLine("line " + i);
 				chat.waitFor("line 5");
 				for (int i = 0; i < 6; i++)
-					Assert.Equal(1, printers("[Received message] line " + i + "\n", first, second));
+				{
+					string line = "[Received message] line " + i + "\n";
+					waitUntil(() => first.getOutput().Contains(line) || second.getOutput().Contains(line));
+					Assert.NotEqual(first.getOutput().Contains(line), second.getOutput().Contains(line));
+				}
 				Assert.Equal(3, Regex.Matches(first.getOutput(), "Received message").Count);
 				Assert.Equal(3, Regex.Matches(second.getOutput(), "Received message").Count);
 				first.writeLine("exit");
@@ -67,13 +91,11 @@ namespace Welrano.Client.Tests
 			}
 		}
 
-		/// <summary>How many of the programs print the line, once one does.</summary>
-		private static int printers(string line, params RunningProgram[] programs)
+		private static void waitUntil(Func<bool> condition)
 		{
 			DateTime end = DateTime.Now.AddSeconds(30);
-			while (!programs.Any(p => p.getOutput().Contains(line)) && DateTime.Now < end)
+			while (!condition() && DateTime.Now < end)
 				Thread.Sleep(50);
-			return programs.Count(p => p.getOutput().Contains(line));
 		}
 	}
 }
