@@ -48,8 +48,14 @@ namespace Welrano.Client.Tests
 			RunningProgram broker = RunningProgram.startBroker(out int port);
 			using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
 			{
-				alice.waitFor(READY);
-				broker.Dispose();
+				try
+				{
+					alice.waitFor(READY);
+				}
+				finally
+				{
+					broker.Dispose();
+				}
 				using (broker = new RunningProgram("stubs/Broker/Broker.csproj", port.ToString(), "-ssl", "0", "-http", "0"))
 				{
 					alice.waitFor("NOT Resumable");
