@@ -21,6 +21,9 @@ namespace Welrano.Broker
 		private const byte HELLO_SUBTYPE = 1;
 		private const byte CLIENT_ID_SUBTYPE = 3;
 		private const byte SUCCESS_SUBTYPE = 7;
+		private const int HELLO_RESUME = 4;
+		private const int ERR_NOT_RESUMABLE = -39;
+		private const int INFO_STATE_DISCARDED = 126;
 		private const string ADMIN_PREFIX = "$ISYS.admin.";
 
 		private static int s_lastSocketId;
@@ -139,12 +142,15 @@ namespace Welrano.Broker
 			}
 		}
 
-		/// <summary>Client hello: failover status "standalone". Client id: SUCCESS (security off), then the
-		/// ping the client waits for.</summary>
+		/// <summary>Client hello: failover status "standalone"; a hello that asks to resume a connection is
+		/// refused (this broker is not fault tolerant). Client id: SUCCESS (security off), then the ping the
+		/// client waits for.</summary>
 		private void handleConnect(IMgram mgram)
 		{
 			byte[] body = mgram.getRawBody();
-			if (body[0] == HELLO_SUBTYPE)
+			if (body[0] == HELLO_SUBTYPE && body.Length > 3 && (body[3] & HELLO_RESUME) != 0)
+				write(MgramCreator.buildErrorMgram(ERR_NOT_RESUMABLE, INFO_STATE_DISCARDED, null, 0), 0);
+			else if (body[0] == HELLO_SUBTYPE)
 				write(m_creator.buildFailoverStatusNotification(FSN_STANDALONE, null, null), 0);
 			else if (body[0] == CLIENT_ID_SUBTYPE)
 			{
@@ -215,12 +221,18 @@ namespace Welrano.Broker
 					openChannel(input, output);
 					break;
 				case "subscribe":
-					output.WriteInt(m_router.subscribe(getChannel(id), input.ReadUTF(), Selectors.readSubscription(input)));
+					string pattern = input.ReadUTF();
+					output.WriteInt(m_router.durables.subscribe(getChannel(id), pattern, input) ?? m_router.subscribe(getChannel(id), pattern, Selectors.readSubscription(input)));
 					break;
 				case "unsubscribe":
 					input.ReadInt32();
-					m_router.unsubscribe(getChannel(id), input.ReadUTF());
+					pattern = input.ReadUTF();
+					if (!m_router.durables.unsubscribe(getChannel(id)))
+						m_router.unsubscribe(getChannel(id), pattern);
 					output.WriteInt(0);
+					break;
+				case "getSubscriptionsInfo":
+					m_router.durables.getInfo(getChannel(id), output);
 					break;
 				case "getConnectionID":
 					output.WriteLong(BROKER_ID);
@@ -257,7 +269,7 @@ namespace Welrano.Broker
 			string appId = input.ReadUTF();
 			int id = input.ReadInt32();
 			closeChannel(id);
-			getChannel(id);
+			m_router.durables.attach(getChannel(id), appId);
 			byte[] addr = getDirectedAddr(appId);
 			output.WriteBoolean(true);
 			output.WriteUTF(uid);
@@ -300,9 +312,17 @@ namespace Welrano.Broker
 		/// a guaranteed ack is acknowledged in turn (ack-ack).</summary>
 		private void handleAck(IMgram mgram)
 		{
-			IList acks = mgram.getType() == MgramConstants.ACK_LIST_TYPE ? mgram.getAckListHandle().getPtpList() : new ArrayList { mgram };
+			Channel channel = getChannel(mgram.getChannel());
+			bool durable = m_router.durables.isDurable(channel);
+			IList acks = mgram.getType() != MgramConstants.ACK_LIST_TYPE ? new ArrayList { mgram }
+				: durable ? mgram.getAckListHandle().getPubSubList() : mgram.getAckListHandle().getPtpList();
 			foreach (IMgram ack in acks ?? new ArrayList())
-				m_queues.ack(ack.getAckHandle().getTrackingNumber());
+			{
+				if (durable)
+					m_router.durables.ack(channel, ack.getAckHandle().getTrackingNumber());
+				else
+					m_queues.ack(ack.getAckHandle().getTrackingNumber());
+			}
 			if (mgram.isGuarenteed())
 				write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 		}
