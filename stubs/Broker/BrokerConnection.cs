@@ -34,6 +34,7 @@ namespace Welrano.Broker
 		private readonly Router m_router;
 		private readonly Transactions m_transactions;
 		private readonly Queues m_queues;
+		private readonly Browsers m_browsers;
 		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
 		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
 		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
@@ -54,6 +55,7 @@ namespace Welrano.Broker
 			m_router = router;
 			m_transactions = new Transactions(router, queues);
 			m_queues = queues;
+			m_browsers = new Browsers(queues);
 			Hashtable properties = new Hashtable();
 			properties[MgramConstants.TTE_TTL_CONVERT] = true;
 			m_creator.initializeConverter(properties);
@@ -126,7 +128,8 @@ namespace Welrano.Broker
 					write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 					break;
 				case MgramConstants.QUEUE_GET_TYPE:
-					m_queues.get(getChannel(mgram.getChannel()), mgram);
+					if (!m_browsers.get(getChannel(mgram.getChannel()), mgram))
+						m_queues.get(getChannel(mgram.getChannel()), mgram);
 					break;
 				case MgramConstants.ACK_TYPE:
 				case MgramConstants.QUEUE_ACK_TYPE:
@@ -235,6 +238,12 @@ namespace Welrano.Broker
 				case "delTempQueue":
 					string subject = request.getSubject();
 					m_queues.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
+					output.WriteBoolean(true);
+					break;
+				case "openBrowser":
+				case "closeBrowser":
+					subject = request.getSubject();
+					m_browsers.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
 					output.WriteBoolean(true);
 					break;
 				default:

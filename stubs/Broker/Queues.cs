@@ -76,6 +76,13 @@ namespace Welrano.Broker
 			}
 		}
 
+		/// <summary>The messages waiting on a queue, for browsing.</summary>
+		internal IMgram[] getMessages(string name)
+		{
+			lock (this)
+				return getQueue(name).messages.ToArray();
+		}
+
 		/// <summary>QUEUE_GET: body short kind, int count. Receive adds credit; receive-no-wait delivers
 		/// what there is now and answers queueNotEmpty or queueEmpty.</summary>
 		internal void get(Channel channel, IMgram mgram)
