@@ -35,6 +35,7 @@ namespace Welrano.Broker
 		private readonly Transactions m_transactions;
 		private readonly Queues m_queues;
 		private readonly Browsers m_browsers;
+		private readonly GlobalTransactions m_globalTransactions;
 		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
 		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
 		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
@@ -56,6 +57,7 @@ namespace Welrano.Broker
 			m_transactions = new Transactions(router, queues);
 			m_queues = queues;
 			m_browsers = new Browsers(queues);
+			m_globalTransactions = new GlobalTransactions(m_transactions);
 			Hashtable properties = new Hashtable();
 			properties[MgramConstants.TTE_TTL_CONVERT] = true;
 			m_creator.initializeConverter(properties);
@@ -117,6 +119,9 @@ namespace Welrano.Broker
 					break;
 				case MgramConstants.MGRAM_TXN_REQUEST:
 					write(m_transactions.request(mgram), mgram.getChannel());
+					break;
+				case MgramConstants.EXTENDED_TXN_REQUEST_TYPE:
+					write(m_globalTransactions.request(mgram), mgram.getChannel());
 					break;
 				case MgramConstants.MGRAM_BATCH:
 					m_transactions.batch(mgram);
@@ -239,6 +244,9 @@ namespace Welrano.Broker
 					string subject = request.getSubject();
 					m_queues.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
 					output.WriteBoolean(true);
+					break;
+				case "getPreparedGlobalTransactions":
+					m_globalTransactions.writePrepared(output);
 					break;
 				case "openBrowser":
 				case "closeBrowser":

@@ -9,9 +9,9 @@ namespace Welrano.Broker
 	/// publishes them, each as one mgram; the abort request drops them.</summary>
 	internal sealed class Transactions
 	{
-		private const short TXN_SUCCESS = 0;
+		internal const short TXN_SUCCESS = 0, TXN_NOT_FOUND = 2;
 
-		private static int s_lastTid;
+		internal static int s_lastTid;
 
 		private readonly Router m_router;
 		private readonly Queues m_queues;
@@ -53,9 +53,17 @@ namespace Welrano.Broker
 			return MgramCreator.buildTxnReply(TXN_SUCCESS, Interlocked.Increment(ref s_lastTid), txn.getReplyTracking(), request.getChannel());
 		}
 
+		/// <summary>The batches held for a tid, no longer held.</summary>
+		internal List<IMgram> take(int tid)
+		{
+			List<IMgram> batches;
+			m_batches.Remove(tid, out batches);
+			return batches ?? new List<IMgram>();
+		}
+
 		/// <summary>Topic subscribers get the batch whole, its children without guarantee (they take the
 		/// batch's subject); a queue batch puts each child on the queue.</summary>
-		private void publish(IMgram batch)
+		internal void publish(IMgram batch)
 		{
 			batch.removeTxn();
 			bool queue = batch.getSubject().StartsWith("$Q.");

@@ -74,7 +74,6 @@ namespace Welrano.Client.Jms.Impl
             InitBlock();
   
             m_xaSession = xaSession;
-            m_jSession = (Session)m_xaSession.getSession();
         }
 
     
@@ -103,7 +102,7 @@ namespace Welrano.Client.Jms.Impl
                     throw new XAException(XAException.XAER_DUPID);
 
                 // start an new branch with NOFLAGS
-                txnBranch = new TxnBranch(sXID, TMNOFLAGS, m_jSession, this);
+                txnBranch = new TxnBranch(sXID, TMNOFLAGS, m_jSession = getJsession(), this);
                 try {
                     txnBranch.start();
                     registerTxnBranch(sXID, txnBranch);
@@ -358,7 +357,7 @@ namespace Welrano.Client.Jms.Impl
 
             ArrayList preparedTxns;
             try {
-                preparedTxns =  m_jSession.getPreparedGlobalTransactions();
+                preparedTxns = (m_jSession = getJsession()).getPreparedGlobalTransactions();
             }
             catch (ETransactionFailure e)
             {
