@@ -37,6 +37,8 @@ namespace Welrano.Broker
 		private readonly Router m_router;
 		private readonly Transactions m_transactions;
 		private readonly Queues m_queues;
+		private readonly Browsers m_browsers;
+		private readonly GlobalTransactions m_globalTransactions;
 		private readonly Dictionary<int, Channel> m_channels = new Dictionary<int, Channel>();
 		private readonly int m_socketId = Interlocked.Increment(ref s_lastSocketId);
 		private readonly long m_clientId = Interlocked.Increment(ref s_lastClientId);
@@ -57,6 +59,8 @@ namespace Welrano.Broker
 			m_router = router;
 			m_transactions = new Transactions(router, queues);
 			m_queues = queues;
+			m_browsers = new Browsers(queues);
+			m_globalTransactions = new GlobalTransactions(m_transactions);
 			Hashtable properties = new Hashtable();
 			properties[MgramConstants.TTE_TTL_CONVERT] = true;
 			m_creator.initializeConverter(properties);
@@ -119,6 +123,9 @@ namespace Welrano.Broker
 				case MgramConstants.MGRAM_TXN_REQUEST:
 					write(m_transactions.request(mgram), mgram.getChannel());
 					break;
+				case MgramConstants.EXTENDED_TXN_REQUEST_TYPE:
+					write(m_globalTransactions.request(mgram), mgram.getChannel());
+					break;
 				case MgramConstants.MGRAM_BATCH:
 					m_transactions.batch(mgram);
 					if (mgram.isGuarenteed())
@@ -129,7 +136,8 @@ namespace Welrano.Broker
 					write(MgramCreator.buildAck(mgram.getGuarenteedTrackingNum(), m_clientId, 0, mgram.getChannel()), mgram.getChannel());
 					break;
 				case MgramConstants.QUEUE_GET_TYPE:
-					m_queues.get(getChannel(mgram.getChannel()), mgram);
+					if (!m_browsers.get(getChannel(mgram.getChannel()), mgram))
+						m_queues.get(getChannel(mgram.getChannel()), mgram);
 					break;
 				case MgramConstants.ACK_TYPE:
 				case MgramConstants.QUEUE_ACK_TYPE:
@@ -249,6 +257,15 @@ namespace Welrano.Broker
 					m_queues.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
 					if (op == "openReceiver")
 						m_queues.setSelector(getChannel(id), Selectors.create(input.ReadUTF()));
+					output.WriteBoolean(true);
+					break;
+				case "getPreparedGlobalTransactions":
+					m_globalTransactions.writePrepared(output);
+					break;
+				case "openBrowser":
+				case "closeBrowser":
+					subject = request.getSubject();
+					m_browsers.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
 					output.WriteBoolean(true);
 					break;
 				default:
