@@ -167,7 +167,7 @@ namespace Welrano.Broker
 		{
 			lock (this)
 			{
-				foreach (Durable d in m_durables.Values.Where(x => SubjectUtil.isSubset(topic, x.vector)))
+				foreach (Durable d in m_durables.Values.Where(x => SubjectUtil.isSubset(topic, x.vector) && (!x.selectorAtBroker || Selectors.matches(Selectors.create(x.selector), mgram))))
 				{
 					if (d.channel != null)
 						deliver(d, mgram);
