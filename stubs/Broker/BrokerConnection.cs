@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): one client connection: handshake, admin requests, mgram dispatch.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): queue browsers.
 using System.Collections.Generic;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;

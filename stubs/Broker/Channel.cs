@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): a channel of a client connection.
 using System.Collections.Generic;
 using Welrano.Client.Mgram;
 

@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): durable subscriptions.
 using System;
 using System.Collections.Generic;
 using System.Linq;

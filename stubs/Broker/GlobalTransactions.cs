@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): XA branches.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;

@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): queues and their receivers.
 using System.Collections.Generic;
 using System.Linq;
 using Welrano.Client.Jms.Impl.Parser;

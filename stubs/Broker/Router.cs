@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): topic subscriptions and publishing.
 using System;
 using System.Collections.Generic;
 using Welrano.Client.Jms.Impl.Parser;

@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): message selectors evaluated at the broker.
 using Welrano.Client.Jms.Impl;
 using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Client.Mgram;

@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): the TLS listener.
 using System;
 using System.IO;
 using System.Net;

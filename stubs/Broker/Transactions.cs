@@ -1,3 +1,4 @@
+// Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): local transactions.
 using System.Collections.Generic;
 using System.Threading;
 using Welrano.Client.Mgram;
