@@ -266,8 +266,19 @@ namespace Welrano.Broker
 				case "openBrowser":
 				case "closeBrowser":
 					subject = request.getSubject();
-					m_browsers.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF());
-					output.WriteBoolean(true);
+					try
+					{
+						m_browsers.admin(op, getChannel(id), subject.Substring(ADMIN_PREFIX.Length, subject.LastIndexOf('.') - ADMIN_PREFIX.Length), input.ReadUTF(),
+							op == "openBrowser" ? Selectors.create(input.ReadUTF()) : null);
+						output.WriteBoolean(true);
+					}
+					catch (Welrano.Jms.InvalidSelectorException e)
+					{
+						// false, the parser's message and 1: the client throws InvalidSelectorException
+						output.WriteBoolean(false);
+						output.WriteUTF(e.Message);
+						output.WriteInt(1);
+					}
 					break;
 				default:
 					Console.WriteLine("connection " + m_socketId + ": " + op + " is not served, empty reply");

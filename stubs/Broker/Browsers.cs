@@ -1,18 +1,20 @@
 // Part of the stand-in Welrano broker (no registry serves the broker; see Program.cs): queue browsers.
 using System.Collections.Generic;
+using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Client.Mgram;
 using Welrano.Client.Mgram.V26;
 
 namespace Welrano.Broker
 {
 	/// <summary>The queue browsers of one connection: each QUEUE_GET (kind 3) gets copies of queued messages
-	/// it has not seen yet, then the endOfBrowse notice once it has seen them all; the queue keeps them.</summary>
+	/// its selector matches and it has not seen yet, then the endOfBrowse notice once it has seen them all; the queue keeps them.</summary>
 	internal sealed class Browsers
 	{
 		private sealed class Browser
 		{
 			internal string queue;
 			internal string endOfBrowse;
+			internal IMessageSelector selector;
 			internal readonly HashSet<IMgram> seen = new HashSet<IMgram>();
 		}
 
@@ -24,14 +26,15 @@ namespace Welrano.Broker
 			m_queues = queues;
 		}
 
-		/// <summary>openBrowser and closeBrowser: uidAppId is "&lt;uid&gt;.&lt;appid&gt;" of the browser's channel.</summary>
-		internal void admin(string op, Channel channel, string uidAppId, string queue)
+		/// <summary>openBrowser and closeBrowser: uidAppId is "&lt;uid&gt;.&lt;appid&gt;" of the browser's channel;
+		/// the browser sees only the queued messages its selector (null for none) matches.</summary>
+		internal void admin(string op, Channel channel, string uidAppId, string queue, IMessageSelector selector)
 		{
 			lock (m_browsers)
 			{
 				m_browsers.Remove(channel);
 				if (op == "openBrowser")
-					m_browsers[channel] = new Browser { queue = queue, endOfBrowse = "$QSYS.client." + uidAppId + ".endOfBrowse" };
+					m_browsers[channel] = new Browser { queue = queue, selector = selector, endOfBrowse = "$QSYS.client." + uidAppId + ".endOfBrowse" };
 			}
 		}
 
@@ -49,7 +52,7 @@ namespace Welrano.Broker
 			bool more = false;
 			foreach (IMgram message in messages)
 			{
-				if (b.seen.Contains(message))
+				if (b.seen.Contains(message) || !Selectors.matches(b.selector, message))
 					continue;
 				if (count-- <= 0)
 				{

@@ -18,8 +18,12 @@ namespace Welrano.Client.Tests
 				QueueSession session = connection.createQueueSession(false, SessionMode.AUTO_ACKNOWLEDGE);
 				Queue queue = session.createQueue("BrowseQ");
 				QueueSender sender = session.createSender(queue);
-				sender.send(session.createTextMessage("one"));
-				sender.send(session.createTextMessage("two"));
+				foreach (string text in new[] { "one", "two" })
+				{
+					TextMessage message = session.createTextMessage(text);
+					message.setStringProperty("w", text);
+					sender.send(message);
+				}
 				connection.start();
 				QueueBrowser browser = session.createBrowser(queue);
 				List<string> texts = new List<string>();
@@ -28,6 +32,14 @@ namespace Welrano.Client.Tests
 					texts.Add(((TextMessage) e.Current).getText());
 				browser.close();
 				Assert.Equal(new[] { "one", "two" }, texts);
+				QueueBrowser selecting = session.createBrowser(queue, "w <> 'one'");
+				texts.Clear();
+				e = selecting.getEnumeration();
+				while (e.MoveNext())
+					texts.Add(((TextMessage) e.Current).getText());
+				selecting.close();
+				Assert.Equal(new[] { "two" }, texts);
+				Assert.Throws<InvalidSelectorException>(() => session.createBrowser(queue, "w = 'a' AND"));
 				QueueReceiver receiver = session.createReceiver(queue);
 				Assert.Equal("one", ((TextMessage) receiver.receive(10000)).getText());
 				Assert.Equal("two", ((TextMessage) receiver.receive(10000)).getText());
