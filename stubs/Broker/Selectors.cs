@@ -6,7 +6,7 @@ using Welrano.Client.Mgram;
 namespace Welrano.Broker
 {
 	/// <summary>Message selectors evaluated at the broker by the library's selector code, on the message the
-	/// client builds from the mgram (the client has checked their syntax before asking).</summary>
+	/// client builds from the mgram (the client checks a consumer's syntax before asking, not a browser's).</summary>
 	internal static class Selectors
 	{
 		private static readonly ISelectorFactory s_factory = new SelectorFactory();
