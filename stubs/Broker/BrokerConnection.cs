@@ -298,7 +298,7 @@ namespace Welrano.Broker
 			string appId = input.ReadUTF();
 			int id = input.ReadInt32();
 			closeChannel(id);
-			m_router.durables.attach(getChannel(id), appId);
+			m_router.durables.attach(getChannel(id), m_user, appId);
 			byte[] addr = getDirectedAddr(appId);
 			output.WriteBoolean(true);
 			output.WriteUTF(uid);

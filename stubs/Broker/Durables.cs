@@ -7,7 +7,8 @@ using Welrano.Client.Mgram.V26;
 
 namespace Welrano.Broker
 {
-	/// <summary>Durable subscriptions, keyed by the appId of their channel ($DURABLE$&lt;clientID&gt;$&lt;name&gt;).
+	/// <summary>Durable subscriptions, keyed by the user of their connection and the appId of their channel
+	/// (&lt;user&gt;.$DURABLE$&lt;clientID&gt;$&lt;name&gt;, as in the channel's directed address): each user has its own.
 	/// They outlive their channel: persistent messages published while none is attached wait for the next one.
 	/// Deliveries are guaranteed and kept until acknowledged; unacknowledged ones come again, redelivered.</summary>
 	internal sealed class Durables
@@ -27,13 +28,15 @@ namespace Welrano.Broker
 		}
 
 		private readonly Dictionary<string, Durable> m_durables = new Dictionary<string, Durable>();
+		/// <summary>The key (user and appId) of each durable channel.</summary>
 		private readonly Dictionary<Channel, string> m_appIds = new Dictionary<Channel, string>();
 
-		/// <summary>A channel opened under a durable appId takes over its subscription and stored messages.</summary>
-		internal void attach(Channel channel, string appId)
+		/// <summary>A channel that a user opens under a durable appId takes over the user's subscription and stored messages.</summary>
+		internal void attach(Channel channel, string user, string appId)
 		{
 			if (!appId.StartsWith(APPID_PREFIX))
 				return;
+			appId = user + "." + appId;
 			lock (this)
 			{
 				m_appIds[channel] = appId;

@@ -10,19 +10,25 @@ namespace Welrano.Client.Tests
 	{
 		private const string READY = "Press Enter to publish each message.";
 
-		/// <summary>Persistent messages published while ReliableChat is away wait in its durable
-		/// subscription; it prints them when it comes back.</summary>
+		/// <summary>Two users of ReliableChat each have a durable subscription of their own and print each
+		/// other's lines; persistent messages published while ReliableChat is away wait in its durable
+		/// subscription, and it prints them when it comes back.</summary>
 		[Fact]
 		public void reliableChatGetsWhatWasPublishedWhileItWasAway()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
 			{
 				using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port))
+				using (RunningProgram bob = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "bob", "-b", "localhost:" + port))
 				{
 					alice.waitFor(READY);
+					bob.waitFor(READY);
 					alice.writeLine("first");
-					alice.waitFor("[ MESSAGE RECEIVED ] alice: first");
+					bob.writeLine("second");
+					alice.waitFor("[ MESSAGE RECEIVED ] bob: second");
+					bob.waitFor("[ MESSAGE RECEIVED ] alice: first");
 					alice.closeInput();
+					bob.closeInput();
 				}
 				Connection connection = new Welrano.Jms.Cf.Impl.ConnectionFactory("localhost:" + port).createConnection("bob", "password");
 				Session session = connection.createSession(false, SessionMode.AUTO_ACKNOWLEDGE);
