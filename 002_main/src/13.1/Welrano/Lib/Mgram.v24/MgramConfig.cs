@@ -83,7 +83,7 @@ namespace Welrano.Client.Mgram
 		}
 		public static int getLevelWarning()
 		{
-			if ((System.Object) s_levelWarning == null)
+			if (s_levelWarning == 0)
 			{
 				s_levelWarning = WARNING;
 			}
