@@ -100,8 +100,8 @@ namespace Welrano.Client.Util
             if (type == TYPE_BYTES) 
             {
                 clearType();
-                readIntInternal();
-                retVal = m_datain.Read(val, 0,val.Length);
+                int len = readIntInternal();
+                retVal = m_datain.Read(val, 0, Math.Min(len, val.Length));
                 return retVal;
             }
 
@@ -115,7 +115,7 @@ namespace Welrano.Client.Util
             {
                 case TYPE_CHAR:
                     clearType();
-                    return m_datain.ReadChar();
+                    return readCharInternal();
 
                 case TYPE_EMPTY_STRING:
                 case TYPE_NULL_STRING:
@@ -133,11 +133,11 @@ namespace Welrano.Client.Util
             {
                 case TYPE_DOUBLE:
                     clearType();
-                    return m_datain.ReadDouble();
+                    return BitConverter.Int64BitsToDouble(readLongInternal());
 
                 case TYPE_FLOAT:
                     clearType();
-                    return m_datain.ReadSingle();
+                    return BitConverter.ToSingle(BitConverter.GetBytes(readIntInternal()), 0);
 
                 default:
                     throw new Welrano.Client.Util.EMessageFormatException("");
@@ -150,7 +150,7 @@ namespace Welrano.Client.Util
             if (type == TYPE_FLOAT) 
             {
                 clearType();
-                return m_datain.ReadSingle();
+                return BitConverter.ToSingle(BitConverter.GetBytes(readIntInternal()), 0);
             }
 
             throw new Welrano.Client.Util.EMessageFormatException("");
@@ -167,6 +167,12 @@ namespace Welrano.Client.Util
             int readValue = ((ch4 & 0xff) << 24) | ((ch3 & 0xff) << 16) | ((ch2 & 0xff) << 8) | (ch1 & 0xff);
             return readValue;
 
+        }
+
+        private long readLongInternal() 
+        {
+            long high = readIntInternal();
+            return (high << 32) | (uint)readIntInternal();
         }
     
         private byte readByteInternal() 
@@ -261,7 +267,7 @@ namespace Welrano.Client.Util
 
                 case TYPE_SHORT:
                     clearType();
-                    return m_datain.ReadInt16();
+                    return readShortInternal();
 
                 default:
                     throw new Welrano.Client.Util.EMessageFormatException("");
@@ -274,7 +280,7 @@ namespace Welrano.Client.Util
             {
                 case TYPE_LONG:
                     clearType();
-                    return m_datain.ReadInt64();
+                    return readLongInternal();
 
                 case TYPE_BYTE:
                     clearType();
@@ -282,11 +288,11 @@ namespace Welrano.Client.Util
 
                 case TYPE_SHORT:
                     clearType();
-                    return m_datain.ReadInt16();
+                    return readShortInternal();
 
                 case TYPE_INT:
                     clearType();
-                    return m_datain.ReadInt32();
+                    return readIntInternal();
 
                 default:
                     throw new Welrano.Client.Util.EMessageFormatException("");
@@ -308,7 +314,7 @@ namespace Welrano.Client.Util
                 case TYPE_BYTES:
                     clearType();
 
-                    int byteLen=m_datain.ReadInt32();
+                    int byteLen=readIntInternal();
                     Stream baseStream = m_datain.BaseStream;
                     if (byteLen < 0 || (baseStream.CanSeek && byteLen > baseStream.Length - baseStream.Position))
                         throw new System.IO.IOException("Invalid byte array length found in stream");
@@ -319,27 +325,27 @@ namespace Welrano.Client.Util
 
                 case TYPE_CHAR:
                     clearType();
-                    return m_datain.ReadChar();
+                    return readCharInternal();
 
                 case TYPE_DOUBLE:
                     clearType();
-                    return m_datain.ReadDouble();
+                    return BitConverter.Int64BitsToDouble(readLongInternal());
 
                 case TYPE_FLOAT:
                     clearType();
-                    return m_datain.ReadSingle();
+                    return BitConverter.ToSingle(BitConverter.GetBytes(readIntInternal()), 0);
 
                 case TYPE_INT:
                     clearType();
-                    return m_datain.ReadInt32();
+                    return readIntInternal();
 
                 case TYPE_LONG:
                     clearType();
-                    return m_datain.ReadInt64();
+                    return readLongInternal();
 
                 case TYPE_SHORT:
                     clearType();
-                    return m_datain.ReadInt16();
+                    return readShortInternal();
 
                 case TYPE_STRING:
                     clearType();
@@ -399,28 +405,28 @@ namespace Welrano.Client.Util
 
                 case TYPE_CHAR:
                     clearType();
-                    return (m_datain.ReadChar()).ToString();
+                    return (readCharInternal()).ToString();
 
                 case TYPE_DOUBLE:
                     clearType();
-                    return (m_datain.ReadDouble()).ToString();
+                    return (BitConverter.Int64BitsToDouble(readLongInternal())).ToString();
 
                 case TYPE_FLOAT:
                     clearType();
-                    return (m_datain.ReadSingle()).ToString();
+                    return (BitConverter.ToSingle(BitConverter.GetBytes(readIntInternal()), 0)).ToString();
 
                 case TYPE_INT:
                     clearType();
-                    type=m_datain.ReadInt32();
+                    type=readIntInternal();
                     return type.ToString();
 
                 case TYPE_LONG:
                     clearType();
-                    return (m_datain.ReadInt64()).ToString();
+                    return (readLongInternal()).ToString();
 
                 case TYPE_SHORT:
                     clearType();
-                    return (m_datain.ReadInt16()).ToString();
+                    return (readShortInternal()).ToString();
 
                 case TYPE_EMPTY_STRING:
                 case TYPE_NULL_STRING:
