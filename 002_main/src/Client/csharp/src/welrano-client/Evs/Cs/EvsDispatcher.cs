@@ -191,7 +191,7 @@ namespace Welrano.Client.Evs.Cs
             {
                 lock (this.scheduler)
                 {
-                    while (this.inFlowControl = this.inFlowControl || this.parameters.readyEventCountMAX > 0 && this.scheduler.getSize() >= this.parameters.readyEventCountHWM && Thread.CurrentThread != this.owner)
+                    while ((this.inFlowControl = this.inFlowControl || this.parameters.readyEventCountMAX > 0 && this.scheduler.getSize() >= this.parameters.readyEventCountHWM) && Thread.CurrentThread != this.owner)
                     {
                         try
                         {
