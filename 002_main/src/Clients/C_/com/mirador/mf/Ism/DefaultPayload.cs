@@ -355,6 +355,8 @@ namespace Welrano.Client.Mgram.V26
       }
       else
       {
+        setPreBodyDirty();
+        unprotectPreBody();
         m_hasSubject = false;
       }
     }
@@ -1398,7 +1400,7 @@ namespace Welrano.Client.Mgram.V26
 
         if (m_hasRouting)
         {
-          StreamUtil.writeUTF(m_routing, oS);
+          oS.Write(m_routingUTF, 0, m_routingUTF.Length);
         }
 
         if (supportsOperationHandle())
