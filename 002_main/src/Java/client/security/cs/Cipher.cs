@@ -200,6 +200,15 @@ namespace Welrano.Client.Security.Cs
 					m_symalgo = (SymmetricAlgorithm)m_cipher;
 				}
 
+				if( m_symalgo != null && m_mode != null && m_mode.ToUpper().Equals(ECB.ToUpper()) )
+				{
+					m_symalgo.Mode = CipherMode.ECB;
+				}
+				if( m_symalgo != null && m_padding != null && m_padding.ToUpper().Equals("NOPADDING") )
+				{
+					m_symalgo.Padding = PaddingMode.None;
+				}
+
 				if( m_strKeysize != null && m_strKeysize.Length != 0 )
 				{
 					int ksz = Int32.Parse(m_strKeysize);
@@ -226,6 +235,10 @@ namespace Welrano.Client.Security.Cs
 				return;
 			}
 			m_opmode = opmode;
+			m_cryptor = null;
+			m_cryptostrm = null;
+			m_memstrm = null;
+			m_startpos = 0;
 			if( keysize != 0 )
 			{
 				setKeysize(keysize);
@@ -386,6 +399,10 @@ namespace Welrano.Client.Security.Cs
 			{
 				return false;
 			}
+			if( m_symalgo != null )
+			{
+				m_symalgo.KeySize = ksz;
+			}
 			m_keysize = ksz;
 			return true;
 		}
@@ -429,7 +446,7 @@ namespace Welrano.Client.Security.Cs
 			{
 				if( ksz >= legalksizes[i].MinSize &&
 					ksz <= legalksizes[i].MaxSize &&
-					(ksz % legalksizes[i].SkipSize) == 0 )
+					(legalksizes[i].SkipSize == 0 || (ksz % legalksizes[i].SkipSize) == 0) )
 				{
 					return true;
 				}
@@ -568,6 +585,11 @@ namespace Welrano.Client.Security.Cs
 			catch(Exception e)
 			{
 				Console.WriteLine(e.StackTrace + " Message = " + e.Message);
+				m_cryptostrm = null;
+				m_memstrm = null;
+				m_cryptor = null;
+				m_startpos = 0;
+				throw;
 			}
 			byte[] sink = copyout();
 
