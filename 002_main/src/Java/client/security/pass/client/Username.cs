@@ -51,7 +51,12 @@ namespace Welrano.Client.Security.Pass.Client
 			m_login = userName;
 		}
 		
-		public virtual bool Equals(System.Object o)
+		public override int GetHashCode()
+		{
+			return m_login == null ? 0 : m_login.GetHashCode();
+		}
+		
+		public override bool Equals(System.Object o)
 		{
 			if (o is Username)
 			{
