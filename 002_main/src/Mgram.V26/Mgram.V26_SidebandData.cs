@@ -454,6 +454,7 @@ public class SidebandData : ISidebandData, ICloneable {
       }   
       catch(System.Exception e) {
          MsgSupport.WriteStackTrace(e,Console.Error);
+         throw;
       }
 
       // Get the sideband data out and fix the length field.
@@ -686,10 +687,19 @@ public class SidebandData : ISidebandData, ICloneable {
       checkReadOnly();
 
       int serializationLength = 0;
-      int i=0;
+      int i=offset;
+
+      m_type = null;
+      m_typeUTF = null;
+      m_correlationID = null;
+      m_correlationIDUTF = null;
+      m_replyTo = null;
+      m_replyToUTF = null;
+      m_routing = null;
+      m_routingUTF = null;
       
       try{
-         serializationLength = ArrayUtil.readInt(data,0);
+         serializationLength = ArrayUtil.readInt(data,offset);
          i+=4;
          
          // Read the bodytype as a short
@@ -772,10 +782,16 @@ public class SidebandData : ISidebandData, ICloneable {
       }
       catch(System.Exception e) {
          MsgSupport.WriteStackTrace(e,Console.Error);
+         throw;
       }
       
       m_serializedLength = serializationLength;
-      m_sidebandBuffer = data;
+      if(offset == 0)
+         m_sidebandBuffer = data;
+      else {
+         m_sidebandBuffer = new byte[serializationLength];
+         Array.Copy(data, offset, m_sidebandBuffer, 0, serializationLength);
+      }
       m_sidebandDirty = false;
       return serializationLength;
    }
