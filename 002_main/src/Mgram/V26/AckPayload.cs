@@ -251,6 +251,7 @@ namespace Welrano.Client.Mgram.V26 {
 		public override void  removeTxn()
 		{
 			m_preBodyDirty = true;
+			m_hasTxnIdInit = false;
 			m_txnId = 0;
 		}
 		public override int getTxnId()
