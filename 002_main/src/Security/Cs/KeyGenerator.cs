@@ -148,7 +148,8 @@ namespace Welrano.Client.Security.Cs
         // generate salt vectors
         byte[] salt1 = new byte[8];
         byte[] salt2 = new byte[8];
-        rng.GetBytes(salt1); rng.GetBytes(salt2);
+        byte[] seed = SHA1.Create().ComputeHash(pswdBytes);
+        Array.Copy(seed, 0, salt1, 0, 8); Array.Copy(seed, 8, salt2, 0, 8);
 
         // Generate key
         PasswordDeriveBytes pwdDerive = new PasswordDeriveBytes(pswd, salt1);
