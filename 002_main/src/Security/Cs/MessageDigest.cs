@@ -78,7 +78,7 @@ public class MessageDigest : IMessageDigest
 	{
 	 if (m_dataLength == 0)
 	 {
-	   m_data = inbuf;
+	   m_data = (byte[])inbuf.Clone();
 	   m_dataLength = inbuf.Length;
 
 	   return;
