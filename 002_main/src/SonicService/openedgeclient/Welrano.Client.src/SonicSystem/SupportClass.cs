@@ -13,7 +13,8 @@ public class SupportClass
     public static char[] ToCharArray(sbyte[] sByteArray)
     {
         char[] charArray = new char[sByteArray.Length];
-        sByteArray.CopyTo(charArray, 0);
+        for (int index = 0; index < sByteArray.Length; index++)
+            charArray[index] = (char)(byte)sByteArray[index];
         return charArray;
     }
 
