@@ -55,7 +55,7 @@ namespace Welrano.Client.Mgram.V26 {
 			long tte = getTTE(buffer);
 			if (tteTTLConvert && hasTTE(buffer))
 			{
-				long ttl = tte - (DateTime.Now.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
+				long ttl = tte - (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 				Util.StreamUtil.writeLong(ttl, os);
 			}
 			else
