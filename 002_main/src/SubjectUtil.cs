@@ -126,7 +126,7 @@ namespace Welrano.Client.Mgram.V26
             
 			//Make the hash vector exactly as long as it needs to be to represent the subject.
             int[] newExpVector = new int[expLen];
-            System.Array.Copy(expVector, 0, newExpVector, 0, expLen);
+            System.Array.Copy(expVector, 0, newExpVector, 0, System.Math.Min(expLen, expVector.Length));
 			
             return newExpVector;
 		}
