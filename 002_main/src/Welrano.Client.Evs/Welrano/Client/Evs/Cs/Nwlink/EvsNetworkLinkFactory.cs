@@ -35,7 +35,10 @@ namespace Welrano.Client.Evs.Cs.Nwlink
                 case "http":
                     return EvsHTTPNetworkLink.create(linkType, properties);
                 case "http-proxy":
+                    return EvsHTTPProxyNetworkLink.create(linkType, properties);
                 case "https-proxy":
+                    if (properties[EvsNetworkLinkProperties.PROPNAME_HTTP_TRANSPORT] == null)
+                        properties[EvsNetworkLinkProperties.PROPNAME_HTTP_TRANSPORT] = "ssl";
                     return EvsHTTPProxyNetworkLink.create(linkType, properties);
                 default:
                     throw new ArgumentException("Unknown network link class '" + linkClass + "'");
