@@ -192,13 +192,13 @@ namespace Welrano.Client.Mgram.V26
 				if ((m_localURLs is object) || (m_standbyURLs is object)) 
 				{
 					StreamUtil.writeInt(2, bytesOut);
-					StreamUtil.writeInt(m_localURLs.Length, bytesOut);
-					for (int i = 0; i < m_localURLs.Length; i++) 
+					StreamUtil.writeInt(m_localURLs == null ? 0 : m_localURLs.Length, bytesOut);
+					for (int i = 0; m_localURLs != null && i < m_localURLs.Length; i++) 
 					{
 						StreamUtil.writeUTF(m_localURLs[i], bytesOut);
 					}
-					StreamUtil.writeInt(m_standbyURLs.Length, bytesOut);
-					for (int i = 0; i < m_standbyURLs.Length; i++) 
+					StreamUtil.writeInt(m_standbyURLs == null ? 0 : m_standbyURLs.Length, bytesOut);
+					for (int i = 0; m_standbyURLs != null && i < m_standbyURLs.Length; i++) 
 					{
 						StreamUtil.writeUTF(m_standbyURLs[i], bytesOut);
 					}
