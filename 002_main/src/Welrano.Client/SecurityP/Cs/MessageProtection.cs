@@ -10,12 +10,12 @@ namespace Welrano.Client.Security.Cs
 	/// </summary>	
 	public sealed class MessageProtection:IMessageProtection
 	{
-		private static string m_digestAlgorithm;
-		private static int m_hashLength;
-		private static string m_cipherTransformation;
-		private static string m_cipherAlgorithm;
-		private static int m_secretKeyLength;
-		private static bool m_isKeySizeSupplied;
+		private string m_digestAlgorithm;
+		private int m_hashLength;
+		private string m_cipherTransformation;
+		private string m_cipherAlgorithm;
+		private int m_secretKeyLength;
+		private bool m_isKeySizeSupplied;
 		public static int m_blockSize;
 		private ICipher m_cipher=null;
 		//used by other threads
@@ -95,6 +95,7 @@ namespace Welrano.Client.Security.Cs
 			}
 			catch (EInvalidCipherSuiteException)
 			{
+				throw;
 			}
 		}
 		
@@ -115,6 +116,10 @@ namespace Welrano.Client.Security.Cs
 							m_cipher.init(Cipher.ENCRYPT_MODE, tempKey);
 							m_cipher.setPaddingMode(PaddingMode.None);
 						}
+						else
+						{
+							m_cipher.init(Cipher.ENCRYPT_MODE, tempKey);
+						}
 					}
 					else if (m_cipherSuite.isCipherModeECB())
 					{
@@ -132,6 +137,10 @@ namespace Welrano.Client.Security.Cs
 						{
 							m_cipher.init(Cipher.DECRYPT_MODE, tempKey);
 							m_cipher.setPaddingMode(PaddingMode.None);
+						}
+						else
+						{
+							m_cipher.init(Cipher.DECRYPT_MODE, tempKey);
 						}
 					}
 					else if (m_cipherSuite.isCipherModeECB())
@@ -230,6 +239,10 @@ namespace Welrano.Client.Security.Cs
 					tempCipher = m_cipherSuite.createNewCipher(
 						m_cipherTransformation);
 					if (m_cipherSuite.isCipherModeECB())
+					{
+						tempCipher.init(Cipher.ENCRYPT_MODE, rawKey);
+					}
+					else
 					{
 						tempCipher.init(Cipher.ENCRYPT_MODE, rawKey);
 					}
@@ -620,14 +633,12 @@ namespace Welrano.Client.Security.Cs
 					m_hashLength);
 
 				bool ret = true;
+				int diff = 0;
 				for (int i = 0; i < m_hashLength; i++)
 				{
-					if (macBuffer[macOffset + i] != m_tempMacBuffer[i])
-					{
-						ret = false;
-						break;
-					}
+					diff |= macBuffer[macOffset + i] ^ m_tempMacBuffer[i];
 				}
+				ret = (diff == 0);
 				return ret;
 			}
 		}
@@ -646,14 +657,12 @@ namespace Welrano.Client.Security.Cs
 					m_hashLength);
 
 				bool ret = true;
+				int diff = 0;
 				for (int i = 0; i < m_hashLength; i++)
 				{
-					if (macBuffer[macOffset + i] != m_tempMacBuffer[i])
-					{
-						ret = false;
-						break;
-					}
+					diff |= macBuffer[macOffset + i] ^ m_tempMacBuffer[i];
 				}
+				ret = (diff == 0);
 				return ret;
 			}
 		}
