@@ -49,6 +49,7 @@ namespace Welrano.Client.Sys {
 				this.interval = interval;
 				this.stats = stats;
 				thread = new Thread (new ThreadStart (run));
+				thread.IsBackground = true;
 			}
 
 			internal void start () {
