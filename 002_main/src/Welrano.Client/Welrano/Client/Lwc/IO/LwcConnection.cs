@@ -374,6 +374,16 @@ namespace Welrano.Client.Lwc.IO
                                     handlePingStateEventStart((int) data);
                                     break;
 
+                                case PingContext.STATE_EVENT_START_DPC:
+                                    pingContext.timer.port.stop();
+                                    pingContext.timer.port.start(
+                                        client.getDispatcher(),
+                                        IEvsPortEventConstants.NORMAL_EVENT_PRIORITY,
+                                        pingContext.timer.interval,
+                                        this,
+                                        new PingTimerContext());
+                                    break;
+
                                 case PingContext.STATE_EVENT_DATA_RCVD:
                                     break;
 
@@ -412,6 +422,16 @@ namespace Welrano.Client.Lwc.IO
                             {
                                 case PingContext.STATE_EVENT_START:
                                     handlePingStateEventStart((int) data);
+                                    break;
+
+                                case PingContext.STATE_EVENT_START_DPC:
+                                    pingContext.timer.port.stop();
+                                    pingContext.timer.port.start(
+                                        client.getDispatcher(),
+                                        IEvsPortEventConstants.NORMAL_EVENT_PRIORITY,
+                                        pingContext.timer.interval,
+                                        this,
+                                        new PingTimerContext());
                                     break;
 
                                 case PingContext.STATE_EVENT_DATA_RCVD:
