@@ -446,6 +446,8 @@ namespace Welrano.Client.Mgram.V26
 						IMgram next = (IMgram)enumerator.Current;
 						writeMgramToStreamNonSecure(os, next, tteTTLConvert);
 					}
+				} else {
+					StreamUtil.writeInt(0, os);
 				}
 			}
 		}
