@@ -877,7 +877,7 @@ namespace Welrano.Client.Mgram.V26
 				if (tteTTLConvert)
 				{
 					long tte = Welrano.Client.Mgram.V26.StaticHeader.getTTE(m_staticHeader);
-					System.DateTime dt = System.DateTime.Now;
+					System.DateTime dt = System.DateTime.UtcNow;
 					System.DateTime dt1 = new System.DateTime(1970, 1, 1);
 					System.TimeSpan span = dt.Subtract(dt1);
 					double totalMilliSeconds = span.TotalMilliseconds;
@@ -1658,7 +1658,7 @@ namespace Welrano.Client.Mgram.V26
 					
 					if (m_isTTE_TTL)
 					{
-						System.DateTime dt = System.DateTime.Now;
+						System.DateTime dt = System.DateTime.UtcNow;
 						System.DateTime dt1 = new System.DateTime(1970, 1, 1);
 
 						System.TimeSpan span = dt.Subtract(dt1);
@@ -2990,10 +2990,12 @@ namespace Welrano.Client.Mgram.V26
 			catch (EMgramVersionMismatch vme)
 			{
 				MsgSupport.WriteStackTrace(vme, System.Console.Error);
+				throw;
 			}
 			catch (EMgramFormatError fe)
 			{
 				MsgSupport.WriteStackTrace(fe, System.Console.Error);
+				throw;
 			}
 			
 			return mg;
