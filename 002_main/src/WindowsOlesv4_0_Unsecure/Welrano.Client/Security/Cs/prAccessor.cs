@@ -17,6 +17,10 @@ namespace Welrano.Client.Security.Cs
 			try
 			{
 				bundle = System.Resources.ResourceManager.CreateFileBasedResourceManager(baseName, "", null);
+				if (!(bundle is ProgressResources))
+				{
+					throw new System.InvalidCastException();
+				}
 			}
 			catch (System.Exception)
 			{
