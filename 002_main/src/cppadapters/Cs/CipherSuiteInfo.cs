@@ -645,7 +645,6 @@ namespace Welrano.Client.Security.Cs
                 version = version.Trim();
                 if (m_providerPriorityList.Contains(provider))
                 {
-                    m_providerPriorityList.Remove(provider);
                     object versions = m_providerVersionTable[provider];
                     if (versions != null)
                     {
@@ -655,6 +654,12 @@ namespace Welrano.Client.Security.Cs
                             String tempKey = (provider + version);
                             m_providerCipherTable.Remove(tempKey);
                             m_providerDigestTable.Remove(tempKey);
+                            versionList.Remove(version);
+                        } // end inner if
+                        if (versionList.Count == 0)
+                        {
+                            m_providerVersionTable.Remove(provider);
+                            m_providerPriorityList.Remove(provider);
                         } // end inner if
                     } // end inner if
                 } // end if
