@@ -651,7 +651,7 @@ namespace Welrano.Client.IO.Broker
 				// wait for version response
 				
 				case MQCONN_STATE_VERSION_MGRAM_PENDING: 
-					while (m_state == MQCONN_STATE_VERSION_MGRAM_PENDING)
+					while (m_versionMgram == null && m_state != MQCONN_STATE_ERROR_DURING_CONNECT)
 					{
 						try
 						{
@@ -662,6 +662,11 @@ namespace Welrano.Client.IO.Broker
 						{
 							throw new EIOIOException(t.Message);
 						}
+					}
+					if (m_state == MQCONN_STATE_ERROR_DURING_CONNECT)
+					{
+						connectHandshake(m_state);
+						return ;
 					}
 					byte brokerSessionVersion = m_versionMgram.getSessionVersion();
 					m_brokerSessionVersion = brokerSessionVersion;
@@ -681,7 +686,7 @@ namespace Welrano.Client.IO.Broker
 					catch (Welrano.Client.IO.EIOException es)
 					{
 						m_state = MQCONN_STATE_NOT_CONNECTED;
-						return ;
+						throw new EIOIOException(es.Message);
 					}
 					connectHandshake(m_state);
 					return ;
@@ -935,7 +940,10 @@ namespace Welrano.Client.IO.Broker
 						}
 						catch (System.Exception t)
 						{
-							System.Console.WriteLine(t.StackTrace);
+							if (m_state != MQCONN_STATE_ERROR_DURING_CONNECT)
+							{
+								throw new EIOIOException(t.Message);
+							}
 						}
 					}
 					
