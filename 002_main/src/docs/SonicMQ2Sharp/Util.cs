@@ -130,7 +130,7 @@ namespace Welrano.Client.Util {
 					break;
 
 				case 3: // char
-					length++;		
+					length += 2;
 					break;
 
 				case 7: // double
