@@ -17,7 +17,7 @@ namespace Welrano.Client.Mgram.V26
 
         internal const int HAS_ANY_TTE_MASK = 0x2;
 
-        internal const int HAS_TID_MASK = 0x3;
+        internal const int HAS_TID_MASK = 0x4;
 
         private System.Collections.ArrayList m_perMsgEncList = null;
         private int m_tid = -1;

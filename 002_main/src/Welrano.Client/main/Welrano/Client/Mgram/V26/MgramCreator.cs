@@ -1353,6 +1353,7 @@ namespace Welrano.Client.Mgram.V26
 			m.setType(MgramConstants.MGRAM_BATCH);
 			p.setFirstMgram(firstMgram);
 			p.setTid(tid);
+			p.setAtomic(true);
 			return m;
 		}
 
