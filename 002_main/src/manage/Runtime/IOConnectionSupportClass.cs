@@ -128,7 +128,7 @@ public class IOConnectionSupportClass
 
         public System.Object Clone()
         {
-            return this;
+            return this.MemberwiseClone();
         }
 	
         public System.String FormatDouble(double number)
@@ -152,11 +152,11 @@ public class IOConnectionSupportClass
                     break;
 		
                 case (int) formatTypes.General: 
-                    currentFormatString = "n" + numberFormat.NumberDecimalDigits;
+                    currentFormatString = "n";
                     break;
 
                 case (int) formatTypes.Number: 
-                    currentFormatString = "n" + numberFormat.NumberDecimalDigits;
+                    currentFormatString = "n";
                     break;
 		
                 case (int) formatTypes.Percent: 
@@ -168,7 +168,7 @@ public class IOConnectionSupportClass
 	
         public override System.Boolean Equals(System.Object textNumberObject)
         {
-            return System.Object.Equals(this, textNumberObject);
+            return System.Object.ReferenceEquals(this, textNumberObject);
         }
 	
         public System.Boolean GroupingUsed
