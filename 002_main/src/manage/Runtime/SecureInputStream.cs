@@ -67,6 +67,7 @@ namespace Welrano.Client.IO.Evs
 				String transformation = cs.getCipherTransformation();
 				m_mkCipher = cs.createNewCipher(transformation);
 			}
+			m_mkCipher.init(Cipher.DECRYPT_MODE, m_key);
 
 			if(cs.isCipherModeECB()) // need to create new cipher object for the phony initialization vector used in ECB mode.
 			{
@@ -194,6 +195,7 @@ namespace Welrano.Client.IO.Evs
 					int howmanybytes = m_bufferSize - m_location;
 					System.Array.Copy(m_buffer, m_location, b, target, howmanybytes);
 					totalrealbytes += m_bufferSize - m_location;
+					m_location = m_bufferSize;
 					if(totalrealbytes < len) 
 					{
 						readBlock();
