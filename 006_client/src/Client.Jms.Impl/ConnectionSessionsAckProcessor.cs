@@ -29,7 +29,7 @@ namespace Welrano.Client.Jms.Impl
 				{
 					if (ackContext.m_session.isClosing())
 					{
-						return ;
+						continue ;
 					}
 	
 					IMgram mgram = ackContext.m_mgram;
