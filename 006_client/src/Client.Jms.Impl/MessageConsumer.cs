@@ -125,6 +125,7 @@ namespace Welrano.Client.Jms.Impl
 			//but allow the application to set the MessageListener.
 
 			int       relativeWaitTime = (int)timeout;
+			long      waitDeadline = DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond + timeout;
 
 			lock (m_closeSyncObject)
 			{
@@ -140,11 +141,19 @@ namespace Welrano.Client.Jms.Impl
 							}
 							else
 							{
-								// relative wait time got modified. Re-initialize it.
+								// relative wait time got modified. Recompute it from the time remaining.
 								relativeWaitTime = (int)timeout;
 								if (relativeWaitTime < 1)
 								{
 									relativeWaitTime = System.Int32.MaxValue;
+								}
+								else
+								{
+									relativeWaitTime = (int)(waitDeadline - DateTime.UtcNow.Ticks / TimeSpan.TicksPerMillisecond);
+									if (relativeWaitTime < 1)
+									{
+										return null;
+									}
 								}
 							}
 							
