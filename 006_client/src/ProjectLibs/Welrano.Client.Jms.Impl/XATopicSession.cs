@@ -36,6 +36,10 @@ namespace Welrano.Client.Jms.Impl {
       public new void close()
       {
           base.close();
+          if (m_session != null)
+          {
+              m_session.close();
+          }
       }      
      
       public new Welrano.Jms.Session getSession()
