@@ -2768,7 +2768,7 @@ namespace Welrano.Client.Jms.IO
 						{
 							writeIgnoreNetworkFailure(request.getMgram(), false);
 							request.setResentDuringIDR(true);
-							break;
+							continue;
 						}
 						else 
 						{
