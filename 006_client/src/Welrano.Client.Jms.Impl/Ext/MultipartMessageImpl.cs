@@ -91,7 +91,7 @@ namespace Welrano.Client.Jms.Impl.Ext
 			{
 				Part tmpPart = (Part) m_parts[i];
 				Welrano.Jms.Ext.Header h = tmpPart.getHeader();
-				if (h != null && h.getContentId().Equals(cid))
+				if (h != null && object.Equals(h.getContentId(), cid))
 					return tmpPart;
 			}
 			// part not found
@@ -102,10 +102,15 @@ namespace Welrano.Client.Jms.Impl.Ext
 		public Boolean doesPartExist(string cid)
 		{
 			bool ret = false;
-			if (getPart(cid) != null)
+			try
 			{
-				ret = true;
+				if (getPart(cid) != null)
+				{
+					ret = true;
+				}
 			}
+			catch (Welrano.Jms.JMSException)
+			{}
 			return ret;
 		}
 		
@@ -148,9 +153,14 @@ namespace Welrano.Client.Jms.Impl.Ext
 		// implements Sonic.Jms.Ext.MultipartMessage.removePart()
 		public void removePart(int index)
 		{
+			if (m_needUnpack)
+			{
+				unpackParts();
+			}
 			try
 			{
 				m_parts.RemoveAt(index);
+				m_partCount--;
 			}
 			catch (System.ArgumentOutOfRangeException)
 			{
@@ -161,12 +171,16 @@ namespace Welrano.Client.Jms.Impl.Ext
 		// implements Sonic.Jms.Ext.MultipartMessage.removePart()
 		public void removePart(string cid)
 		{
+			if (m_needUnpack)
+			{
+				unpackParts();
+			}
 			Welrano.Jms.Ext.Part tmpPart = null;
 			for (int i = 0; i < m_parts.Count; i++)
 			{
 				tmpPart = (Welrano.Jms.Ext.Part) m_parts[i];
 				Welrano.Jms.Ext.Header h = tmpPart.getHeader();
-				if (h != null && h.getContentId().Equals(cid))
+				if (h != null && object.Equals(h.getContentId(), cid))
 					break;
 				else
 				{
@@ -204,6 +218,11 @@ namespace Welrano.Client.Jms.Impl.Ext
 				{
 					throw JMSExceptionUtil.createJMSException("PART_EXISTS", null);
 				}
+			}
+			
+			if (m_needUnpack)
+			{
+				unpackParts();
 			}
 			
 			if (m_parts == null)
@@ -262,6 +281,8 @@ namespace Welrano.Client.Jms.Impl.Ext
 			clearBody();
 			// clear the parts
 			m_parts = null;
+			m_partCount = 0;
+			m_needUnpack = false;
 		}
 		
 		/// <summary><code>setDirty</code> sets the dirty flag.</summary>
@@ -282,6 +303,10 @@ namespace Welrano.Client.Jms.Impl.Ext
 				ISonicDataOutput payloadOut;
 				payloadOut = mgram.getPayloadOutputStreamHandle();
 				
+				if (m_needUnpack)
+				{
+					unpackParts();
+				}
 				payloadOut.WriteInt(m_version);
 				payloadOut.WriteInt(m_partCount);
 				if (m_partCount == 0)
