@@ -255,7 +255,7 @@ namespace Welrano.Client.Jms.Impl
         {            
 
             long expiration = (timeToLive > 0 ? 
-                    ((DateTime.Now.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond) + timeToLive : 0);
+                    ((DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond) + timeToLive : 0);
             if (expiration > 0) 
             {                
                 mgram.setTTE(expiration);
