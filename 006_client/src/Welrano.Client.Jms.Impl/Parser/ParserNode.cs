@@ -126,12 +126,12 @@ namespace Welrano.Client.Jms.Impl.Parser
 			else if (isInt(o1))
 			{
 				//May have to put this in a type if so.
-				return -( (long) o1);
+				return -System.Convert.ToInt64(o1);
 			}
 			else if (isReal(o1))
 			{
 				//May have to put this in a type if so.
-				return -( (double) o1);
+				return -System.Convert.ToDouble(o1);
 			}
 			else return null;
 		}
@@ -564,7 +564,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 								i++;
 							}
 						}
-						res.Append(pattern[i]);
+						res.Append(System.Text.RegularExpressions.Regex.Escape(pattern[i].ToString()));
 						break;
 				}
 			}
@@ -720,10 +720,10 @@ namespace Welrano.Client.Jms.Impl.Parser
 					ret = this.gte(BoolComp.GE, m);
 					break;
 				case LS:
-					ret =  !(this.gte(BoolComp.GE, m));
+					ret =  this.bothNumeric(m) && !(this.gte(BoolComp.GE, m));
 					break;
 				case LE:
-					ret = !(this.gte(BoolComp.GT, m));
+					ret = this.bothNumeric(m) && !(this.gte(BoolComp.GT, m));
 					break;
 				default:
 					System.Console.WriteLine("Error (BoolComp.eval): Unrecognized TokenType: "+m_ttype);
@@ -800,6 +800,13 @@ namespace Welrano.Client.Jms.Impl.Parser
 			return false;
 		}
 
+		private bool bothNumeric(Welrano.Jms.Message m)
+		{
+			object o1 = leftv(m);
+			object o2 = rightv(m);
+			return (isInt(o1) || isUInt(o1) || isReal(o1)) && (isInt(o2) || isUInt(o2) || isReal(o2));
+		}
+
 		private bool gte(int op, Welrano.Jms.Message m)
 		{
 			//Ask the left AST to eval and return
@@ -841,7 +848,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 					}
 					else
 					{
-						l1 = (long)v1;
+						l1 = System.Convert.ToInt64(v1);
 					}
 					if (v2 is int)
 					{
@@ -849,7 +856,7 @@ namespace Welrano.Client.Jms.Impl.Parser
 					}
 					else
 					{
-						l2 = (long)v2;
+						l2 = System.Convert.ToInt64(v2);
 					}
 					if (op == GE)
 					{
