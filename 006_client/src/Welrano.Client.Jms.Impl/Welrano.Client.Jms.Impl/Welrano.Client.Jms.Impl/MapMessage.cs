@@ -327,14 +327,14 @@ namespace Welrano.Client.Jms.Impl
 					System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
 					System.Globalization.NumberFormatInfo nf = ci.NumberFormat;
 					nf.NumberDecimalDigits = 1;
-					ret = ((double) val).ToString("N", nf);
+					ret = ((double) val).ToString("R", nf);
 				}
 				else if (val is float)
 				{
 					System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo("en-US");
 					System.Globalization.NumberFormatInfo nf = ci.NumberFormat;
 					nf.NumberDecimalDigits = 1;
-					ret = ((float) val).ToString("N", nf);
+					ret = ((float) val).ToString("R", nf);
 				}
 				else if (val is int)
 					ret = System.Convert.ToString((int) val);
