@@ -572,7 +572,10 @@ namespace Welrano.Client.Jms.Impl
 				{
 					while (!m_deliveryStarted[0] && !isClosing()) 
 					{
-						System.Threading.Monitor.Wait (m_deliveryStarted, (int)timeout);
+						if (!System.Threading.Monitor.Wait (m_deliveryStarted, (int)timeout))
+						{
+							return null;
+						}
 					}
 				}
 				catch (System.Threading.ThreadInterruptedException e)
@@ -923,8 +926,9 @@ namespace Welrano.Client.Jms.Impl
 						throw new Exception("failed to acknowledge the message");
 					}
 				}
-				catch (System.Exception)
+				catch (System.Exception ex)
 				{
+					throw JMSExceptionUtil.createJMSException(ex);
 				}
 			}
 		}
@@ -981,6 +985,8 @@ namespace Welrano.Client.Jms.Impl
 				}
 				else if (subject.EndsWith(".queueNotEmpty"))
 				{
+					thisQueueReceiver.m_brokerQueueEmpty = false;
+
 					lock (thisQueueReceiver.m_mutex)
 					{
 						thisQueueReceiver.m_requestPending = false;
@@ -1015,8 +1021,9 @@ namespace Welrano.Client.Jms.Impl
 				// re-open QueueReceiver
 				try
 				{
-					m_receiver.sendOpenReceiverRequestAndThrowJMSException (
-						m_receiver.m_selectorString);
+					m_receiver.sendOpenReceiverRequest (
+						m_receiver.m_selectorString,
+						DestUtil.getDestinationName(m_receiver.m_jqueue));
 
 					// re-request on delivery-active application only
 					if (m_receiver.m_deliveryStarted[0])
