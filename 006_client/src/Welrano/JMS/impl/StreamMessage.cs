@@ -162,6 +162,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= sLen + 4;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -232,6 +233,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= sLen + 4;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -260,6 +262,7 @@ namespace Welrano.Client.Jms.Impl
 					int len = readIntInternal();
 					int length = len < readValue.Length ? len : readValue.Length;
 					int r = read(readValue, 0, length);
+					m_readCounter += len - length;
 					return r;
 				case TYPE_NULL:
 					clearType();
@@ -356,6 +359,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= sLen + 4;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -614,6 +618,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= sLen + 4;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -698,6 +703,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= sLen + 4;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -763,6 +769,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= utflen + INT_SIZE;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
@@ -829,6 +836,7 @@ namespace Welrano.Client.Jms.Impl
 					catch (System.Exception e)
 					{
 						m_readCounter -= utflen + INT_SIZE;
+						m_type = TYPE_STRING;
 						throw JMSExceptionUtil.createJMSException(e);
 					}
 					clearType();
