@@ -199,8 +199,9 @@ namespace Welrano.Client.Jms.Impl
                     throw new Exception("Request new connection ID failed");
                 }
 		    }
-		    catch(Exception)
+		    catch(Exception x)
 		    {
+			    throw JMSExceptionUtil.createJMSException( x );
 			}
 		}	
 	    public long getBrokerID()
