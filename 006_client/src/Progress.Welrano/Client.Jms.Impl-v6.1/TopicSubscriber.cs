@@ -197,6 +197,7 @@ namespace Welrano.Client.Jms.Impl
 
 		private void channelCleanup()
 		{
+			m_jsession.RemoveConsumer(this);
 			if (m_ioChannel != null)
 			{
 				m_jconnection.m_jioConnection.destroyChannel(m_ioChannel);

@@ -175,6 +175,8 @@ namespace Welrano.Client.Jms.Impl
 			string topicName = DestUtil.getDestinationName(m_jtopic);
 
 			m_isSelectorAtBroker = jconnection.isSelectorAtBroker();
+			bool registered = false;
+			bool constructed = false;
 
 			try
 			{
@@ -299,6 +301,7 @@ namespace Welrano.Client.Jms.Impl
 				}
 
 				jsession.AddDurableSubscriber(name, this);
+				registered = true;
 
 				m_ioChannelMgramPreEnqueueListener = new MessageConsumer.MessageConsumerPreEnqueueListener(m_jsession, this, m_ioChannel);
 				m_ioChannel.setMgramPreEnqueueListener(m_ioChannelMgramPreEnqueueListener);
@@ -317,6 +320,7 @@ namespace Welrano.Client.Jms.Impl
 				{
 					start();
 				}
+				constructed = true;
 			}
 			catch (SonicSystem.EInvalidSubjectSyntax e)
 			{
@@ -399,6 +403,23 @@ namespace Welrano.Client.Jms.Impl
 			{
 				handleException(e);
 			}
+			finally
+			{
+				if (!constructed)
+				{
+					try
+					{
+						if (registered)
+						{
+							jsession.RemoveDurableSubscriber(name);
+						}
+						cleanupChannel();
+					}
+					catch (Exception)
+					{
+					}
+				}
+			}
 		}
 
 
@@ -441,6 +462,7 @@ namespace Welrano.Client.Jms.Impl
 			if (m_ioChannel != null)
 			{
 				m_jconnection.m_jioConnection.destroyChannel(m_ioChannel);
+				m_ioChannel = null;
 			}
 		}
 
