@@ -173,7 +173,7 @@ namespace Welrano.Client.Jms.Impl
 					clientConnectParms.setResumeSocketId(m_connection.m_ioChannel.m_brokerConnection.getSocketId());
 
 					// The resume API requires an extra connection property
-					m_props.Add(IIOBrokerConnectionProperties.IS_RECOVERING, true); 
+					m_props[IIOBrokerConnectionProperties.IS_RECOVERING] = true; 
 
 					// we will use the appid associated with 
 					// the recovery connection. 
