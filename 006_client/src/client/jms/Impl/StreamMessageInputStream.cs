@@ -98,10 +98,12 @@ namespace Welrano.Client.Jms.Impl
                     
                     case TYPE_NULL :
                         clearType();
-                        return 0;
+                        clearInBytes();
+                        return -1;
                     
                     
                     default :
+                        clearInBytes();
                         throw new Welrano.Jms.MessageFormatException("");
                     
                     
