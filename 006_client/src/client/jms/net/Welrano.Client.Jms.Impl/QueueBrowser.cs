@@ -133,7 +133,11 @@ namespace Welrano.Client.Jms.Impl
                 sendGetRequest();
             }
             
-            catch (SonicSystem.ESecurityPolicyViolation){}
+            catch (SonicSystem.ESecurityPolicyViolation e0)
+            {
+                cleanupChannel();
+                throw JMSExceptionUtil.createJMSSecurityException(e0);
+            }
             catch (SonicSystem.EParameterIsNull e)
             {
                 cleanupChannel();
@@ -159,6 +163,11 @@ namespace Welrano.Client.Jms.Impl
                 cleanupChannel();
                 throw JMSExceptionUtil.createJMSException(e5);
             }
+            catch (Welrano.Jms.JMSException)
+            {
+                cleanupChannel();
+                throw;
+            }
         }
 
 
@@ -167,6 +176,7 @@ namespace Welrano.Client.Jms.Impl
         /// </summary>
         private void cleanupChannel()
         {
+            m_jsession.RemoveQueueBrowser(this);
             if (m_ioChannel != null)
             {
                 ((JIOConnection)m_jconnection.m_jioConnection).destroyChannel(m_ioChannel);
