@@ -104,7 +104,6 @@ namespace Welrano.Client.Jms.IO
                     String tmp = "CONNECTION_PART_RESUMABLE FOR = " + resCh.getAppId();
                     throw new EConnectionNotResumable("CONNECTION_UNRESUMABLE", new EBrokerStateDiscarded(tmp));
                 }
-                break;
             }
         } //processConnectionSyncMgram()
 
