@@ -303,7 +303,7 @@ namespace Welrano.Client.Jms.Impl
 			if (m_msgConstructedFromMgram)
 			{
 				id = m_mgram.getSidebandData().getCorrelationID();
-				m_jmsCorrelationIDAsBytes = System.Text.Encoding.Default.GetBytes(id);
+				m_jmsCorrelationIDAsBytes = id == null ? null : System.Text.Encoding.Default.GetBytes(id);
 			}
 			return m_jmsCorrelationIDAsBytes;
 		}
@@ -314,6 +314,7 @@ namespace Welrano.Client.Jms.Impl
 		public void setJMSCorrelationIDAsBytes(byte[] correlationIDBytes)
 		{
 			m_jmsCorrelationIDAsBytes = correlationIDBytes;
+			m_jmsCorrelationID = correlationIDBytes == null ? null : System.Text.Encoding.Default.GetString(correlationIDBytes);
 		}
 
 		/// <summary>
@@ -1058,7 +1059,7 @@ namespace Welrano.Client.Jms.Impl
 
 		public void acknowledgeAndForward(Welrano.Jms.Destination destination, int deliveryMode, int priority, long timeToLive)
 		{
-			long expiration = timeToLive > 0 ? (System.DateTime.Now.Ticks - 621355968000000000) / 10000 + timeToLive : 0; //in Java: System.currentTimeMillis()
+			long expiration = timeToLive > 0 ? (System.DateTime.UtcNow.Ticks - 621355968000000000) / 10000 + timeToLive : 0; //in Java: System.currentTimeMillis()
 			acknowledgeAndForwardInternal(destination, deliveryMode, priority, expiration);
 		}
 
