@@ -299,7 +299,9 @@ namespace Welrano.Client.Jms.IO {
 				trace.writeln("Connection failure - " + connectException.Message, SysConfig.TRACE_LEVEL_ERROR);
 				
 				lock (this) {
-					closeLwcConnection();
+					if (!(connectException is EAlreadyConnected)) {
+						closeLwcConnection();
+					}
 				}
 				
 				if (connectException is Welrano.Client.IO.EIOIOException) {
