@@ -40,7 +40,7 @@ namespace Welrano.Client.Jms.Impl.Ext
 		    ((MapMessage)message).convertToMgram(mgram);
 		    else if(message is Welrano.Jms.Ext.XMLMessage)
 		    ((XMLMessage)message).convertToMgram(mgram);
-		    if(message is TextMessage)
+		    else if(message is TextMessage)
 		    ((TextMessage)message).convertToMgram(mgram);
 		    else if(message is Welrano.Jms.Ext.MultipartMessage)
 		    ((MultipartMessage)message).convertToMgram(mgram);
