@@ -163,6 +163,7 @@ namespace Welrano.Client.Jms.Impl.Ext
 				throw new Welrano.Jms.MessageNotWriteableException("");
 
 			m_contentObj = obj;
+			m_contentBytes = null;
 			//Reset the header x type based on the object
 			if (obj is String)
 			{
@@ -297,6 +298,7 @@ namespace Welrano.Client.Jms.Impl.Ext
 				dataout.WriteInt((int) m_mstream.Length);
 				byte[] buffer = m_mstream.GetBuffer();
 				dataout.Write(buffer, 0, (int) m_mstream.Length);
+				return;
 			}
 
 			try
@@ -336,6 +338,8 @@ namespace Welrano.Client.Jms.Impl.Ext
                             dataout.WriteInt(buf.Length);
 							dataout.Write(buf);
 						}
+						else
+							dataout.WriteInt(0);
 						break;
 					
 					default :
