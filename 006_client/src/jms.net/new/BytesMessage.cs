@@ -663,6 +663,11 @@ namespace Welrano.Client.Jms.Impl
 		
 		private int read(byte[] b, int offset, int len)
 		{
+			if (m_readCounter >= m_count)
+			{
+				return -1;
+			}
+			
 			int count = readAt(m_readCounter, b, offset, len);
 			
 			m_readCounter += count;
