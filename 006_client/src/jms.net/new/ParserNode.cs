@@ -150,7 +150,7 @@ namespace Welrano.Client.Jms.Impl.Parser
             
 			String input = m_token.getText();
 			input.Trim();
-			setValue((System.Double) Double.Parse(input));
+			setValue((System.Double) Double.Parse(input, System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
     
