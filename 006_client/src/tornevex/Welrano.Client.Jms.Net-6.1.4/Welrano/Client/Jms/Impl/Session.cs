@@ -1165,11 +1165,11 @@ namespace Welrano.Client.Jms.Impl
 					case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;
@@ -1236,6 +1236,7 @@ namespace Welrano.Client.Jms.Impl
 			try
 			{
 				if (m_deliveryMode == SESSION_DELIVERYMODE_ASYNC &&
+				m_sessionDeliveryThread != null &&
 				m_sessionDeliveryThread.m_thread == Thread.CurrentThread)
 				{
 					deliveredMsg = null;
@@ -1483,6 +1484,7 @@ namespace Welrano.Client.Jms.Impl
 					SonicSystem.prAccessor.getString("TRANSACTED"));
 
 			if (m_deliveryMode == SESSION_DELIVERYMODE_ASYNC &&
+				m_sessionDeliveryThread != null &&
 				m_sessionDeliveryThread.m_thread == Thread.CurrentThread &&
 			    m_acknowledgeMode != (int)AckMode.CLIENT_ACKNOWLEDGE &&
 			    m_acknowledgeMode != (int)AckMode.WELRANO_CLIENT_ACKNOWLEDGE)
@@ -2210,8 +2212,9 @@ namespace Welrano.Client.Jms.Impl
 				m_theSessiontid = newTID;
 				m_connection.AddSession(m_theSessiontid, this);
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
+				throw JMSExceptionUtil.createJMSException(e);
 			}
 		}
 
@@ -2290,11 +2293,11 @@ namespace Welrano.Client.Jms.Impl
 				case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;
@@ -2829,10 +2832,16 @@ namespace Welrano.Client.Jms.Impl
 					case TXN_XA_NO_XID:
 						throw new EXAThereIsNoXidException(xid.ToString());
 
-					case TXN_SUCCESS:
 					case TXN_ACC_VIOL:
+						throw new ETransactionFailure(158, ERRMSG_TXN_ACC_VIOL);
+
+					case TXN_SUCCESS:
 						break;
 				}
+			}
+			catch (EGeneralException egE)
+			{
+				throw egE;
 			}
 			catch (System.Exception)
 			{
@@ -2898,11 +2907,11 @@ namespace Welrano.Client.Jms.Impl
 				case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;
@@ -3050,6 +3059,7 @@ namespace Welrano.Client.Jms.Impl
 		{
 			// dont add ack to worker q if deliveredMsg already acked
 			if ((m_deliveryMode == SESSION_DELIVERYMODE_ASYNC &&
+				m_sessionDeliveryThread != null &&
 				m_sessionDeliveryThread.m_thread == Thread.CurrentThread) ||
 				(m_deliveryMode == SESSION_DELIVERYMODE_ASYNC &&
 				getCreatedFromXASession()))
