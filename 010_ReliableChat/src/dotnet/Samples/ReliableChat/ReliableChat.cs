@@ -76,6 +76,17 @@ public class ReliableChat : MessageListener, ExceptionListener
         catch (JMSException jmse)
         {
           Console.Error.WriteLine("Failed to connect to broker - " + m_broker + " : " + jmse.Message);
+          if (connect != null)
+          {
+            try
+            {
+              connect.close();
+            }
+            catch (JMSException)
+            {
+            }
+            connect = null;
+          }
           Console.Out.WriteLine("Pausing " + CONNECTION_RETRY_PERIOD / 1000 + " seconds before retry.");
           try
           {
@@ -174,13 +185,20 @@ public class ReliableChat : MessageListener, ExceptionListener
         }
         else if (userinput.Length > 0)
         {
-          TextMessage textMessage = pubSession.createTextMessage();
+          try
+          {
+            TextMessage textMessage = pubSession.createTextMessage();
 
-          // Set the payload of the message.
-          textMessage.setText(username + ": " + userinput);
+            // Set the payload of the message.
+            textMessage.setText(username + ": " + userinput);
 
-          // Publish the message and set the message delivery mode to persistent
-          publisher.send(textMessage, DeliveryMode.PERSISTENT, DefaultMessageProperties.DEFAULT_PRIORITY, MESSAGE_LIFESPAN);
+            // Publish the message and set the message delivery mode to persistent
+            publisher.send(textMessage, DeliveryMode.PERSISTENT, DefaultMessageProperties.DEFAULT_PRIORITY, MESSAGE_LIFESPAN);
+          }
+          catch (JMSException jmse)
+          {
+            Console.Error.WriteLine("Failed to send message to broker : " + jmse.Message);
+          }
         }
       }
     }
