@@ -1479,9 +1479,9 @@ namespace mirador.garnovex.message.generator
 			this.cb_ListenQueue.Anchor = AnchorStyles.Top | AnchorStyles.Right;
 			this.cb_ListenQueue.AutoSize = true;
 			this.cb_ListenQueue.CheckAlign = System.Drawing.ContentAlignment.BottomRight;
-			this.cb_ListenQueue.Checked = Properties.Settings.Default.Queue;
+			this.cb_ListenQueue.Checked = Properties.Settings.Default.ListenQueue;
 			this.cb_ListenQueue.CheckState = System.Windows.Forms.CheckState.Checked;
-			this.cb_ListenQueue.DataBindings.Add(new System.Windows.Forms.Binding("Checked", Properties.Settings.Default, "Queue", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
+			this.cb_ListenQueue.DataBindings.Add(new System.Windows.Forms.Binding("Checked", Properties.Settings.Default, "ListenQueue", true, System.Windows.Forms.DataSourceUpdateMode.OnPropertyChanged));
 			this.cb_ListenQueue.Location = new System.Drawing.Point(379, 64);
 			this.cb_ListenQueue.Name = "cb_ListenQueue";
 			this.cb_ListenQueue.Size = new System.Drawing.Size(64, 17);

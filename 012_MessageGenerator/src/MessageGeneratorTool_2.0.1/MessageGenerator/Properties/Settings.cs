@@ -52,6 +52,9 @@ namespace mirador.garnovex.message.generator.Properties
 		[UserScopedSetting, DefaultSettingValue(@"True")]
 		public bool Queue { get { return (bool)this["Queue"]; } set { this["Queue"] = value; } }
 
+		[UserScopedSetting, DefaultSettingValue(@"True")]
+		public bool ListenQueue { get { return (bool)this["ListenQueue"]; } set { this["ListenQueue"] = value; } }
+
 		[UserScopedSetting, DefaultSettingValue(@"")]
 		public string DefaultFileName { get { return (string)this["DefaultFileName"]; } set { this["DefaultFileName"] = value; } }
 
