@@ -44,6 +44,9 @@ namespace Welrano.Client.Tests
 				Topic topic = session.createTopic("Bodies");
 				MessageConsumer consumer = session.createConsumer(topic);
 				MessageProducer producer = session.createProducer(topic);
+				System.Threading.Tasks.Task<Message> early = System.Threading.Tasks.Task.Run(() => consumer.receive(200));
+				Assert.True(early.Wait(10000));
+				Assert.Null(early.Result);
 				connection.start();
 
 				BytesMessage bytes = session.createBytesMessage();
@@ -61,6 +64,11 @@ namespace Welrano.Client.Tests
 				part.getHeader().setHeaderField("X-Note", "n1");
 				multi.addPart(part);
 				multi.addPart(multi.createMessagePart(session.createTextMessage("inner")));
+				BytesMessage innerBytes = session.createBytesMessage();
+				innerBytes.writeInt(9);
+				innerBytes.setIntProperty("n", 7);
+				innerBytes.setLongProperty("l", 5L);
+				multi.addPart(multi.createMessagePart(innerBytes));
 
 				Message[] sent = { bytes, stream, obj, xml, multi };
 				for (int i = 0; i < sent.Length; i++)
@@ -87,6 +95,7 @@ namespace Welrano.Client.Tests
 				BytesMessage b = (BytesMessage) received[0];
 				Assert.Equal(7, b.readInt());
 				Assert.Equal("seven", b.readUTF());
+				Assert.Equal(-1, b.readBytes(new byte[4]));
 				StreamMessage s = (StreamMessage) received[1];
 				Assert.Equal("s", s.readString());
 				Assert.Equal(2.5, s.readDouble());
@@ -96,11 +105,15 @@ namespace Welrano.Client.Tests
 				Assert.Equal(4, p.y);
 				Assert.Equal("text", ((XMLMessage) received[3]).getDocument().DocumentElement.InnerText);
 				MultipartMessage m = (MultipartMessage) received[4];
-				Assert.Equal(2, m.getPartCount());
+				Assert.Equal(3, m.getPartCount());
 				Assert.Equal("plain part", m.getPart("p1").getContent());
 				Assert.Equal("text/plain", m.getPart(0).getHeader().getContentType());
 				Assert.Equal("n1", m.getPart(0).getHeader().getHeaderField("X-Note"));
 				Assert.Equal("inner", ((TextMessage) m.getMessageFromPart(1)).getText());
+				BytesMessage partBytes = (BytesMessage) m.getMessageFromPart(2);
+				Assert.Equal(7, partBytes.getIntProperty("n"));
+				Assert.Equal(5L, partBytes.getLongProperty("l"));
+				Assert.Equal(9, partBytes.readInt());
 				connection.close();
 			}
 		}

@@ -29,6 +29,8 @@ namespace Welrano.Client.Tests
 		[InlineData("size > 11 AND w < 3 AND w > 2", true)]
 		[InlineData("size = 12.0 AND w = 2.5", true)]
 		[InlineData("color LIKE 'e%' OR color LIKE '_e'", false)]
+		[InlineData("missing < 3 OR missing <= 3 OR color LIKE 'r.d'", false)]
+		[InlineData("-size < 0 AND -w < 0", true)]
 		public void numbersCompareAcrossTypesAndPatternsMatchWholeValues(string selector, bool expected)
 		{
 			Welrano.Client.Jms.Impl.TextMessage m = new Welrano.Client.Jms.Impl.TextMessage("hello");
