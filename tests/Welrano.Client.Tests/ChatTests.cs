@@ -14,8 +14,8 @@ namespace Welrano.Client.Tests
 		/// <summary>Two Chats with the broker at url: each prints the other's line.</summary>
 		internal static void chat(RunningProgram broker, string url)
 		{
-			using (RunningProgram alice = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", url))
-			using (RunningProgram bob = new RunningProgram("003_CSharp/Chat.csproj", "-u", "bob", "-b", url))
+			using (RunningProgram alice = new RunningProgram("Samples/Chat/Chat.csproj", "-u", "alice", "-b", url))
+			using (RunningProgram bob = new RunningProgram("Samples/Chat/Chat.csproj", "-u", "bob", "-b", url))
 			{
 				alice.waitFor("Press Enter with no text to exit.");
 				bob.waitFor("Press Enter with no text to exit.");
@@ -32,7 +32,7 @@ namespace Welrano.Client.Tests
 		[Fact]
 		public void chatReportsABrokerThatIsNotThere()
 		{
-			using (RunningProgram chat = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:1"))
+			using (RunningProgram chat = new RunningProgram("Samples/Chat/Chat.csproj", "-u", "alice", "-b", "localhost:1"))
 			{
 				chat.waitFor("Failed to setup connection to broker - localhost:1");
 				chat.closeInput();

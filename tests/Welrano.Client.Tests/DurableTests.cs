@@ -18,8 +18,8 @@ namespace Welrano.Client.Tests
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
 			{
-				using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port))
-				using (RunningProgram bob = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "bob", "-b", "localhost:" + port))
+				using (RunningProgram alice = new RunningProgram("Samples/ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port))
+				using (RunningProgram bob = new RunningProgram("Samples/ReliableChat/ReliableChat.csproj", "-u", "bob", "-b", "localhost:" + port))
 				{
 					alice.waitFor(READY);
 					bob.waitFor(READY);
@@ -36,7 +36,7 @@ namespace Welrano.Client.Tests
 				producer.send(session.createTextMessage("bob: while away"), DeliveryMode.PERSISTENT, 4, 0);
 				producer.send(session.createTextMessage("bob: still away"), DeliveryMode.PERSISTENT, 4, 0);
 				connection.close();
-				using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
+				using (RunningProgram alice = new RunningProgram("Samples/ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
 				{
 					alice.waitFor("[ MESSAGE RECEIVED ] bob: still away");
 					Assert.Contains("[ MESSAGE RECEIVED ] bob: while away", alice.getOutput());
@@ -52,7 +52,7 @@ namespace Welrano.Client.Tests
 		public void reliableChatConnectsAgainToABrokerThatCameBack()
 		{
 			RunningProgram broker = RunningProgram.startBroker(out int port);
-			using (RunningProgram alice = new RunningProgram("010_ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
+			using (RunningProgram alice = new RunningProgram("Samples/ReliableChat/ReliableChat.csproj", "-u", "alice", "-b", "localhost:" + port, "-ft", "true"))
 			{
 				try
 				{
@@ -79,9 +79,9 @@ namespace Welrano.Client.Tests
 		public void sharedSubscriptionsSplitTheMessages()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram first = new RunningProgram("011_part/SharedSubscriptions.csproj", "-b", "localhost:" + port))
-			using (RunningProgram second = new RunningProgram("011_part/SharedSubscriptions.csproj", "-b", "localhost:" + port))
-			using (RunningProgram chat = new RunningProgram("003_CSharp/Chat.csproj", "-u", "alice", "-b", "localhost:" + port, "-t", "jms.samples.chat", "-s", "jms.samples.chat"))
+			using (RunningProgram first = new RunningProgram("Samples/SharedSubscriptions/SharedSubscriptions.csproj", "-b", "localhost:" + port))
+			using (RunningProgram second = new RunningProgram("Samples/SharedSubscriptions/SharedSubscriptions.csproj", "-b", "localhost:" + port))
+			using (RunningProgram chat = new RunningProgram("Samples/Chat/Chat.csproj", "-u", "alice", "-b", "localhost:" + port, "-t", "jms.samples.chat", "-s", "jms.samples.chat"))
 			{
 				first.waitFor("To exit");
 				second.waitFor("To exit");

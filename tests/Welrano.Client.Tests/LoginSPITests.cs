@@ -14,7 +14,7 @@ namespace Welrano.Client.Tests
 			{
 				Welrano.Jms.Cf.Impl.ConnectionFactory factory = new Welrano.Jms.Cf.Impl.ConnectionFactory("localhost:" + port);
 				factory.setLoginSPI("Welrano.Samples.AdvancedSecurity.LoginSpiImpl");
-				factory.setLoginSPILibrary(RunningProgram.assemblyOf("007_src/LoginSPI.csproj", "netstandard2.0"));
+				factory.setLoginSPILibrary(RunningProgram.assemblyOf("Samples/AdvancedSecurity/LoginSPI.csproj", "netstandard2.0"));
 				TextWriter console = Console.Out;
 				StringWriter printed = new StringWriter();
 				Console.SetOut(printed);

@@ -9,8 +9,8 @@ namespace Welrano.Client.Tests
 		public void twoMapTalksExchangeLinesThroughQueues()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram alice = new RunningProgram("008_Tests/MapTalk.csproj", "-u", "alice", "-qs", "SampleQ1", "-qr", "SampleQ2", "-b", "localhost:" + port))
-			using (RunningProgram bob = new RunningProgram("008_Tests/MapTalk.csproj", "-u", "bob", "-qs", "SampleQ2", "-qr", "SampleQ1", "-b", "localhost:" + port))
+			using (RunningProgram alice = new RunningProgram("Samples/MapTalk/MapTalk.csproj", "-u", "alice", "-qs", "SampleQ1", "-qr", "SampleQ2", "-b", "localhost:" + port))
+			using (RunningProgram bob = new RunningProgram("Samples/MapTalk/MapTalk.csproj", "-u", "bob", "-qs", "SampleQ2", "-qr", "SampleQ1", "-b", "localhost:" + port))
 			{
 				alice.waitFor("Press Enter to send each message.");
 				bob.waitFor("Press Enter to send each message.");
@@ -27,7 +27,7 @@ namespace Welrano.Client.Tests
 		public void queueRoundTripTimesItsRoundTrips()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram roundTrip = new RunningProgram("009_utils/QueueRoundTrip.csproj", "-n", "20", "-b", "localhost:" + port))
+			using (RunningProgram roundTrip = new RunningProgram("Samples/QueueRoundTrip/QueueRoundTrip.csproj", "-n", "20", "-b", "localhost:" + port))
 			{
 				roundTrip.waitFor("Average Time per message:");
 				Assert.Contains("Time for 20 sends and receives:", roundTrip.getOutput());
@@ -39,7 +39,7 @@ namespace Welrano.Client.Tests
 		public void requestorPrintsTheReplySentToItsReplyTo()
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram requestor = new RunningProgram("015_QueueRequestor/Requestor.csproj", "-b", "localhost:" + port))
+			using (RunningProgram requestor = new RunningProgram("Samples/Requestor/Requestor.csproj", "-b", "localhost:" + port))
 			{
 				QueueConnection connection = new Welrano.Jms.Cf.Impl.QueueConnectionFactory("localhost:" + port).createQueueConnection("replier", "password");
 				QueueSession session = connection.createQueueSession(false, SessionMode.AUTO_ACKNOWLEDGE);

@@ -17,8 +17,8 @@ namespace Welrano.Client.Tests
 		{
 			string filler = prefix.Length > 0 ? new string('x', 60000) : "";
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
-			using (RunningProgram alice = new RunningProgram("014_TransactedChat/TransactedChat.csproj", "-u", "alice", "-b", "localhost:" + port))
-			using (RunningProgram bob = new RunningProgram("014_TransactedChat/TransactedChat.csproj", "-u", "bob", "-b", "localhost:" + port))
+			using (RunningProgram alice = new RunningProgram("Samples/TransactedChat/TransactedChat.csproj", "-u", "alice", "-b", "localhost:" + port))
+			using (RunningProgram bob = new RunningProgram("Samples/TransactedChat/TransactedChat.csproj", "-u", "bob", "-b", "localhost:" + port))
 			{
 				alice.waitFor(READY);
 				bob.waitFor(READY);
