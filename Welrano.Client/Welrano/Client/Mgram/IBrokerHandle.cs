@@ -213,7 +213,7 @@ namespace Welrano.Client.Mgram
 
         void serialize(System.IO.Stream os, bool tteTTLConvert);
 
-        void setTrackedSize(int value_Renamed);
+        void setTrackedSize(int value);
         int getTrackedSize();
         bool isTrackedSizeSet();
 

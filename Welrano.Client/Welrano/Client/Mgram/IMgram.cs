@@ -45,7 +45,7 @@ namespace Welrano.Client.Mgram
 
         int getMessagePad ();
 
-        void setSecurityAttribute (byte value_Renamed);
+        void setSecurityAttribute (byte value);
 
         void setMessageKey (byte[] key);
 
@@ -61,7 +61,7 @@ namespace Welrano.Client.Mgram
         /// <summary> Is value iSuccessor? </summary>
         /// <param name="value">Sets value in iSuccessor, true or false.
         /// </param>
-        void setSuccessor (bool value_Renamed);
+        void setSuccessor (bool value);
 
         int getMessageLength();
 
@@ -204,9 +204,9 @@ namespace Welrano.Client.Mgram
         /// </summary>
         /// <param name="value">True if set.
         /// </param>
-        void setJMSPersistent (bool value_Renamed);
+        void setJMSPersistent (bool value);
 
-        void setDiscardable (bool value_Renamed);
+        void setDiscardable (bool value);
 
         bool isDiscardable ();
 
@@ -218,7 +218,7 @@ namespace Welrano.Client.Mgram
         byte getPriority();
 
         /// <summary> Sets the message Priority.</summary>
-        void setPriority (byte value_Renamed);
+        void setPriority (byte value);
 
         bool hasSubject ();
 
@@ -342,7 +342,7 @@ namespace Welrano.Client.Mgram
 
         String getReplyToAddressString();
 
-        void setReplyToString(String value_Renamed);
+        void setReplyToString(String value);
 
         void setReply(IMgram nm);
 
@@ -383,11 +383,11 @@ namespace Welrano.Client.Mgram
 
         void writeMgramToStream(System.IO.Stream os, SecurityContext csc, ISecureOutputStream sos, IMessageProtection mp, bool tteTTLConvert);
 
-        void initMgramFromStream(System.IO.Stream is_Renamed);
+        void initMgramFromStream(System.IO.Stream inputStream);
 
-        void initMgramFromStream(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc);
+        void initMgramFromStream(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc);
 
-        void initMgramFromStreamNonSecure(sbyte version, System.IO.Stream is_Renamed, bool tteTTLConvert, StreamUtilCounter sc);
+        void initMgramFromStreamNonSecure(sbyte version, System.IO.Stream inputStream, bool tteTTLConvert, StreamUtilCounter sc);
 
         /// <summary> Writes the static portion of the mgram to the Stream(used for both secure and
         /// non-secure)

@@ -6,7 +6,7 @@ namespace Welrano.Client.Mgram
     {
         void initializeConverter(Hashtable properties);
 
-        IMgram createMgram(System.IO.Stream is_Renamed);
+        IMgram createMgram(System.IO.Stream inputStream);
 
         void deliver(IMgram m, System.IO.Stream os);
 
@@ -14,7 +14,7 @@ namespace Welrano.Client.Mgram
 
         void secureDeliver(IMgram m, SecurityContext csc, System.IO.Stream os);
 
-        IMgram createMgram (byte version, System.IO.Stream is_Renamed);
+        IMgram createMgram (byte version, System.IO.Stream inputStream);
 
         byte getVersion();
     }

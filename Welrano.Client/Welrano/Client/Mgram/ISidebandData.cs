@@ -55,7 +55,7 @@ namespace Welrano.Client.Mgram
 
         void writeToStream(System.IO.Stream os);
 
-        int readFromStream(System.IO.Stream is_Renamed);
+        int readFromStream(System.IO.Stream inputStream);
 
         void sync();
 

@@ -35,7 +35,7 @@ namespace Welrano.Client.Mgram
 
         bool startLog ();
 
-        void write2log (System.IO.Stream out_Renamed, long maxbytes);
+        void write2log (System.IO.Stream output, long maxbytes);
 
         void writeToStream (System.IO.Stream os, bool tteTTLConvert);
 

@@ -22,47 +22,47 @@ namespace Welrano.Client.Mgram
             m_applySizeLimit = applySizeLimit;
 		}
 
-		public short readShort(Stream is_Renamed)
+		public short readShort(Stream inputStream)
 		{
 			incrementCounter(sizeof(short));
-			return StreamUtil.readShort(is_Renamed);
+			return StreamUtil.readShort(inputStream);
 		}
 
-		public long readLong(Stream is_Renamed)
+		public long readLong(Stream inputStream)
 		{
 			incrementCounter(sizeof(long));
-			return StreamUtil.readLong(is_Renamed);
+			return StreamUtil.readLong(inputStream);
 		}
 
-		public long read6ByteLong(Stream is_Renamed)
+		public long read6ByteLong(Stream inputStream)
 		{
 			incrementCounter(6);
-			return StreamUtil.read6ByteLong(is_Renamed);
+			return StreamUtil.read6ByteLong(inputStream);
 		}
 
-		public int readInt(Stream is_Renamed)
+		public int readInt(Stream inputStream)
 		{
 			incrementCounter(sizeof(int));
-			return StreamUtil.readInt(is_Renamed);
+			return StreamUtil.readInt(inputStream);
 		}
 
-		public byte[] readUTFString(Stream is_Renamed)
+		public byte[] readUTFString(Stream inputStream)
 		{
-			byte[] temp = StreamUtil.readUTFString(is_Renamed);
+			byte[] temp = StreamUtil.readUTFString(inputStream);
 			incrementCounter(temp.Length);
 			return temp;
 		}
 
-		public void readBytes(Stream is_Renamed, byte[] target, int offset, int length)
+		public void readBytes(Stream inputStream, byte[] target, int offset, int length)
 		{
 			incrementCounter(length);
-			StreamUtil.readBytes(is_Renamed, target, offset, length);
+			StreamUtil.readBytes(inputStream, target, offset, length);
 		}
 
-		public byte readByte(Stream is_Renamed)
+		public byte readByte(Stream inputStream)
 		{
 			incrementCounter(sizeof(byte));
-			return StreamUtil.readByte(is_Renamed);
+			return StreamUtil.readByte(inputStream);
 		}
 
 		public void resetCounter()
@@ -70,10 +70,10 @@ namespace Welrano.Client.Mgram
 			m_count = 0;
 		}
 
-		public void skip(Stream is_Renamed, int len)
+		public void skip(Stream inputStream, int len)
 		{
 			incrementCounter(len);
-			StreamUtil.skip(is_Renamed, len);
+			StreamUtil.skip(inputStream, len);
 		}
 
 		public void incrementCounter(int value)

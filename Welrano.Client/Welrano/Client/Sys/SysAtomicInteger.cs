@@ -7,33 +7,33 @@ namespace Welrano.Client.Sys
 	/// </summary>
 	public sealed class SysAtomicInteger:SysAtomicVariable
 	{
-		public int value_Renamed = 0;
+		public int value = 0;
 		
-		private SysAtomicInteger(bool isThreaded, int value_Renamed):base(isThreaded)
+		private SysAtomicInteger(bool isThreaded, int value):base(isThreaded)
 		{
-			this.value_Renamed = value_Renamed;
+			this.value = value;
 		}
 		
-		public static SysAtomicInteger create(bool isThreaded, int value_Renamed)
+		public static SysAtomicInteger create(bool isThreaded, int value)
 		{
-			return new SysAtomicInteger(isThreaded, value_Renamed);
+			return new SysAtomicInteger(isThreaded, value);
 		}
 		
 		public SysAtomicInteger increment()
 		{
 			if (isThreaded == true)
-				System.Threading.Interlocked.Increment(ref value_Renamed);
+				System.Threading.Interlocked.Increment(ref value);
 			else
-				value_Renamed++;
+				value++;
 			return this;
 		}
 		
 		public SysAtomicInteger decrement()
 		{
 			if (isThreaded == true)
-				System.Threading.Interlocked.Decrement(ref value_Renamed);
+				System.Threading.Interlocked.Decrement(ref value);
 			else
-				value_Renamed--;
+				value--;
 			return this;
 		}
 	}

@@ -8,33 +8,33 @@ namespace Welrano.Client.Sys
 	
 	public sealed class SysAtomicLong:SysAtomicVariable
 	{
-		public long value_Renamed;
+		public long value;
 		
-		private SysAtomicLong(bool isThreaded, long value_Renamed):base(isThreaded)
+		private SysAtomicLong(bool isThreaded, long value):base(isThreaded)
 		{
-			this.value_Renamed = value_Renamed;
+			this.value = value;
 		}
 		
-		public static SysAtomicLong create(bool isThreaded, long value_Renamed)
+		public static SysAtomicLong create(bool isThreaded, long value)
 		{
-			return new SysAtomicLong(isThreaded, value_Renamed);
+			return new SysAtomicLong(isThreaded, value);
 		}
 		
 		public SysAtomicLong increment()
 		{
 			if (isThreaded == true)
-				System.Threading.Interlocked.Increment(ref value_Renamed);
+				System.Threading.Interlocked.Increment(ref value);
 			else
-				value_Renamed++;
+				value++;
 			return this;
 		}
 		
 		public SysAtomicLong decrement()
 		{
 			if (isThreaded == true)
-				System.Threading.Interlocked.Decrement(ref value_Renamed);
+				System.Threading.Interlocked.Decrement(ref value);
 			else
-				value_Renamed--;
+				value--;
 			return this;
 		}
 	}

@@ -27,14 +27,14 @@ namespace Welrano.Client.Sys
 
 		public static bool getConfigValue(String name, bool defaultValue)
 		{
-			String value_Renamed = getConfigValue(name);
-			return value_Renamed == null ? defaultValue : Boolean.Parse(value_Renamed);
+			String value = getConfigValue(name);
+			return value == null ? defaultValue : Boolean.Parse(value);
 		}
 
 		public static double getConfigValue(String name, double defaultValue)
 		{
-			String value_Renamed = getConfigValue(name);
-			return value_Renamed == null ? defaultValue : Double.Parse(value_Renamed, CultureInfo.InvariantCulture);
+			String value = getConfigValue(name);
+			return value == null ? defaultValue : Double.Parse(value, CultureInfo.InvariantCulture);
 		}
 
 		/// <summary> Settings shared by the objects of one package.</summary>
@@ -43,14 +43,14 @@ namespace Welrano.Client.Sys
 			public int traceLevel = TRACE_LEVEL_DEFAULT;
 			public int testMode;
 			public bool threaded;
-			public bool checked_Renamed;
+			public bool isChecked;
 
 			private PackageConfig(String packageName)
 			{
 				String mode = getConfigValue(SysConfigParams.PARAM_SYS_CONFIG_DEFAULT_TESTMODE);
 				testMode = mode == null ? TESTMODE_NONE : Int32.Parse(mode);
 				threaded = getConfigValue(packageName + ".Threaded", false);
-				checked_Renamed = getConfigValue(packageName + ".Checked", false);
+				isChecked = getConfigValue(packageName + ".Checked", false);
 			}
 
 			public static PackageConfig create(String packageName)

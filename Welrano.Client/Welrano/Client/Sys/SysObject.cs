@@ -11,7 +11,7 @@ namespace Welrano.Client.Sys
 	public abstract class SysObject
 	{
 		protected SysTrace trace;
-		protected bool checked_Renamed;
+		protected bool isChecked;
 		protected bool q;
 		protected int traceLevel;
 		protected int testMode;
@@ -22,7 +22,7 @@ namespace Welrano.Client.Sys
 		/// </param>
 		protected SysObject(SysConfig.PackageConfig config)
 		{
-			checked_Renamed = (config != null) ? config.checked_Renamed:false;
+			isChecked = (config != null) ? config.isChecked:false;
 			q = (config != null) ? config.threaded:false;
 			traceLevel = (config != null) ? config.traceLevel:SysConfig.TRACE_LEVEL_DEFAULT;
 			testMode = (config != null) ? config.testMode:SysConfig.TESTMODE_NONE;

@@ -54,13 +54,13 @@ namespace Welrano.Client.Sys
 		/// </returns>
 		public static int getLevelFromConfigParam(System.String configParamName)
 		{
-			System.String value_Renamed = SysConfig.getConfigValue(configParamName);
+			System.String value = SysConfig.getConfigValue(configParamName);
 			
 			int level = SysConfig.TRACE_LEVEL_DEFAULT;
 			
-			if (value_Renamed != null)
+			if (value != null)
 			{
-				switch (System.Int32.Parse(value_Renamed))
+				switch (System.Int32.Parse(value))
 				{
 					
 					case 1: 

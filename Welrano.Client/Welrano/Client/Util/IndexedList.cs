@@ -223,11 +223,11 @@ namespace Welrano.Client.Util
 		/// <summary> Returns a node from the list based on its associated key</summary>
 		/// <param name="key">the index of the list node to be returned.
 		/// </param>
-		public virtual System.Object get_Renamed(long key)
+		public virtual System.Object get(long key)
 		{
 			lock(this)
 			{
-				ListNode node = (ListNode) m_index.get_Renamed(key);
+				ListNode node = (ListNode) m_index.get(key);
 				return (node == null)?null:node.obj;
 			}
 		}
@@ -235,22 +235,22 @@ namespace Welrano.Client.Util
 		/// <summary> Returns a node from the list based on its associated key</summary>
 		/// <param name="key">the index of the list node to be returned.
 		/// </param>
-		public virtual System.Object get_Renamed(int key)
+		public virtual System.Object get(int key)
 		{
 			lock(this)
 			{
-				return get_Renamed((long) key);
+				return get((long) key);
 			}
 		}
 		
 		/// <summary> Returns a node from the list based on its associated key</summary>
 		/// <param name="key">the index of the list node to be returned.
 		/// </param>
-		public virtual System.Object get_Renamed(System.Object key)
+		public virtual System.Object get(System.Object key)
 		{
 			lock(this)
 			{
-				ListNode node = (ListNode) m_index.get_Renamed(key);
+				ListNode node = (ListNode) m_index.get(key);
 				return (node == null)?null:node.obj;
 			}
 		}

@@ -150,7 +150,7 @@ namespace Welrano.Client.Util
 	    /// </returns>
 	    public virtual bool containsKey(long key)
 	    {
-	        return (get_Renamed(key) != null);
+	        return (get(key) != null);
 	    }
 
 	    /// <summary> Checks if the given key exists in this hashtable.</summary>
@@ -209,7 +209,7 @@ namespace Welrano.Client.Util
 	    /// </param>
 	    /// <returns> the element if the key exists, null otherwise
 	    /// </returns>
-	    public virtual System.Object get_Renamed(long key)
+	    public virtual System.Object get(long key)
 		{
 			lock(this)
 			{
@@ -233,9 +233,9 @@ namespace Welrano.Client.Util
 	    /// </param>
 	    /// <returns> the element if the key exists, null otherwise
 	    /// </returns>
-	    public virtual System.Object get_Renamed(int key)
+	    public virtual System.Object get(int key)
 		{
-			return get_Renamed((long) key);
+			return get((long) key);
 		}
 
 	    /// <summary> Returns the element for the corresponding key.
@@ -245,9 +245,9 @@ namespace Welrano.Client.Util
 	    /// </param>
 	    /// <returns> the element if the key exists, null otherwise
 	    /// </returns>
-	    public System.Object get_Renamed(System.Object key)
+	    public System.Object get(System.Object key)
 		{
-			return get_Renamed(key.GetHashCode());
+			return get(key.GetHashCode());
 		}
 
 	    /// <summary> Determines if the size of the hashtable is zero.</summary>

@@ -660,31 +660,31 @@ namespace Welrano.Client.Util {
 
 	public class EnumList : ISizedEnumeration
 	{
-		LongHashTable enum_Renamed;
+		LongHashTable table;
 		ListItem ptr;
 		int count;
-		int size_Renamed_Field;
+		int m_size;
 		int index;
 		bool keys;
 		
 		public EnumList(LongHashTable ht, bool returnKeys)
 		{
-			enum_Renamed = ht;
-			size_Renamed_Field = enum_Renamed.Count;
+			table = ht;
+			m_size = table.Count;
 			keys = returnKeys;
 			index = count = 0;
-			if ((ptr = enum_Renamed.HTab[index]) == null)
+			if ((ptr = table.HTab[index]) == null)
 				ptr = advance(ptr);
 		}
 		
 		public virtual int size()
 		{
-			return size_Renamed_Field;
+			return m_size;
 		}
 		
 		public bool hasMoreElements()
 		{
-			return (count < size_Renamed_Field);
+			return (count < m_size);
 		}
 		
 		public Object nextElement()
@@ -702,12 +702,12 @@ namespace Welrano.Client.Util {
 		{
 			do
 			{
-				if ((index + 1) < enum_Renamed.m_capacity)
+				if ((index + 1) < table.m_capacity)
 					index++;
 				else
 					return null;
 			}
-			while ((p= enum_Renamed.HTab[index]) == null);
+			while ((p= table.HTab[index]) == null);
 			return p;
 		}
 

@@ -182,71 +182,71 @@ namespace Welrano.Client.Xa
 			return length;
 		}
 	
-		public  virtual void  writebody(Stream out_Renamed)
+		public  virtual void  writebody(Stream output)
 		{
-			StreamUtil.writeInt(m_formatID, out_Renamed);
-			StreamUtil.writeInt(m_gtridLength, out_Renamed);
-			out_Renamed.Write(getGlobalTransactionId(), 0, m_gtridLength);
-			StreamUtil.writeInt(m_bqualLength, out_Renamed);
-			out_Renamed.Write(getBranchQualifier(), 0, m_bqualLength);
+			StreamUtil.writeInt(m_formatID, output);
+			StreamUtil.writeInt(m_gtridLength, output);
+			output.Write(getGlobalTransactionId(), 0, m_gtridLength);
+			StreamUtil.writeInt(m_bqualLength, output);
+			output.Write(getBranchQualifier(), 0, m_bqualLength);
 		}
 	
-		public  virtual void  writebody(ISonicDataOutput out_Renamed)
+		public  virtual void  writebody(ISonicDataOutput output)
 		{
-			out_Renamed.WriteInt(m_formatID);
-			out_Renamed.WriteInt(m_gtridLength);
-			out_Renamed.Write(getGlobalTransactionId(), 0, m_gtridLength);
-			out_Renamed.WriteInt(m_bqualLength);
-			out_Renamed.Write(getBranchQualifier(), 0, m_bqualLength);
+			output.WriteInt(m_formatID);
+			output.WriteInt(m_gtridLength);
+			output.Write(getGlobalTransactionId(), 0, m_gtridLength);
+			output.WriteInt(m_bqualLength);
+			output.Write(getBranchQualifier(), 0, m_bqualLength);
 		}
 	
-		public  virtual int writebody(byte[] out_Renamed, int off)
+		public  virtual int writebody(byte[] output, int off)
 		{
-			ArrayUtil.writeInt(out_Renamed, off, m_formatID); off += 4;
-			ArrayUtil.writeInt(out_Renamed, off, m_gtridLength); off += 4;
-			Array.Copy(getGlobalTransactionId(), 0, out_Renamed, off, m_gtridLength); off += m_gtridLength;
-			ArrayUtil.writeInt(out_Renamed, off, m_bqualLength); off += 4;
-			Array.Copy(getBranchQualifier(), 0, out_Renamed, off, m_bqualLength); off += m_bqualLength;
+			ArrayUtil.writeInt(output, off, m_formatID); off += 4;
+			ArrayUtil.writeInt(output, off, m_gtridLength); off += 4;
+			Array.Copy(getGlobalTransactionId(), 0, output, off, m_gtridLength); off += m_gtridLength;
+			ArrayUtil.writeInt(output, off, m_bqualLength); off += 4;
+			Array.Copy(getBranchQualifier(), 0, output, off, m_bqualLength); off += m_bqualLength;
 			return off;
 		}
 	
-		public  virtual void  readbody(Stream in_Renamed)
+		public  virtual void  readbody(Stream input)
 		{
-			m_formatID = StreamUtil.readInt(in_Renamed);
-			int l = checkLength(StreamUtil.readInt(in_Renamed), XidFlags.MAXGTRIDSIZE);
+			m_formatID = StreamUtil.readInt(input);
+			int l = checkLength(StreamUtil.readInt(input), XidFlags.MAXGTRIDSIZE);
 			byte[] b = new byte[l];
-			StreamUtil.readBytes(in_Renamed, b, 0, l);
-			int l2 = checkLength(StreamUtil.readInt(in_Renamed), XidFlags.MAXBQUALSIZE);
+			StreamUtil.readBytes(input, b, 0, l);
+			int l2 = checkLength(StreamUtil.readInt(input), XidFlags.MAXBQUALSIZE);
 			byte[] b2 = new byte[l2];
-			StreamUtil.readBytes(in_Renamed, b2, 0, l2);
+			StreamUtil.readBytes(input, b2, 0, l2);
 			
 			setGlobalTransactionId(b);
 			setBranchQualifier(b2);
 		}
 
-		public  virtual int readbody(byte[] in_Renamed, int off)
+		public  virtual int readbody(byte[] input, int off)
 		{
-			m_formatID = ArrayUtil.readInt(in_Renamed, off); off += 4;
-			int l = checkLength(ArrayUtil.readInt(in_Renamed, off), XidFlags.MAXGTRIDSIZE); off += 4;
+			m_formatID = ArrayUtil.readInt(input, off); off += 4;
+			int l = checkLength(ArrayUtil.readInt(input, off), XidFlags.MAXGTRIDSIZE); off += 4;
 			byte[] b = new byte[l];
-			Array.Copy(in_Renamed, off, b, 0, l); off += l;
-			int l2 = checkLength(ArrayUtil.readInt(in_Renamed, off), XidFlags.MAXBQUALSIZE); off += 4;
+			Array.Copy(input, off, b, 0, l); off += l;
+			int l2 = checkLength(ArrayUtil.readInt(input, off), XidFlags.MAXBQUALSIZE); off += 4;
 			byte[] b2 = new byte[l2];
-			Array.Copy(in_Renamed, off, b2, 0, l2); off += l2;
+			Array.Copy(input, off, b2, 0, l2); off += l2;
 			setGlobalTransactionId(b);
 			setBranchQualifier(b2);
 			return off;
 		}
 	
-		public  virtual void  readbody(ISonicDataInput in_Renamed)
+		public  virtual void  readbody(ISonicDataInput input)
 		{
-			m_formatID = in_Renamed.ReadInt32();
-			int l = checkLength(in_Renamed.ReadInt32(), XidFlags.MAXGTRIDSIZE);
+			m_formatID = input.ReadInt32();
+			int l = checkLength(input.ReadInt32(), XidFlags.MAXGTRIDSIZE);
 			byte[] b = new byte[l];
-			in_Renamed.Read(b, 0, l);
-			int l2 = checkLength(in_Renamed.ReadInt32(), XidFlags.MAXBQUALSIZE);
+			input.Read(b, 0, l);
+			int l2 = checkLength(input.ReadInt32(), XidFlags.MAXBQUALSIZE);
 			byte[] b2 = new byte[l2];
-			in_Renamed.Read(b2, 0, l2);
+			input.Read(b2, 0, l2);
 			setGlobalTransactionId(b);
 			setBranchQualifier(b2);
 		}

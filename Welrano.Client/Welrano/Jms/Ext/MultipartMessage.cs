@@ -114,7 +114,7 @@ namespace Welrano.Jms.Ext
          * @param type the MIME content type value
          * @return the part
          */
-        Part createPart(object object_Renamed, string type);
+        Part createPart(object obj, string type);
 
         /**
          * Creates a part suitable for this multipart message with the given JMS

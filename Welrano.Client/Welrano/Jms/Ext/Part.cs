@@ -9,7 +9,7 @@ namespace Welrano.Jms.Ext
         Stream getOutputStream();
         byte[] getContentBytes();
         object getContent();
-        void setContent(object object_Renamed, string type);
+        void setContent(object obj, string type);
         void setContent(byte[] content);
     }
 }

@@ -39,7 +39,7 @@ namespace Welrano.Client.Evs.Cs {
                      object data) {
 
       // Check invariants: 
-      if (checked_Renamed) {
+      if (isChecked) {
         if (dispatcher == null)
           throw new ArgumentException("null dispatcher");
         if ((priority < 0) || (priority > 31))

@@ -34,7 +34,7 @@ namespace Welrano.Client.Evs.Cs
             : base()
         {
             this.trace.updateLevelFromConfigParam(SysConfigParams.PARAM_EVS_DISP_TRACE_LEVEL);
-            this.name = name == null ? "EVSDispatcher#" + EvsDispatcher.nameIndex.increment().value_Renamed : new StringBuilder(name).ToString();
+            this.name = name == null ? "EVSDispatcher#" + EvsDispatcher.nameIndex.increment().value : new StringBuilder(name).ToString();
             this.parameters = parameters == null ? EvsDispatcher.Parameters.create() : (EvsDispatcher.Parameters)parameters.Clone();
             this.selector = EvsSelector.create();
             this.scheduler = EvsScheduler.create();
@@ -167,7 +167,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void scheduleUserEvent(EvsDispatcherEvent evnt)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (evnt == null)
                 {
@@ -222,7 +222,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void scheduleTimerEvent(int interval, EvsDispatcherEvent evnt)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (interval < 0)
                 {
@@ -252,7 +252,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void resetTimerEvent(EvsDispatcherEvent evnt, long lastDispatchTime)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (Thread.CurrentThread != this.owner)
                 {
@@ -289,7 +289,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void unscheduleTimerEvent(EvsDispatcherEvent evnt)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (Thread.CurrentThread != this.owner)
                 {
@@ -328,7 +328,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void scheduleNetworkEvent(object channel, EvsDispatcherEvent evnt, IAsyncResult result)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (channel == null)
                 {
@@ -396,7 +396,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal void unscheduleNetworkEvent(object channel, EvsDispatcherEvent evnt)
         {
-            if (this.checked_Renamed)
+            if (this.isChecked)
             {
                 if (Thread.CurrentThread != this.owner)
                 {
@@ -435,7 +435,7 @@ namespace Welrano.Client.Evs.Cs
 
         internal int getScheduledEventCount()
         {
-            return this.statistics.scheduledEventCount.value_Renamed;
+            return this.statistics.scheduledEventCount.value;
         }
 
         internal int getReadyEventCount()
@@ -532,7 +532,7 @@ namespace Welrano.Client.Evs.Cs
 
         public bool isHot()
         {
-            return this.statistics.scheduledEventCount.value_Renamed > 0;
+            return this.statistics.scheduledEventCount.value > 0;
         }
 
         public bool isThreaded()

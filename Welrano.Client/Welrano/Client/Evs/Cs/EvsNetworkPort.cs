@@ -904,13 +904,13 @@ namespace Welrano.Client.Evs.Cs
 		private void connectPostInternalCore (bool immediateDispatch)
 		{
 			if (connectInternal()) {
-				if (checked_Renamed && connectContext.asyncResult != null)
+				if (isChecked && connectContext.asyncResult != null)
 				throw new SystemException(
 					"connect completed but completion handle is non-null");
 
 				connectPostScheduleCompletion(null, immediateDispatch);
 			} else {
-				if (checked_Renamed && connectContext.asyncResult == null)
+				if (isChecked && connectContext.asyncResult == null)
 				throw new SystemException(
 					"connect pending but completion handle is null");
 
@@ -926,7 +926,7 @@ namespace Welrano.Client.Evs.Cs
 				if (evnt == connectContext.post.evnt) {
 					/* deal with the scenario: connect completion */
 
-					if (checked_Renamed && (evnt.getClazz() != 0))
+					if (isChecked && (evnt.getClazz() != 0))
 					throw new SystemException(
 						"connect completion event is not a USER event");
 
@@ -940,7 +940,7 @@ namespace Welrano.Client.Evs.Cs
 				} else {
 					/* deal with the scenario: connect ready */
 
-					if (checked_Renamed && (3 !=
+					if (isChecked && (3 !=
 					evnt.getClazz()))
 					throw new SystemException(
 						"connect ready event is not a CONNECT_READY event");
@@ -952,7 +952,7 @@ namespace Welrano.Client.Evs.Cs
 
 						connectPostInternalCore(true);
 					} catch (EEvsIOException e) {
-						if (checked_Renamed &&
+						if (isChecked &&
 						connectContext.asyncResult != null)
 						throw new SystemException(
 							"connect completed (with failure) but completion handle is non-null");
@@ -1018,7 +1018,7 @@ namespace Welrano.Client.Evs.Cs
 			if (connectContext.post.active) {
 				/* alright: cancel the pending operation */
 
-				if (checked_Renamed && connectContext.post.dispatcher.getOwner() !=
+				if (isChecked && connectContext.post.dispatcher.getOwner() !=
 				System.Threading.Thread.CurrentThread)
 				throw new SystemException(
 					
@@ -1098,13 +1098,13 @@ namespace Welrano.Client.Evs.Cs
 			EvsNetworkPort	port;
 
 			if ((port = acceptInternal()) != null) {
-				if (checked_Renamed && acceptContext.asyncResult != null)
+				if (isChecked && acceptContext.asyncResult != null)
 				throw new SystemException(
 					"accept completed but completion handle is non-null");
 
 				acceptPostScheduleCompletion(port, null, immediateDispatch);
 			} else {
-				if (checked_Renamed && acceptContext.asyncResult == null)
+				if (isChecked && acceptContext.asyncResult == null)
 				throw new SystemException(
 					"accept pending but completion handle is null");
 
@@ -1120,7 +1120,7 @@ namespace Welrano.Client.Evs.Cs
 				if (evnt == acceptContext.post.evnt) {
 					/* deal with the scenario: accept completion */
 
-					if (checked_Renamed && (evnt.getClazz() != 0))
+					if (isChecked && (evnt.getClazz() != 0))
 					throw new SystemException(
 						"accept completion event is not a USER event");
 
@@ -1134,7 +1134,7 @@ namespace Welrano.Client.Evs.Cs
 				} else {
 					/* deal with the scenario: accept ready */
 
-					if (checked_Renamed &&
+					if (isChecked &&
 					(2 != evnt.getClazz()))
 					throw new SystemException(
 						"accept ready event is not a ACCEPT_READY event");
@@ -1204,7 +1204,7 @@ namespace Welrano.Client.Evs.Cs
 			/* first check whether accept has been posted */
 
 			if (acceptContext.post.active) {
-				if (checked_Renamed && acceptContext.post.dispatcher.getOwner() !=
+				if (isChecked && acceptContext.post.dispatcher.getOwner() !=
 				System.Threading.Thread.CurrentThread)
 				throw new InvalidOperationException(
 					
@@ -1310,7 +1310,7 @@ namespace Welrano.Client.Evs.Cs
 				if (evnt == readContext.post.evnt) {
 					/* deal with the scenario: read completion */
 
-					if (checked_Renamed && (evnt.getClazz() != 0))
+					if (isChecked && (evnt.getClazz() != 0))
 					throw new SystemException(
 						"read completion event is not a USER event");
 
@@ -1324,7 +1324,7 @@ namespace Welrano.Client.Evs.Cs
 				} else {
 					/* deal with the scenario: read ready */
 
-					if (checked_Renamed && (4 !=
+					if (isChecked && (4 !=
 					evnt.getClazz()))
 					throw new SystemException(
 						"read ready event is not a READ_READY event");
@@ -1336,7 +1336,7 @@ namespace Welrano.Client.Evs.Cs
 
 						readPostInternalCore(true);
 					} catch (EEvsIOException e) {
-						if (checked_Renamed &&
+						if (isChecked &&
 						readContext.asyncResult != null)
 						throw new SystemException(
 							"read completed (with failure) but completion handle is non-null");
@@ -1393,13 +1393,13 @@ namespace Welrano.Client.Evs.Cs
 			/* call shot of evidence for the possible state */
 
 			if (readContext.post.evnt != null) {
-				if (checked_Renamed && readContext.evnt != null)
+				if (isChecked && readContext.evnt != null)
 				throw new SystemException(
 					"both completion AND ready event set on read cancel");
 
 				readPostCancelCompletion();
 			} else if (readContext.evnt != null) {
-				if (checked_Renamed && readContext.post.evnt != null)
+				if (isChecked && readContext.post.evnt != null)
 				throw new SystemException(
 					"both completion AND ready event set on read cancel");
 
@@ -1420,7 +1420,7 @@ namespace Welrano.Client.Evs.Cs
 			if (readContext.post.active && readContext.post.iobuf == iobuf) {
 				/* alright: cancel the pending operation */
 
-				if (checked_Renamed && readContext.post.dispatcher.getOwner() !=
+				if (isChecked && readContext.post.dispatcher.getOwner() !=
 				System.Threading.Thread.CurrentThread)
 				throw new InvalidOperationException(
 					
@@ -1539,7 +1539,7 @@ namespace Welrano.Client.Evs.Cs
 					 * succeed then wait for the dispatcher to be ready.
 					 */
 
-					if (checked_Renamed && ((WritePost) writeContext.pendingList.list.getNext()).dispatcher.getOwner() !=
+					if (isChecked && ((WritePost) writeContext.pendingList.list.getNext()).dispatcher.getOwner() !=
 					System.Threading.Thread.CurrentThread)
 					throw new InvalidOperationException(
 						
@@ -1618,7 +1618,7 @@ namespace Welrano.Client.Evs.Cs
 							 * ...wait for further posts to be queued?
 							 */
 
-							if (checked_Renamed &&
+							if (isChecked &&
 							writeContext.asyncResult == null)
 							throw new SystemException(
 								"Write buffer array not completely written out but async result is null!");
@@ -1631,12 +1631,12 @@ namespace Welrano.Client.Evs.Cs
 							writePostScheduleFuse(post);
 						}
 					} else {
-						if (checked_Renamed &&
+						if (isChecked &&
 						writeContext.asyncResult != null)
 						throw new SystemException(
 							"Nothing left in the pending list but async result is non-null!");
 
-						if (checked_Renamed &&
+						if (isChecked &&
 						writeContext.bufferArray.bytesPending > 0)
 						throw new SystemException(
 							"Nothing left in the pending list but bytes are pending to be written from buffer array!");
@@ -1645,7 +1645,7 @@ namespace Welrano.Client.Evs.Cs
 					/* clear buffer array if all of it was written out */
 
 					if (writeContext.bufferArray.bytesPending == 0) {
-						if (checked_Renamed &&
+						if (isChecked &&
 						writeContext.asyncResult != null)
 						throw new SystemException(
 							"Write buffer array  completely written out but async result is non-null!");
@@ -1653,7 +1653,7 @@ namespace Welrano.Client.Evs.Cs
 						writeContext.bufferArray.reset();
 					}
 				} catch (EEvsIOException e) {
-					if (checked_Renamed && writeContext.asyncResult != null)
+					if (isChecked && writeContext.asyncResult != null)
 					throw new SystemException(
 						"Write completed (with failure) but completion handle is non-null");
 
@@ -1706,7 +1706,7 @@ namespace Welrano.Client.Evs.Cs
 
 					writePostInternalCore(false);
 				} catch (EEvsIOException e) {
-					if (checked_Renamed && writeContext.asyncResult != null)
+					if (isChecked && writeContext.asyncResult != null)
 						throw new SystemException("Write completed (with failure) but completion handle is non-null");
 
 					writePostPendingFail(e);
@@ -1846,7 +1846,7 @@ namespace Welrano.Client.Evs.Cs
 
 				System.Console.Out.Write("#");
 
-				if (checked_Renamed &&
+				if (isChecked &&
 				evnt.getClazz() != 0)
 				throw new SystemException("Received invalid orphaned event");
 			}
@@ -1883,7 +1883,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			/* arguments check */
 
-			if (checked_Renamed) {
+			if (isChecked) {
 				if (dispatcher == null)
 					throw new ArgumentException("null dispatcher");
 
@@ -1958,7 +1958,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			/* arguments check */
 
-			if (checked_Renamed) {
+			if (isChecked) {
 				if (dispatcher == null)
 					throw new ArgumentException("null dispatcher");
 
@@ -2030,7 +2030,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			/* arguments check */
 
-			if (checked_Renamed) {
+			if (isChecked) {
 				if (iobuf == null)
 					throw new ArgumentException("null I/O buffer");
 
@@ -2106,7 +2106,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			/* arguments check */
 
-			if (checked_Renamed) {
+			if (isChecked) {
 				if (iobufList == null)
 					throw new ArgumentException("null I/O buffer list");
 

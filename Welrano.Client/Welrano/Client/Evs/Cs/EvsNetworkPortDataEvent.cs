@@ -5,20 +5,20 @@ namespace Welrano.Client.Evs.Cs
 	{
 		private new EEvsIOException status;
 		private int bytesTransferred;
-		private System.Object object_Renamed;
+		private System.Object obj;
 
 		private EvsNetworkPortDataEvent(int type, EvsPort port, EvsDispatcher dispatcher,
-		                                byte priority, System.Object object_Renamed, IEvsPortEventHandler portEventHandler, System.Object data)
+		                                byte priority, System.Object obj, IEvsPortEventHandler portEventHandler, System.Object data)
 			:base(0, type, port, dispatcher, priority, portEventHandler, data)
 		{
-			this.object_Renamed = object_Renamed;
+			this.obj = obj;
 		}
 
 		internal static EvsNetworkPortDataEvent create(int type, EvsPort port,
-		                                               EvsDispatcher dispatcher, byte priority, System.Object object_Renamed,
+		                                               EvsDispatcher dispatcher, byte priority, System.Object obj,
 		                                               IEvsPortEventHandler portEventHandler, System.Object data)
 		{
-			return new EvsNetworkPortDataEvent(type, port, dispatcher, priority, object_Renamed, portEventHandler, data);
+			return new EvsNetworkPortDataEvent(type, port, dispatcher, priority, obj, portEventHandler, data);
 		}
 
 		internal void  setStatus(EEvsIOException status)
@@ -43,7 +43,7 @@ namespace Welrano.Client.Evs.Cs
 
 		public System.Object getDataObject()
 		{
-			return object_Renamed;
+			return obj;
 		}
 	}
 }

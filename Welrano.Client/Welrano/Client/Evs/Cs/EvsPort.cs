@@ -33,7 +33,7 @@ namespace Welrano.Client.Evs.Cs {
 
     // Decrement the hot counter 
     internal void setCold() { 
-      if (checked_Renamed && (this.heatLevel.value_Renamed == 0))
+      if (isChecked && (this.heatLevel.value == 0))
         throw new SystemException("Internal error - Heat level being set to negative");
       this.heatLevel.decrement();
     }
@@ -67,7 +67,7 @@ namespace Welrano.Client.Evs.Cs {
 
     // Returns true if port is fired and pending processing by the event handler 
     public bool isHot() {
-      return (this.heatLevel.value_Renamed > 0);
+      return (this.heatLevel.value > 0);
     }
 
     // Returns true if port is threaded 

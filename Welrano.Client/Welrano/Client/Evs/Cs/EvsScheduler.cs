@@ -31,14 +31,14 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  addEvent(EvsDispatcherEvent evnt)
 		{
-			if (checked_Renamed && evnt == null)
+			if (isChecked && evnt == null)
 			{
 				throw new System.ArgumentException("null event");
 			}
 
 			byte priority = evnt.getPriority();
 
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (priority > EvsDispatcherEvent.MAXIMUM_EVENT_PRIORITY || priority < EvsDispatcherEvent.MINIMUM_EVENT_PRIORITY)
 				{
@@ -54,7 +54,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  addEvents(EvsListHead head)
 		{
-			if (checked_Renamed && head == null)
+			if (isChecked && head == null)
 			{
 				throw new System.ArgumentException("null event list head");
 			}
@@ -70,14 +70,14 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  removeEvent(EvsDispatcherEvent evnt)
 		{
-			if (checked_Renamed && evnt == null)
+			if (isChecked && evnt == null)
 			{
 				throw new System.ArgumentException("null event");
 			}
 
 			byte priority = evnt.getPriority();
 
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (priority > EvsDispatcherEvent.MAXIMUM_EVENT_PRIORITY || priority < EvsDispatcherEvent.MINIMUM_EVENT_PRIORITY)
 				{
@@ -99,7 +99,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			EvsListHead readyList = head;
 
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (head == null)
 				{

@@ -36,7 +36,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  register(System.Threading.WaitHandle handle)
 		{
-			if (checked_Renamed && handle == null)
+			if (isChecked && handle == null)
 			{
 				throw new System.ArgumentException("wait handle cannot be null");
 			}
@@ -51,7 +51,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  unregister(System.Threading.WaitHandle handle)
 		{
-			if (checked_Renamed && handle == null)
+			if (isChecked && handle == null)
 			{
 				throw new System.ArgumentException("wait handle cannot be null");
 			}

@@ -79,7 +79,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal void  addTimer(int interval, EvsDispatcherEvent evnt)
 		{
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (evnt == null)
 				{
@@ -114,7 +114,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal bool resetTimer(EvsDispatcherEvent evnt, long lastDispatchTime)
 		{
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (evnt == null)
 				{
@@ -167,7 +167,7 @@ namespace Welrano.Client.Evs.Cs
 				if (currentTime >= timer.nextDispatchTime)
 				{
 					// at least this timer is expired
-					if (checked_Renamed)
+					if (isChecked)
 					{
 						if (timer != removeInternal(timer.evnt))
 						{
@@ -190,7 +190,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal bool removeTimer(EvsDispatcherEvent evnt)
 		{
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (evnt == null)
 				{

@@ -39,7 +39,7 @@ namespace Welrano.Client.Evs.Cs
 			{
 				if (isHot())
 				{
-					if (checked_Renamed && evnt.getSource().getOwner() != System.Threading.Thread.CurrentThread)
+					if (isChecked && evnt.getSource().getOwner() != System.Threading.Thread.CurrentThread)
 					{
 						throw new System.SystemException("calling thread is not dispatcher owner");
 					}
@@ -62,7 +62,7 @@ namespace Welrano.Client.Evs.Cs
 			{
 				if (isHot())
 				{
-					if (checked_Renamed && evnt.getSource().getOwner() != System.Threading.Thread.CurrentThread)
+					if (isChecked && evnt.getSource().getOwner() != System.Threading.Thread.CurrentThread)
 					{
 						throw new System.SystemException("calling thread is not dispatcher owner");
 					}
@@ -93,7 +93,7 @@ namespace Welrano.Client.Evs.Cs
 
 		public void  start(IEvsDispatcher dispatcher, byte priority, int interval, IEvsPortEventHandler handler, System.Object data)
 		{
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (dispatcher == null)
 				{

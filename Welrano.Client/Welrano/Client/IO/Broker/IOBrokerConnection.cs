@@ -1840,12 +1840,12 @@ namespace Welrano.Client.IO.Broker
 				m_faultTolerantBroker = faultTolerantBroker;
 			}
 			
-			public static MQBrokerConnectParams unserialize(System.IO.Stream in_Renamed)
+			public static MQBrokerConnectParams unserialize(System.IO.Stream input)
 			{
 				MQBrokerConnectParams rval = new MQBrokerConnectParams();
-				StreamUtil.readShort(in_Renamed);
-				rval.m_brokerTransactionBufferSize = StreamUtil.readLong(in_Renamed);
-				rval.m_faultTolerantBroker = StreamUtil.readBoolean(in_Renamed);
+				StreamUtil.readShort(input);
+				rval.m_brokerTransactionBufferSize = StreamUtil.readLong(input);
+				rval.m_faultTolerantBroker = StreamUtil.readBoolean(input);
 				return rval;
 			}
 			

@@ -1245,7 +1245,7 @@ namespace Welrano.Client.Jms.IO
 		/// </returns>
 		private bool handleDoubtTransactedMsgAcked(long tracking)
 		{
-			JIOMgramWrapper mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get_Renamed(tracking);
+			JIOMgramWrapper mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get(tracking);
 			if (mw != null)
 			{
 				if (mw.isTransacted())
@@ -2470,7 +2470,7 @@ namespace Welrano.Client.Jms.IO
 				m_state = STATE_CLOSING;
 			}
 			// IDR started again right after a previous IDR was aborted.
-			if (checked_Renamed && m_state == STATE_CLOSED)
+			if (isChecked && m_state == STATE_CLOSED)
 			{
 				throw new SystemException("Internal error : State is CLOSED on recovery start!!");
 			}
@@ -2681,7 +2681,7 @@ namespace Welrano.Client.Jms.IO
 			while (itr.MoveNext())
 			{
 				trackingN = (long) itr.Current;
-				mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get_Renamed(trackingN);
+				mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get(trackingN);
 				if (mw != null && mw.isTransacted() == true)
 				{
 					terminateRequest(mw.getTrackingNum(), null);
@@ -2692,7 +2692,7 @@ namespace Welrano.Client.Jms.IO
 			while (itr.MoveNext())
 			{
 				trackingN = (long) itr.Current;
-				mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get_Renamed(trackingN);
+				mw = (JIOMgramWrapper) m_sendQueue.m_pendingMsgs.get(trackingN);
 				if (mw != null && mw.isTransacted() == true)
 				{
 					terminateRequest(mw.getTrackingNum(), null);

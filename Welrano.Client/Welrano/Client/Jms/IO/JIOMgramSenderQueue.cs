@@ -259,7 +259,7 @@ namespace Welrano.Client.Jms.IO
         {
             lock (m_outQueue) 
             {
-                JIOMgramWrapper wrapper = (JIOMgramWrapper)m_pendingMsgs.get_Renamed(trackingNum); // retain it, since its not ack'd yet..
+                JIOMgramWrapper wrapper = (JIOMgramWrapper)m_pendingMsgs.get(trackingNum); // retain it, since its not ack'd yet..
                 if (wrapper == null)
                 {
                     return wrapper;
@@ -302,7 +302,7 @@ namespace Welrano.Client.Jms.IO
          */
         internal bool isAsyncDelivery(long trkNum) {
             bool asyncDelivery = false;
-            JIOMgramWrapper wrapper = (JIOMgramWrapper)m_pendingMsgs.get_Renamed(trkNum);
+            JIOMgramWrapper wrapper = (JIOMgramWrapper)m_pendingMsgs.get(trkNum);
             if (wrapper != null) {
                 asyncDelivery = wrapper.isAsyncDelivery();
             }

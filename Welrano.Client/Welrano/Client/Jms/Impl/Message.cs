@@ -642,17 +642,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public bool getBooleanProperty(string name)
 		{
-			bool value_Renamed = false;
+			bool value = false;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkBooleanProperty(property);
+				value = PropertyChecker.checkBooleanProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -690,17 +690,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public short getShortProperty(string name)
 		{
-			short value_Renamed = (short)0;
+			short value = (short)0;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkShortProperty(property);
+				value = PropertyChecker.checkShortProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -714,17 +714,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public int getIntProperty(string name)
 		{
-			int value_Renamed = 0;
+			int value = 0;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkIntProperty(property);
+				value = PropertyChecker.checkIntProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -738,17 +738,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public long getLongProperty(string name)
 		{
-			long value_Renamed = (long)0;
+			long value = (long)0;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkLongProperty(property);
+				value = PropertyChecker.checkLongProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -762,17 +762,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public float getFloatProperty(string name)
 		{
-			float value_Renamed = 0;
+			float value = 0;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkFloatProperty(property);
+				value = PropertyChecker.checkFloatProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -786,17 +786,17 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public double getDoubleProperty(string name)
 		{
-			double value_Renamed = 0;
+			double value = 0;
 			Object property = propertiesTable[name];
 			try
 			{
-				value_Renamed = PropertyChecker.checkDoubleProperty(property);
+				value = PropertyChecker.checkDoubleProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 		}
 
 		/// <summary>
@@ -810,20 +810,20 @@ namespace Welrano.Client.Jms.Impl
 		/// </exception>
 		public string getStringProperty(string name)
 		{
-			string value_Renamed = null;
+			string value = null;
 			Object property = null;
 
 			property = propertiesTable[name];
 
 			try
 			{
-				value_Renamed = PropertyChecker.checkStringProperty(property);
+				value = PropertyChecker.checkStringProperty(property);
 			}
 			catch (EPropertyCheckFailed e)
 			{
 				throw new Welrano.Jms.MessageFormatException("MSG_TYPE_CONVERSION_INVALID");
 			}
-			return value_Renamed;
+			return value;
 
 		}
 

@@ -5,9 +5,9 @@ namespace Welrano.Client.Jms.Impl
 {
     public class StreamMessageInputStream
     {
-        public StreamMessageInputStream(ISonicDataInput in_Renamed)
+        public StreamMessageInputStream(ISonicDataInput input)
         {
-            m_datain = in_Renamed;
+            m_datain = input;
         }
 
         public virtual bool readBoolean()
@@ -60,7 +60,7 @@ namespace Welrano.Client.Jms.Impl
             }
         }
 
-        public virtual int readBytes(byte[] value_Renamed)
+        public virtual int readBytes(byte[] value)
         {
             if ((m_bytesLength == m_bytesRead) && (m_bytesLength != - 1))
             {
@@ -83,15 +83,15 @@ namespace Welrano.Client.Jms.Impl
                             clearInBytes();
                             throw new Welrano.Jms.MessageFormatException("");
                         }
-                        int bytesToCopy = value_Renamed.Length > m_bytesLength?m_bytesLength:value_Renamed.Length;
-                        if (bytesToCopy < value_Renamed.Length)
+                        int bytesToCopy = value.Length > m_bytesLength?m_bytesLength:value.Length;
+                        if (bytesToCopy < value.Length)
                         {
                             // Looks like this is the last read, so let's
                             // set the state back appropriately for next
                             // time
                             clearInBytes();
                         }
-						m_datain.ReadFully(value_Renamed, 0, bytesToCopy);
+						m_datain.ReadFully(value, 0, bytesToCopy);
                         m_bytesRead = bytesToCopy;
                         return m_bytesRead;
                     
@@ -110,15 +110,15 @@ namespace Welrano.Client.Jms.Impl
                 }
             }
             
-            int bytesToCopy2 = value_Renamed.Length > (m_bytesLength - m_bytesRead)?(m_bytesLength - m_bytesRead):value_Renamed.Length;
-            if (bytesToCopy2 < value_Renamed.Length)
+            int bytesToCopy2 = value.Length > (m_bytesLength - m_bytesRead)?(m_bytesLength - m_bytesRead):value.Length;
+            if (bytesToCopy2 < value.Length)
             {
                 // Looks like this is the last read, so let's
                 // set the state back appropriately for next
                 // time
                 clearInBytes();
             }
-			m_datain.ReadFully(value_Renamed, 0, bytesToCopy2);
+			m_datain.ReadFully(value, 0, bytesToCopy2);
             m_bytesRead += bytesToCopy2;
             return bytesToCopy2;
         }

@@ -5,120 +5,120 @@ namespace Welrano.Client.Jms.Impl
 {
     public class StreamMessageOutputStream
     {
-        public StreamMessageOutputStream(ISonicDataOutput out_Renamed)
+        public StreamMessageOutputStream(ISonicDataOutput output)
         {
-            m_dataout = out_Renamed;
+            m_dataout = output;
         }
 
-        public virtual void writeBoolean(bool value_Renamed)
+        public virtual void writeBoolean(bool value)
         {
             m_dataout.Write((byte) TYPE_BOOLEAN);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeByte(byte value_Renamed)
+        public virtual void writeByte(byte value)
         {
             m_dataout.Write((byte) TYPE_BYTE);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeBytes(byte[] value_Renamed)
+        public virtual void writeBytes(byte[] value)
         {
             m_dataout.Write((byte) TYPE_BYTES);
-            m_dataout.Write(value_Renamed.Length);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value.Length);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeBytes(byte[] value_Renamed, int offset, int length)
+        public virtual void writeBytes(byte[] value, int offset, int length)
         {
             m_dataout.Write((byte) TYPE_BYTES);
             m_dataout.Write(length);
-            m_dataout.Write(value_Renamed, offset, length);
+            m_dataout.Write(value, offset, length);
         }
 
-        public virtual void writeChar(char value_Renamed)
+        public virtual void writeChar(char value)
         {
             m_dataout.Write((byte) TYPE_CHAR);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeDouble(double value_Renamed)
+        public virtual void writeDouble(double value)
         {
             m_dataout.Write((byte) TYPE_DOUBLE);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeFloat(float value_Renamed)
+        public virtual void writeFloat(float value)
         {
             m_dataout.Write((byte) TYPE_FLOAT);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeInt(int value_Renamed)
+        public virtual void writeInt(int value)
         {
             m_dataout.Write((byte) TYPE_INT);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeLong(long value_Renamed)
+        public virtual void writeLong(long value)
         {
             m_dataout.Write((byte) TYPE_LONG);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeObject(System.Object value_Renamed)
+        public virtual void writeObject(System.Object value)
         {
-            if (value_Renamed is bool)
+            if (value is bool)
             {
-                writeBoolean(((System.Boolean) value_Renamed));
+                writeBoolean(((System.Boolean) value));
                 return ;
             }
-            if (value_Renamed is byte)
+            if (value is byte)
             {
-                writeByte(((System.Byte) value_Renamed));
+                writeByte(((System.Byte) value));
                 return ;
             }
-            if (value_Renamed is byte[])
+            if (value is byte[])
             {
-                writeBytes((byte[]) value_Renamed);
+                writeBytes((byte[]) value);
                 return ;
             }
-            if (value_Renamed is char)
+            if (value is char)
             {
-                writeChar(((System.Char) value_Renamed));
+                writeChar(((System.Char) value));
                 return ;
             }
-            if (value_Renamed is double)
+            if (value is double)
             {
-                writeDouble(((System.Double) value_Renamed));
+                writeDouble(((System.Double) value));
                 return ;
             }
-            if (value_Renamed is float)
+            if (value is float)
             {
-                writeFloat((System.Single) ((System.Single) value_Renamed));
+                writeFloat((System.Single) ((System.Single) value));
                 return ;
             }
-            if (value_Renamed is int)
+            if (value is int)
             {
-                writeInt((System.Int32) value_Renamed);
+                writeInt((System.Int32) value);
                 return ;
             }
-            if (value_Renamed is long)
+            if (value is long)
             {
-                writeLong(((System.Int64) value_Renamed));
+                writeLong(((System.Int64) value));
                 return ;
             }
-            if (value_Renamed is short)
+            if (value is short)
             {
-                writeShort(((System.Int16) value_Renamed));
+                writeShort(((System.Int16) value));
                 return ;
             }
-            if (value_Renamed is String)
+            if (value is String)
             {
-                writeString((String)value_Renamed);
+                writeString((String)value);
                 return ;
             }
-            if (value_Renamed == null)
+            if (value == null)
             {
                 writeNull();
                 return ;
@@ -126,16 +126,16 @@ namespace Welrano.Client.Jms.Impl
             throw new Welrano.Jms.MessageFormatException("");
         }
 
-        public virtual void writeShort(short value_Renamed)
+        public virtual void writeShort(short value)
         {
             m_dataout.Write((byte) TYPE_SHORT);
-            m_dataout.Write(value_Renamed);
+            m_dataout.Write(value);
         }
 
-        public virtual void writeString(String value_Renamed)
+        public virtual void writeString(String value)
         {
             m_dataout.Write((byte) TYPE_STRING);
-            m_dataout.WriteUTF(value_Renamed);
+            m_dataout.WriteUTF(value);
         }
 
         public virtual void writeNull()

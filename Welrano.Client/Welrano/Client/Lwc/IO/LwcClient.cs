@@ -489,7 +489,7 @@ namespace Welrano.Client.Lwc.IO
 		{
 			LwcConnection lwcConnection = null;
 
-			if (checked_Renamed)
+			if (isChecked)
 			{
 				if (ioConnection == null)
 				{
@@ -558,7 +558,7 @@ namespace Welrano.Client.Lwc.IO
 	
 		public void removeConnection(ILwcConnection lwcConnection)
 		{
-			if (checked_Renamed && lwcConnection == null)
+			if (isChecked && lwcConnection == null)
 			{
 				throw new System.ArgumentException("null connection");
 			}

@@ -505,7 +505,7 @@ namespace Welrano.Client.Lwc.IO
         {
             if (state != ILwcConnectionState.STATE_CLOSED)
             {
-                if (checked_Renamed)
+                if (isChecked)
                 {
                     if (state != ILwcConnectionState.STATE_CLOSING)
                     {
@@ -578,7 +578,7 @@ namespace Welrano.Client.Lwc.IO
         /// </exception>
         public void start()
         {
-            if (checked_Renamed)
+            if (isChecked)
             {
                 if (!Object.ReferenceEquals(client.getDispatcher().getOwner(), System.Threading.Thread.CurrentThread))
                 {
@@ -767,7 +767,7 @@ namespace Welrano.Client.Lwc.IO
         /// </exception>
         public void write(IMgram mgram)
         {
-            if (checked_Renamed)
+            if (isChecked)
             {
                 if (mgram == null)
                 {
@@ -844,7 +844,7 @@ namespace Welrano.Client.Lwc.IO
         /// </exception>
         public void stop()
         {
-            if (checked_Renamed)
+            if (isChecked)
             {
                 if (!Object.ReferenceEquals(client.getDispatcher().getOwner(), System.Threading.Thread.CurrentThread))
                 {

@@ -168,18 +168,18 @@ namespace Welrano.Client.Mgram.V26
 			writeListToStream(m_pubSubList, os);
 		}
 		
-		protected internal override void  initPayloadFromStream(System.IO.Stream is_Renamed, StreamUtilCounter sc)
+		protected internal override void  initPayloadFromStream(System.IO.Stream inputStream, StreamUtilCounter sc)
 		{
 			if (m_mgram.isGuarenteed())
 			{
-				m_guarTracking = StreamUtil.read6ByteLong(is_Renamed);
+				m_guarTracking = StreamUtil.read6ByteLong(inputStream);
 			}
 			if (m_mgram.hasTxn())
 			{
-				m_txnId = StreamUtil.readInt(is_Renamed);
+				m_txnId = StreamUtil.readInt(inputStream);
 			}
-			m_ptpList = readListFromStream(is_Renamed);
-			m_pubSubList = readListFromStream(is_Renamed);
+			m_ptpList = readListFromStream(inputStream);
+			m_pubSubList = readListFromStream(inputStream);
 		}
 		
 		private void  writeListToStream(ArrayList list, System.IO.Stream os)
@@ -228,9 +228,9 @@ namespace Welrano.Client.Mgram.V26
 			}
 		}
 		
-		private ArrayList readListFromStream(System.IO.Stream is_Renamed)
+		private ArrayList readListFromStream(System.IO.Stream inputStream)
 		{
-			int numOfItems = StreamUtil.readInt(is_Renamed);
+			int numOfItems = StreamUtil.readInt(inputStream);
 			ArrayList l = null;
 			if (numOfItems > 0)
 			{
@@ -238,21 +238,21 @@ namespace Welrano.Client.Mgram.V26
 				for (int i = 0; i < numOfItems; i++)
 				{
 					Ack a = new Ack();
-					a.m_bitField = StreamUtil.readByte(is_Renamed);
-					a.m_msgTracking = StreamUtil.read6ByteLong(is_Renamed);
-					a.m_channel = StreamUtil.readInt(is_Renamed);
+					a.m_bitField = StreamUtil.readByte(inputStream);
+					a.m_msgTracking = StreamUtil.read6ByteLong(inputStream);
+					a.m_channel = StreamUtil.readInt(inputStream);
 					// pick optional value based on flags
 					if ((a.m_bitField & HAS_IS_GUAR_MASK) > 0)
 					{
-						a.m_ackTracking = StreamUtil.read6ByteLong(is_Renamed);
+						a.m_ackTracking = StreamUtil.read6ByteLong(inputStream);
 					}
 					if ((a.m_bitField & HAS_IS_TXN_MASK) > 0)
 					{
-						a.m_tid = StreamUtil.readInt(is_Renamed);
+						a.m_tid = StreamUtil.readInt(inputStream);
 					}
 					if ((a.m_bitField & HAS_CLIENTID_MASK) > 0)
 					{
-						a.m_clientID = StreamUtil.readLong(is_Renamed);
+						a.m_clientID = StreamUtil.readLong(inputStream);
 					}
 					else
 					{

@@ -90,19 +90,19 @@ namespace Welrano.Client.Mgram.V26 {
 			return ap;
 		}
 
-		protected internal override void  initPayloadFromStream(System.IO.Stream is_Renamed, StreamUtilCounter sc)
+		protected internal override void  initPayloadFromStream(System.IO.Stream inputStream, StreamUtilCounter sc)
 		{
 			if (m_mgram.isGuarenteed())
 			{
-				m_guarTrackingNum = StreamUtil.read6ByteLong(is_Renamed);
+				m_guarTrackingNum = StreamUtil.read6ByteLong(inputStream);
 				m_preBodyDirty = true;
 			}
 			if (m_mgram.hasTxn())
 			{
-				m_txnId = StreamUtil.readInt(is_Renamed);
+				m_txnId = StreamUtil.readInt(inputStream);
 				m_preBodyDirty = true;
 			}
-			StreamUtil.readBytes(is_Renamed, m_bodyBuffer, 0, ACK_PAYLOAD_LENGTH);
+			StreamUtil.readBytes(inputStream, m_bodyBuffer, 0, ACK_PAYLOAD_LENGTH);
 			
 			m_trackingNum = ArrayUtil.read6ByteLong(m_bodyBuffer, s_trackingPos);
 			m_err = ArrayUtil.readShort(m_bodyBuffer, s_errPos);
@@ -426,22 +426,22 @@ namespace Welrano.Client.Mgram.V26 {
 		
 		public override void  dump()
 		{
-			System.IO.TextWriter out_Renamed = MgramConfig.getLog();
-			lock (out_Renamed)
+			System.IO.TextWriter output = MgramConfig.getLog();
+			lock (output)
 			{
-				out_Renamed.Write("Guaranteed Tracking Number: ");
+				output.Write("Guaranteed Tracking Number: ");
 				if (m_mgram.isGuarenteed())
 				{
-					out_Renamed.WriteLine(getGuarenteedTrackingNum());
+					output.WriteLine(getGuarenteedTrackingNum());
 				}
 				else
 				{
-					out_Renamed.WriteLine("NONE");
+					output.WriteLine("NONE");
 				}
 				
-				out_Renamed.WriteLine("Acknowledged Message Tracking Number: " + getTrackingNumber());
-				out_Renamed.WriteLine("Error Code: " + getErr());
-				out_Renamed.WriteLine("Client ID: " + getClientID());	
+				output.WriteLine("Acknowledged Message Tracking Number: " + getTrackingNumber());
+				output.WriteLine("Error Code: " + getErr());
+				output.WriteLine("Client ID: " + getClientID());	
 			}
 		}
 

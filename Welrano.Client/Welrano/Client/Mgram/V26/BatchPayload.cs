@@ -439,11 +439,11 @@ namespace Welrano.Client.Mgram.V26
             }
         }
 
-        public override void readPreSecureData(Stream  is_Renamed)
+        public override void readPreSecureData(Stream  inputStream)
         {
-            if (MgramUtil.checkIfAvailable(is_Renamed, 1))
+            if (MgramUtil.checkIfAvailable(inputStream, 1))
             {
-                m_batchBitField = (sbyte)StreamUtil.readByte(is_Renamed);
+                m_batchBitField = (sbyte)StreamUtil.readByte(inputStream);
             }
             else
             {
@@ -452,9 +452,9 @@ namespace Welrano.Client.Mgram.V26
 
             if ((m_batchBitField & HAS_TID_MASK) > 0)
             {
-                if (MgramUtil.checkIfAvailable(is_Renamed, 4))
+                if (MgramUtil.checkIfAvailable(inputStream, 4))
                 {
-                    m_tid = StreamUtil.readInt(is_Renamed);
+                    m_tid = StreamUtil.readInt(inputStream);
                 }
                 else
                 {
@@ -462,7 +462,7 @@ namespace Welrano.Client.Mgram.V26
                 }
             }
 
-            if (!MgramUtil.checkIfAvailable(is_Renamed,
+            if (!MgramUtil.checkIfAvailable(inputStream,
                 m_mgram.getInternalDynamicHeader().getMessageLength()))
             {
                 throw new EMgramUnknownBufferSizeException("unknown buffer size");
@@ -1120,10 +1120,10 @@ namespace Welrano.Client.Mgram.V26
             return c;
         }
 
-        protected internal override void initPayloadFromStream(Stream is_Renamed, StreamUtilCounter
+        protected internal override void initPayloadFromStream(Stream inputStream, StreamUtilCounter
              sc)
         {
-            base.initPayloadFromStream(is_Renamed, sc);
+            base.initPayloadFromStream(inputStream, sc);
 
             ISonicDataInput datainput = getPayloadInputStreamHandle();
 

@@ -76,18 +76,18 @@ namespace Welrano.Client.Mgram.V26
             m_messageLen = dh.m_messageLen;
         }
 
-        internal override void initDynamicHeaderFromStream(Stream is_Renamed) 
+        internal override void initDynamicHeaderFromStream(Stream inputStream) 
         {
-            if (MgramUtil.checkIfAvailable(is_Renamed, DEFAULT_DYNAMIC_HEADER_LEN)) 
+            if (MgramUtil.checkIfAvailable(inputStream, DEFAULT_DYNAMIC_HEADER_LEN)) 
             {
-                m_messageLen = Welrano.Client.Util.StreamUtil.readInt(is_Renamed);
+                m_messageLen = Welrano.Client.Util.StreamUtil.readInt(inputStream);
             } 
             else 
             {
                 throw new EMgramUnknownBufferSizeException("unknown buffer size");
             }
 
-            if (!MgramUtil.checkIfAvailable(is_Renamed, m_messageLen)) 
+            if (!MgramUtil.checkIfAvailable(inputStream, m_messageLen)) 
             {
                 throw new EMgramNotEnoughBufferException(m_messageLen, "not enough buffer");
             }
@@ -98,14 +98,14 @@ namespace Welrano.Client.Mgram.V26
         /// <summary>
         /// 
         /// </summary>
-        /// <param name="is_Renamed"></param>
+        /// <param name="inputStream"></param>
         /// <param name="secure"></param>
         /// <returns>The message length read from the stream.</returns>
-        internal int initDynamicHeaderFromStream(Stream is_Renamed, bool secure) 
+        internal int initDynamicHeaderFromStream(Stream inputStream, bool secure) 
         {
-            if (MgramUtil.checkIfAvailable(is_Renamed, DEFAULT_DYNAMIC_HEADER_LEN)) 
+            if (MgramUtil.checkIfAvailable(inputStream, DEFAULT_DYNAMIC_HEADER_LEN)) 
             {
-                m_messageLen = Welrano.Client.Util.StreamUtil.readInt(is_Renamed);
+                m_messageLen = Welrano.Client.Util.StreamUtil.readInt(inputStream);
             } 
             else 
             {

@@ -409,18 +409,18 @@ namespace Welrano.Client.Mgram.V26
 		public virtual int ReadAt(int pos, byte[] b, int offset, int len)
         {
 			// bulk read version
-			int count_Renamed = m_count - pos;
-			if (count_Renamed > b.Length) 
+			int count = m_count - pos;
+			if (count > b.Length) 
             {
-				count_Renamed = b.Length;
+				count = b.Length;
             }
-            if (count_Renamed > len)
+            if (count > len)
             {
-				count_Renamed = len;
+				count = len;
             }
 
-            Array.Copy(m_data, pos, b, offset, count_Renamed);
-			return count_Renamed;
+            Array.Copy(m_data, pos, b, offset, count);
+			return count;
 		}
 
 

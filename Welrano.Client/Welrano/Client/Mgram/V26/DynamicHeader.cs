@@ -81,7 +81,7 @@ namespace Welrano.Client.Mgram.V26
             m_mgram = m;
         }
 
-		internal virtual void initDynamicHeaderFromStream(Stream is_Renamed) 
+		internal virtual void initDynamicHeaderFromStream(Stream inputStream) 
         {
 			throw new Welrano.Client.Util.EAssertFailure(SonicSystem.prAccessor.getString("INVALID_OPERATION"));
 		}

@@ -85,10 +85,10 @@ namespace Welrano.Client.Mgram.V26
 			return s_errPayloadMemSize;
 		}
 
-		protected internal override void initPayloadFromStream(Stream is_Renamed, StreamUtilCounter sc) 
+		protected internal override void initPayloadFromStream(Stream inputStream, StreamUtilCounter sc) 
 		{ 
-			m_errCode = StreamUtil.readInt(is_Renamed); 
-			m_errInfo = StreamUtil.readInt(is_Renamed); 
+			m_errCode = StreamUtil.readInt(inputStream); 
+			m_errInfo = StreamUtil.readInt(inputStream); 
 		}
 
 		public override byte[] toByteArray() 

@@ -189,9 +189,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_senderID;
 		}
 		
-		public void  setSenderID(long value_Renamed)
+		public void  setSenderID(long value)
 		{
-			m_senderID = value_Renamed;
+			m_senderID = value;
 		}
 		
 		public bool getTargeted()
@@ -199,9 +199,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_targeted;
 		}
 		
-		public void  setTargeted(bool value_Renamed)
+		public void  setTargeted(bool value)
 		{
-			m_targeted = value_Renamed;
+			m_targeted = value;
 		}
 		
 		public long getRedirectAckTarget()
@@ -209,9 +209,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_redirectAckTarget;
 		}
 		
-		public void  setRedirectAckTarget(long value_Renamed)
+		public void  setRedirectAckTarget(long value)
 		{
-			m_redirectAckTarget = value_Renamed;
+			m_redirectAckTarget = value;
 		}
 		
 		public LongHashTable getProxyRecipsTable()
@@ -219,9 +219,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_proxyRecipsTable;
 		}
 		
-		public void  setProxyRecipsTable(LongHashTable value_Renamed)
+		public void  setProxyRecipsTable(LongHashTable value)
 		{
-			m_proxyRecipsTable = value_Renamed;
+			m_proxyRecipsTable = value;
 		}
 		
 		public bool getAckNoReply()
@@ -229,9 +229,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_ack_noreply;
 		}
 		
-		public void  setAckNoReply(bool value_Renamed)
+		public void  setAckNoReply(bool value)
 		{
-			m_ack_noreply = value_Renamed;
+			m_ack_noreply = value;
 		}
 		
 		public bool getFromDB()
@@ -239,9 +239,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_fromDb;
 		}
 		
-		public void  setFromDB(bool value_Renamed)
+		public void  setFromDB(bool value)
 		{
-			m_fromDb = value_Renamed;
+			m_fromDb = value;
 		}
 		
 		public bool getDBSaveRequested()
@@ -249,9 +249,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_dbSaveRequested;
 		}
 		
-		public void  setDBSaveRequested(bool value_Renamed)
+		public void  setDBSaveRequested(bool value)
 		{
-			m_dbSaveRequested = value_Renamed;
+			m_dbSaveRequested = value;
 		}
 		
 		public bool getDBSaved()
@@ -259,9 +259,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_dbSaved;
 		}
 		
-		public void  setDBSaved(bool value_Renamed)
+		public void  setDBSaved(bool value)
 		{
-			m_dbSaved = value_Renamed;
+			m_dbSaved = value;
 		}
 		
 		public string getLocalQueueName()
@@ -269,9 +269,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_localQName;
 		}
 		
-		public void  setLocalQueueName(string value_Renamed)
+		public void  setLocalQueueName(string value)
 		{
-			m_localQName = value_Renamed;
+			m_localQName = value;
 		}
 		
 		public bool getSend()
@@ -311,9 +311,9 @@ namespace Welrano.Client.Mgram.V26
 			return getType() == Welrano.Client.Mgram.V26.StaticHeader.MGRAM_OPERATION && getOperationHandle().getOperationType() == IOperationHandle_Fields.WRAPPED_GUAR_FORMAT_MGRAM && ((IMgram) getOperationHandle().getMgramList()[0]).isPTP();
 		}
 		
-		internal void  setTTE_TTL(bool value_Renamed)
+		internal void  setTTE_TTL(bool value)
 		{
-			m_isTTE_TTL = value_Renamed;
+			m_isTTE_TTL = value;
 		}
 		
 		public bool getBatchedPublish()
@@ -321,9 +321,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_batchedPublished;
 		}
 		
-		public void  setBatchedPublish(bool value_Renamed)
+		public void  setBatchedPublish(bool value)
 		{
-			m_batchedPublished = value_Renamed;
+			m_batchedPublished = value;
 		}
 		
 		public long getBatchId()
@@ -331,9 +331,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_batchId;
 		}
 		
-		public void  setBatchId(long value_Renamed)
+		public void  setBatchId(long value)
 		{
-			m_batchId = value_Renamed;
+			m_batchId = value;
 		}
 		
 		public int getTxnPublishTid()
@@ -356,9 +356,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_logEvent;
 		}
 		
-		public void  setLogEvent(object value_Renamed)
+		public void  setLogEvent(object value)
 		{
-			m_logEvent = value_Renamed;
+			m_logEvent = value;
 		}
 		
 		public bool getFromLog()
@@ -371,20 +371,20 @@ namespace Welrano.Client.Mgram.V26
 			return m_status;
 		}
 		
-		public void  setStatus(int value_Renamed)
+		public void  setStatus(int value)
 		{
-			m_status = value_Renamed;
+			m_status = value;
 		}
 		
-		public void  setDynamicHeaderCache(byte[] value_Renamed)
+		public void  setDynamicHeaderCache(byte[] value)
 		{
-			m_dynamicHeaderCache = value_Renamed;
+			m_dynamicHeaderCache = value;
 			m_dynamicHeader = null;
 		}
 		
-		public void  setPayloadCache(byte[] value_Renamed)
+		public void  setPayloadCache(byte[] value)
 		{
-			m_payloadCache = value_Renamed;
+			m_payloadCache = value;
 			m_payload = null;
 		}
 		
@@ -393,9 +393,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_fromRemoteBroker;
 		}
 		
-		public void  setFromRemoteBroker(bool value_Renamed)
+		public void  setFromRemoteBroker(bool value)
 		{
-			m_fromRemoteBroker = value_Renamed;
+			m_fromRemoteBroker = value;
 		}
 		
 		public bool getTranswelmezoPublish()
@@ -408,9 +408,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_txnPublishFromLog;
 		}
 		
-		public void  setTxnPublishFromLog(bool value_Renamed)
+		public void  setTxnPublishFromLog(bool value)
 		{
-			m_txnPublishFromLog = value_Renamed;
+			m_txnPublishFromLog = value;
 		}
 		
 		public bool getTxnEOFMarker()
@@ -428,9 +428,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_nextInTxn;
 		}
 		
-		public void  setNextInTxn(IMgram value_Renamed)
+		public void  setNextInTxn(IMgram value)
 		{
-			m_nextInTxn = value_Renamed;
+			m_nextInTxn = value;
 		}
 		
 		public bool getDbTrackingSet()
@@ -453,9 +453,9 @@ namespace Welrano.Client.Mgram.V26
 			return getGuarenteedTrackingNum();
 		}
 		
-		public void  setDbTracking(long value_Renamed)
+		public void  setDbTracking(long value)
 		{
-			m_dbTracking = value_Renamed;
+			m_dbTracking = value;
 			m_dbTrackingSet = true;
 		}
 		
@@ -464,9 +464,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_guarFormatIncorrect;
 		}
 		
-		public void  setGuarFormatIncorrect(bool value_Renamed)
+		public void  setGuarFormatIncorrect(bool value)
 		{
-			m_guarFormatIncorrect = value_Renamed;
+			m_guarFormatIncorrect = value;
 		}
 		
 		public bool getEnqueuedSizeSet()
@@ -484,9 +484,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_isJMSAsynchronous;
 		}
 		
-		public void  setJMSAsynchronous(bool value_Renamed)
+		public void  setJMSAsynchronous(bool value)
 		{
-			m_isJMSAsynchronous = value_Renamed;
+			m_isJMSAsynchronous = value;
 		}
 		
 		public bool isPerMsgEncrypted()
@@ -494,9 +494,9 @@ namespace Welrano.Client.Mgram.V26
 			return m_isPerMsgEncrypted;
 		}
 		
-		public void  setPerMsgEncrypted(bool value_Renamed)
+		public void  setPerMsgEncrypted(bool value)
 		{
-			m_isPerMsgEncrypted = value_Renamed;
+			m_isPerMsgEncrypted = value;
 		}
 		
 		/////
@@ -517,11 +517,11 @@ namespace Welrano.Client.Mgram.V26
 			setStatus(PAYLOAD_INITIALIZED);
 		}
 
-        internal Mgram(byte[] value_Renamed)
+        internal Mgram(byte[] value)
         {
             InitBlock();
             m_listener = null;
-            initMgramFromStream(new System.IO.MemoryStream(value_Renamed));
+            initMgramFromStream(new System.IO.MemoryStream(value));
         } // Ends Method Ctor
 		
 		internal Mgram(Mgram m)
@@ -725,91 +725,91 @@ namespace Welrano.Client.Mgram.V26
             }
         }
 
-		public void initMgramFromStream(System.IO.Stream is_Renamed)
+		public void initMgramFromStream(System.IO.Stream inputStream)
 		{
-			initMgramFromStream(is_Renamed, null, null, null, false, null);
+			initMgramFromStream(inputStream, null, null, null, false, null);
 		} // Ends Method initMgramFromStream
 		
 		
 		/// <summary> Initializes the mgram from an input stream.
 		/// </summary>
-		public void  initMgramFromStream(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc)
+		public void  initMgramFromStream(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc)
 		{
 			if (sc != null)
 			{
 				sc.resetCounter();
 			}
-			initStaticHeaderFromStream(is_Renamed, m_listener, tteTTLConvert);
+			initStaticHeaderFromStream(inputStream, m_listener, tteTTLConvert);
 			
 			if (getType() == Welrano.Client.Mgram.V26.StaticHeader.MGRAM_SESSION_ACK)
 				return ;
 			
-			initRemainingMgram(is_Renamed, sis, mp, csc, sc);
+			initRemainingMgram(inputStream, sis, mp, csc, sc);
 		} // Ends Method initMgramFromStream
 
-		public void  initMgramFromStream(sbyte version, System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc)
+		public void  initMgramFromStream(sbyte version, System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert, StreamUtilCounter sc)
 		{
 			if (sc != null)
 			{
 				sc.resetCounter();
 			}
-			initStaticHeaderFromStream(version, is_Renamed, m_listener, tteTTLConvert);
+			initStaticHeaderFromStream(version, inputStream, m_listener, tteTTLConvert);
 			
 			if (getType() == Welrano.Client.Mgram.V26.StaticHeader.MGRAM_SESSION_ACK)
 				return ;
 			
-			initRemainingMgram(is_Renamed, sis, mp, csc, sc);
+			initRemainingMgram(inputStream, sis, mp, csc, sc);
 		} // Ends Method initMgramFromStream
 
-        public void initMgramFromStreamNonSecure(sbyte version, System.IO.Stream is_Renamed, bool tteTTLConvert, StreamUtilCounter sc)
+        public void initMgramFromStreamNonSecure(sbyte version, System.IO.Stream inputStream, bool tteTTLConvert, StreamUtilCounter sc)
         {
             if (sc != null)
             {
                 sc.resetCounter();
             }
-            initStaticHeaderFromStream(version, is_Renamed, m_listener, tteTTLConvert);
+            initStaticHeaderFromStream(version, inputStream, m_listener, tteTTLConvert);
 
             if (getType() == Welrano.Client.Mgram.V26.StaticHeader.MGRAM_SESSION_ACK)
                 return;
 
-            initRemainingMgramNonSecure(is_Renamed, sc);
+            initRemainingMgramNonSecure(inputStream, sc);
         } // Ends Method initMgramFromStreamNonSecure
 		
 		//      params: input stream, session key, digest key and message key OR
 		//              input stream, session key, digest key, message key and
 		//              decrypt streamer
 
-		private void  initRemainingMgram(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc)
+		private void  initRemainingMgram(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc)
 		{
 			bool isSecure = Welrano.Client.Mgram.V26.StaticHeader.isSecure(m_staticHeader);
 			
-			m_dynamicHeader = initDynamicHeaderFromStream(is_Renamed, isSecure, mp, this);
+			m_dynamicHeader = initDynamicHeaderFromStream(inputStream, isSecure, mp, this);
 			
-			m_payload = initPayloadFromStream(is_Renamed, sis, mp, csc, m_staticHeader, m_dynamicHeader, this, sc);
+			m_payload = initPayloadFromStream(inputStream, sis, mp, csc, m_staticHeader, m_dynamicHeader, this, sc);
 		}
 		
-		private void  initRemainingMgramNonSecure(System.IO.Stream is_Renamed, StreamUtilCounter sc)
+		private void  initRemainingMgramNonSecure(System.IO.Stream inputStream, StreamUtilCounter sc)
 		{
             bool isSecure = Welrano.Client.Mgram.V26.StaticHeader.isSecure(m_staticHeader);
 
-            m_dynamicHeader = initDynamicHeaderFromStream(is_Renamed, isSecure, null, this);
+            m_dynamicHeader = initDynamicHeaderFromStream(inputStream, isSecure, null, this);
 
-            m_payload = initPayloadFromStream(is_Renamed, null, null, null, m_staticHeader, m_dynamicHeader, this, sc);
+            m_payload = initPayloadFromStream(inputStream, null, null, null, m_staticHeader, m_dynamicHeader, this, sc);
 		}
 		
 		
 		/// <summary> Initialize the static header from an input stream.
 		/// </summary>
-		/// <param name="is_Renamed">Input stream.
+		/// <param name="inputStream">Input stream.
 		/// </param>
 		/// <exception cref="System.IO.IOException">If could not read static header from the input stream.
 		/// </exception>
-		private void  initStaticHeaderFromStream(System.IO.Stream is_Renamed, IMgramStatusListener ml, bool tteTTLConvert)
+		private void  initStaticHeaderFromStream(System.IO.Stream inputStream, IMgramStatusListener ml, bool tteTTLConvert)
 		{
-			initStaticHeaderFromStream(- 1, is_Renamed, ml, tteTTLConvert);
+			initStaticHeaderFromStream(- 1, inputStream, ml, tteTTLConvert);
 		}
 
-		private void  initStaticHeaderFromStream(sbyte version, System.IO.Stream is_Renamed, IMgramStatusListener ml, bool tteTTLConvert)
+		private void  initStaticHeaderFromStream(sbyte version, System.IO.Stream inputStream, IMgramStatusListener ml, bool tteTTLConvert)
 		{
 			int offset = 0;
 			int current_len = Welrano.Client.Mgram.V26.StaticHeader.getHeaderLen();
@@ -817,7 +817,7 @@ namespace Welrano.Client.Mgram.V26
 			m_staticHeader = new byte[current_len];
 			
 			
-			if (!MgramUtil.checkIfAvailable(is_Renamed, 20))
+			if (!MgramUtil.checkIfAvailable(inputStream, 20))
 			{
 				throw new EMgramUnknownBufferSizeException("unknown buffer size");
 			}
@@ -827,7 +827,7 @@ namespace Welrano.Client.Mgram.V26
 				if (ml != null)
 					ml.setStatus(IMgramStatusListener_Fields.WAITING);
 				
-				Welrano.Client.Util.StreamUtil.readBytes(is_Renamed, m_staticHeader, offset, 1);
+				Welrano.Client.Util.StreamUtil.readBytes(inputStream, m_staticHeader, offset, 1);
 
 			} // Ends if
 				
@@ -838,7 +838,7 @@ namespace Welrano.Client.Mgram.V26
 			if (ml != null)
 				ml.setStatus(IMgramStatusListener_Fields.READ_FIRST_BYTE);
 			
-			Welrano.Client.Util.StreamUtil.readBytes(is_Renamed, m_staticHeader, offset, 20 - offset);
+			Welrano.Client.Util.StreamUtil.readBytes(inputStream, m_staticHeader, offset, 20 - offset);
 			
 			
 			if (version != - 1)
@@ -859,9 +859,9 @@ namespace Welrano.Client.Mgram.V26
 			{
 				if (Welrano.Client.Mgram.V26.StaticHeader.hasSessionVer(m_staticHeader))
 				{
-					if (MgramUtil.checkIfAvailable(is_Renamed, 1))
+					if (MgramUtil.checkIfAvailable(inputStream, 1))
 					{
-						m_sessionVer = Welrano.Client.Util.StreamUtil.readByte(is_Renamed);
+						m_sessionVer = Welrano.Client.Util.StreamUtil.readByte(inputStream);
 					}
 					else
 					{
@@ -891,7 +891,7 @@ namespace Welrano.Client.Mgram.V26
 		} // Ends Method initStaticHeaderFromStream
 		
 		
-		public static DynamicHeader initDynamicHeaderFromStream(System.IO.Stream is_Renamed, bool isSecure, IMessageProtection mp, Mgram m)
+		public static DynamicHeader initDynamicHeaderFromStream(System.IO.Stream inputStream, bool isSecure, IMessageProtection mp, Mgram m)
 		{
 			DynamicHeader dynamicHeader = null;
 			
@@ -899,13 +899,13 @@ namespace Welrano.Client.Mgram.V26
 			{
 				dynamicHeader = new SecureDynamicHeader(m, mp);
 				
-				dynamicHeader.initDynamicHeaderFromStream(is_Renamed);
+				dynamicHeader.initDynamicHeaderFromStream(inputStream);
 			}
 			else
 			{
 				dynamicHeader = new DefaultDynamicHeader(m);
 				
-				dynamicHeader.initDynamicHeaderFromStream(is_Renamed);
+				dynamicHeader.initDynamicHeaderFromStream(inputStream);
 			} // Ends if/else
 			
 			return dynamicHeader;
@@ -916,21 +916,21 @@ namespace Welrano.Client.Mgram.V26
 			return Welrano.Client.Mgram.V26.MgramCreator.getPayloadObject(type, this);
 		}
 		
-		public static Payload initPayloadFromStream(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, byte[] staticHeader, DynamicHeader dh, Mgram m, StreamUtilCounter sc)
+		public static Payload initPayloadFromStream(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, byte[] staticHeader, DynamicHeader dh, Mgram m, StreamUtilCounter sc)
 		{
 			Payload payload = Welrano.Client.Mgram.V26.MgramCreator.getPayloadObject(Welrano.Client.Mgram.V26.StaticHeader.getType(staticHeader), m);
 			
-			payload.readPreSecureData(is_Renamed);
+			payload.readPreSecureData(inputStream);
 			
 			if (Welrano.Client.Mgram.V26.StaticHeader.isSecure(staticHeader) && sis != null && mp != null && csc != null)
 			{
-				decryptSecurePayload(is_Renamed, dh, payload, sis, mp, csc, sc);
+				decryptSecurePayload(inputStream, dh, payload, sis, mp, csc, sc);
 				
 				verifyMacs(mp, csc, staticHeader, dh, payload);
 			}
 			else
 			{
-				payload.initPayloadFromStream(is_Renamed, sc);
+				payload.initPayloadFromStream(inputStream, sc);
 			} // Ends if/else
 			
 			return payload;
@@ -939,7 +939,7 @@ namespace Welrano.Client.Mgram.V26
 		
 		
 		
-		private static Payload decryptSecurePayload(System.IO.Stream is_Renamed, DynamicHeader dh, Payload p, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc)
+		private static Payload decryptSecurePayload(System.IO.Stream inputStream, DynamicHeader dh, Payload p, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc)
 		{
 			csc.getSessionKey(); // trigger session key negotiation -- must happen here 
 			byte security = dh.getSecurity();
@@ -975,7 +975,7 @@ namespace Welrano.Client.Mgram.V26
 				return p;
 			} // Ends else-if
 			
-			p.initPayloadFromStream(is_Renamed, sc);
+			p.initPayloadFromStream(inputStream, sc);
 			
 			return p;
 		}
@@ -1308,16 +1308,16 @@ namespace Welrano.Client.Mgram.V26
 		/// <summary> Sets the guarenteed successor bit in the header.
 		/// 
 		/// </summary>
-		/// <param name="value_Renamed"> True or false.
+		/// <param name="value"> True or false.
 		/// 
 		/// </param>
-		public void  setSuccessor(bool value_Renamed)
+		public void  setSuccessor(bool value)
 		{
 			lock (this)
 			{
 				unprotectStaticHeader();
 				
-				Welrano.Client.Mgram.V26.StaticHeader.setSucessor(value_Renamed, m_staticHeader);
+				Welrano.Client.Mgram.V26.StaticHeader.setSucessor(value, m_staticHeader);
 			}
 		}
 		
@@ -1537,7 +1537,7 @@ namespace Welrano.Client.Mgram.V26
 		
 		public bool isMsgHeaderSaved(long cid)
 		{
-			return (m_msgHeadersSaved != null && m_msgHeadersSaved.get_Renamed(cid) != null);
+			return (m_msgHeadersSaved != null && m_msgHeadersSaved.get(cid) != null);
 		}
 		
 		public void  clearMsgHeader(long cid)
@@ -1702,15 +1702,15 @@ namespace Welrano.Client.Mgram.V26
 			}
 		}
 		
-		public void  setDiscardable(bool value_Renamed)
+		public void  setDiscardable(bool value)
 		{
 			lock (this)
 			{
-				if (value_Renamed != isDiscardable())
+				if (value != isDiscardable())
 				{
 					unprotectStaticHeader();
 					
-					Welrano.Client.Mgram.V26.StaticHeader.setDiscardable(value_Renamed, m_staticHeader);
+					Welrano.Client.Mgram.V26.StaticHeader.setDiscardable(value, m_staticHeader);
 				} // Ends if
 			}
 		} // Ends method setDiscardable
@@ -1721,26 +1721,26 @@ namespace Welrano.Client.Mgram.V26
 		}
 
 		
-		public void  setJMSPersistent(bool value_Renamed)
+		public void  setJMSPersistent(bool value)
 		{
 			lock (this)
 			{
 				unprotectStaticHeader();
 				
-				Welrano.Client.Mgram.V26.StaticHeader.setJMSPersistent(value_Renamed, m_staticHeader);
+				Welrano.Client.Mgram.V26.StaticHeader.setJMSPersistent(value, m_staticHeader);
 			}
 		}
 		
 		// security methods. setting sets the dynamic header accordingly
 		
 		// the security byte is caller generated
-		public void  setSecurityAttribute(byte value_Renamed)
+		public void  setSecurityAttribute(byte value)
 		{
 			lock (this)
 			{
 				createDynamicHeader();
 				
-				m_dynamicHeader.setSecurityAttributeByte(value_Renamed);
+				m_dynamicHeader.setSecurityAttributeByte(value);
 			}
 		}
 		
@@ -1798,13 +1798,13 @@ namespace Welrano.Client.Mgram.V26
 		
 		
 		
-		public void  setPriority(byte value_Renamed)
+		public void  setPriority(byte value)
 		{
 			lock (this)
 			{
 				unprotectStaticHeader();
 				
-				Welrano.Client.Mgram.V26.StaticHeader.setPriority(value_Renamed, m_staticHeader);
+				Welrano.Client.Mgram.V26.StaticHeader.setPriority(value, m_staticHeader);
 			}
 		}
 
@@ -1931,14 +1931,14 @@ namespace Welrano.Client.Mgram.V26
 		
 		public string getRouting()
 		{
-			string value_Renamed;
+			string value;
 			
 			lock (this)
 			{
-				value_Renamed = getRoutingHandle().getRouting();
+				value = getRoutingHandle().getRouting();
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public bool forRemoteNode(System.String localNodeName)
@@ -1955,16 +1955,16 @@ namespace Welrano.Client.Mgram.V26
 		
 		public byte[] getRawBody()
 		{
-			byte[] value_Renamed;
+			byte[] value;
 			
 			lock (this)
 			{
 				createPayload();
 				
-				value_Renamed = m_payload.getRawBodyBuffer();
+				value = m_payload.getRawBodyBuffer();
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public bool hasID()
@@ -1972,7 +1972,7 @@ namespace Welrano.Client.Mgram.V26
 			return Welrano.Client.Mgram.V26.StaticHeader.hasID(m_staticHeader);
 		}
 		
-		public void  setID(byte[] value_Renamed)
+		public void  setID(byte[] value)
 		{
 			lock (this)
 			{
@@ -1982,7 +1982,7 @@ namespace Welrano.Client.Mgram.V26
 				
 				Welrano.Client.Mgram.V26.StaticHeader.enableID(m_staticHeader);
 				
-				m_payload.setID(value_Renamed);
+				m_payload.setID(value);
 			}
 		}
 		
@@ -2279,28 +2279,28 @@ namespace Welrano.Client.Mgram.V26
 		
 		public byte[] getReplyToAddress()
 		{
-			byte[] value_Renamed;
+			byte[] value;
 			
 			lock (this)
 			{
 				createPayload();
-				value_Renamed = m_payload.getReplyToAddress();
+				value = m_payload.getReplyToAddress();
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public int getReplyToAddressFormat()
 		{
-			int value_Renamed;
+			int value;
 
 			lock (this)
 			{
 				createPayload();
-				value_Renamed = m_payload.getReplyToAddressFormat();
+				value = m_payload.getReplyToAddressFormat();
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public void setReplyToAddressFormat(int type)
@@ -2314,23 +2314,23 @@ namespace Welrano.Client.Mgram.V26
 		
 		public string getReplyToAddressString()
 		{
-			string value_Renamed;
+			string value;
 
 			lock (this)
 			{
 				createPayload();
-				value_Renamed = m_payload.getReplyToAddressString();
+				value = m_payload.getReplyToAddressString();
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
-		public void setReplyToString(string value_Renamed)
+		public void setReplyToString(string value)
 		{
 			lock (this)
 			{
 				createPayload();
-				m_payload.setReplyToString(value_Renamed);
+				m_payload.setReplyToString(value);
 			}
 		}
 		
@@ -2363,7 +2363,7 @@ namespace Welrano.Client.Mgram.V26
 		
 		public int getReplyTracking()
 		{
-			int value_Renamed;
+			int value;
 			
 			lock (this)
 			{
@@ -2376,15 +2376,15 @@ namespace Welrano.Client.Mgram.V26
 				
 				byte[] rda = m_payload.getDestinationAddress();
 				int tpos = rda.Length - 4;
-				value_Renamed = ArrayUtil.readInt(rda, tpos);
+				value = ArrayUtil.readInt(rda, tpos);
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		public int getReplyToAddressTracking()
 		{
-			int value_Renamed;
+			int value;
 
 			lock (this)
 			{
@@ -2392,10 +2392,10 @@ namespace Welrano.Client.Mgram.V26
 				
 				byte[] rda = m_payload.getReplyToAddress();
 				int tpos = rda.Length - 4;
-				value_Renamed = ArrayUtil.readInt(rda, tpos);
+				value = ArrayUtil.readInt(rda, tpos);
 			}
 			
-			return value_Renamed;
+			return value;
 		}
 		
 		// write array of bytes to stream
@@ -2818,26 +2818,26 @@ namespace Welrano.Client.Mgram.V26
 		
 		/// <summary> Mgram unserialization method.
 		/// </summary>
-		/// <param name="is_Renamed">Input stream object where this mgram is supposed to be unserialized from.
+		/// <param name="inputStream">Input stream object where this mgram is supposed to be unserialized from.
 		/// </param>
-		public static IMgram unserialize(System.IO.Stream is_Renamed, bool tteTTLConvert)
+		public static IMgram unserialize(System.IO.Stream inputStream, bool tteTTLConvert)
 		{
 			Mgram mg = new Mgram(false);
             
 			try
 			{
-				bool isSecure = StreamUtil.readBoolean(is_Renamed);
-                bool isEncrypted = StreamUtil.readBoolean(is_Renamed);
-				bool enqueuedSizeSet = StreamUtil.readBoolean(is_Renamed);
+				bool isSecure = StreamUtil.readBoolean(inputStream);
+                bool isEncrypted = StreamUtil.readBoolean(inputStream);
+				bool enqueuedSizeSet = StreamUtil.readBoolean(inputStream);
 				if (enqueuedSizeSet)
 				{
-					mg.setEnqueuedSize(StreamUtil.readInt(is_Renamed));
+					mg.setEnqueuedSize(StreamUtil.readInt(inputStream));
 				}
 				
 				int messagePad = 0;
 				if (isSecure)
 				{
-					messagePad = StreamUtil.readInt(is_Renamed);
+					messagePad = StreamUtil.readInt(inputStream);
 				} // Ends if
 				
 				DynamicHeader dh = new DefaultDynamicHeader(mg);
@@ -2851,8 +2851,8 @@ namespace Welrano.Client.Mgram.V26
 				
 				mg.setDynamicHeader(dh);
 				
-				mg.initStaticHeaderFromStream(is_Renamed, null, tteTTLConvert);
-				dh.initDynamicHeaderFromStream(is_Renamed);
+				mg.initStaticHeaderFromStream(inputStream, null, tteTTLConvert);
+				dh.initDynamicHeaderFromStream(inputStream);
 				
 				int type = mg.getType();
 				Payload messagePayload = null;
@@ -2892,80 +2892,80 @@ namespace Welrano.Client.Mgram.V26
 				if (isEncrypted)
 				{
 					DefaultPayload parsedPayload = (DefaultPayload) messagePayload;
-					mg.setSenderID(StreamUtil.readLong(is_Renamed));
+					mg.setSenderID(StreamUtil.readLong(inputStream));
 					
-					mg.setSequenceNumber(StreamUtil.readLong(is_Renamed));
-					mg.setReplyToAddressFormat(StreamUtil.readInt(is_Renamed));
-					mg.setReplyPriority(StreamUtil.readInt(is_Renamed));
+					mg.setSequenceNumber(StreamUtil.readLong(inputStream));
+					mg.setReplyToAddressFormat(StreamUtil.readInt(inputStream));
+					mg.setReplyPriority(StreamUtil.readInt(inputStream));
 					
-					bool hasSubject = StreamUtil.readBoolean(is_Renamed);
+					bool hasSubject = StreamUtil.readBoolean(inputStream);
 					if (hasSubject)
 					{
-						mg.setSubject(StreamUtil.readUTF(is_Renamed));
+						mg.setSubject(StreamUtil.readUTF(inputStream));
 					}
 					if (mg.getGuarenteedInternal())
 					{
-						mg.setGuarenteed(StreamUtil.readLong(is_Renamed));
+						mg.setGuarenteed(StreamUtil.readLong(inputStream));
 					} // Ends if
 					
-					int sdLength = StreamUtil.readInt(is_Renamed);
+					int sdLength = StreamUtil.readInt(inputStream);
 					if (sdLength != - 1)
 					{
 						// tags and values will be sent raw to save parsing time
 						// both unparsed values and unparsed tags will be
 						// used to write the mgram.
-						checkReadLength(is_Renamed, sdLength);
+						checkReadLength(inputStream, sdLength);
 						byte[] temp = new byte[sdLength];
-						StreamUtil.readBytes(is_Renamed, temp, 0, sdLength);
+						StreamUtil.readBytes(inputStream, temp, 0, sdLength);
 
 						SidebandData sbd = new SidebandData();
 						sbd.fromByteArray(temp, 0);
 						mg.setSidebandData(sbd);
 						
-						sdLength = StreamUtil.readInt(is_Renamed);
-						checkReadLength(is_Renamed, sdLength);
+						sdLength = StreamUtil.readInt(inputStream);
+						checkReadLength(inputStream, sdLength);
 						temp = new byte[sdLength];
-						StreamUtil.readBytes(is_Renamed, temp, 0, sdLength);
+						StreamUtil.readBytes(inputStream, temp, 0, sdLength);
 
 						parsedPayload.setSidebandBuffer(temp);
 					}
 					
-					int bodyLength = StreamUtil.readInt(is_Renamed);
-					checkReadLength(is_Renamed, bodyLength);
+					int bodyLength = StreamUtil.readInt(inputStream);
+					checkReadLength(inputStream, bodyLength);
 					byte[] prebodyBuffer = new byte[bodyLength];
-					StreamUtil.readBytes(is_Renamed, prebodyBuffer, 0, bodyLength);
+					StreamUtil.readBytes(inputStream, prebodyBuffer, 0, bodyLength);
 
 					parsedPayload.setPreBodyBuffer(prebodyBuffer);
 					
-					bodyLength = StreamUtil.readInt(is_Renamed);
+					bodyLength = StreamUtil.readInt(inputStream);
 					
 					byte[] rawBody = null;
 					
 					if (bodyLength > 0)
 					{
-						checkReadLength(is_Renamed, bodyLength);
+						checkReadLength(inputStream, bodyLength);
 						rawBody = new byte[bodyLength];
-						StreamUtil.readBytes(is_Renamed, rawBody, 0, bodyLength);
+						StreamUtil.readBytes(inputStream, rawBody, 0, bodyLength);
 					} // Ends if
 					
 					messagePayload.setBody(rawBody, bodyLength);
 					
 					if (messagePad > 0)
 					{
-						checkReadLength(is_Renamed, messagePad);
+						checkReadLength(inputStream, messagePad);
 						byte[] tempPad = new byte[messagePad];
-						StreamUtil.readBytes(is_Renamed, tempPad, 0, messagePad);
+						StreamUtil.readBytes(inputStream, tempPad, 0, messagePad);
 
 						parsedPayload.setPadBuffer(tempPad);
 					}
 					
-					int bitfield = StreamUtil.readInt(is_Renamed);
+					int bitfield = StreamUtil.readInt(inputStream);
                     bool hasRouting = ((bitfield & 1) > 0);
 					bool isGSA = ((bitfield & 2) > 0);
 					
 					if (hasRouting)
 					{
-						parsedPayload.setRouting(StreamUtil.readUTF(is_Renamed));
+						parsedPayload.setRouting(StreamUtil.readUTF(inputStream));
 					}
 					
 					parsedPayload.setGSAPublication(isGSA);
@@ -2977,12 +2977,12 @@ namespace Welrano.Client.Mgram.V26
 				}
 				else
 				{
-					messagePayload.initPayloadFromStream(is_Renamed);
+					messagePayload.initPayloadFromStream(inputStream);
 				}
 				
 				if (mg.getTranswelmezoPublish())
 				{
-					mg.setTxnPublish(StreamUtil.readInt(is_Renamed), StreamUtil.readInt(is_Renamed));
+					mg.setTxnPublish(StreamUtil.readInt(inputStream), StreamUtil.readInt(inputStream));
 				}
 				
                 mg.setTTE_TTL(false);
@@ -3001,9 +3001,9 @@ namespace Welrano.Client.Mgram.V26
 			return mg;
 		}
 		
-		private static void checkReadLength(System.IO.Stream is_Renamed, int length)
+		private static void checkReadLength(System.IO.Stream inputStream, int length)
 		{
-			if (length < 0 || (is_Renamed.CanSeek && length > is_Renamed.Length - is_Renamed.Position))
+			if (length < 0 || (inputStream.CanSeek && length > inputStream.Length - inputStream.Position))
 			{
 				throw new System.IO.EndOfStreamException();
 			}
@@ -3071,7 +3071,7 @@ namespace Welrano.Client.Mgram.V26
 			{
 				if (m_dynamicHeader == null)
 				{
-					System.IO.MemoryStream is_Renamed = new System.IO.MemoryStream(m_dynamicHeaderCache);
+					System.IO.MemoryStream inputStream = new System.IO.MemoryStream(m_dynamicHeaderCache);
 					
 					if (getSecure())
 					{
@@ -3083,7 +3083,7 @@ namespace Welrano.Client.Mgram.V26
 					}
 					try
 					{
-						m_dynamicHeader.initDynamicHeaderFromStream(is_Renamed);
+						m_dynamicHeader.initDynamicHeaderFromStream(inputStream);
 					}
 					catch (System.IO.IOException e)
 					{
@@ -3103,12 +3103,12 @@ namespace Welrano.Client.Mgram.V26
 			{
 				if (m_payload == null)
 				{
-					System.IO.MemoryStream is_Renamed = new System.IO.MemoryStream(m_payloadCache);
+					System.IO.MemoryStream inputStream = new System.IO.MemoryStream(m_payloadCache);
 					
 					m_payload = getPayloadObject((byte) getType());
 					try
 					{
-						m_payload.initPayloadFromStream(is_Renamed);
+						m_payload.initPayloadFromStream(inputStream);
 					}
 					catch (EMgramFormatError dle)
 					{
@@ -3238,12 +3238,12 @@ namespace Welrano.Client.Mgram.V26
             }
         } // Ends Method setEnqueuedSize
 
-        public void setTrackedSize(int value_Renamed)
+        public void setTrackedSize(int value)
         {
             lock (this)
             {
                 m_trackedSizeSet = true;
-                m_trackedSize = value_Renamed;
+                m_trackedSize = value;
             }
         } // Ends setTrackedSize
         
@@ -3405,53 +3405,53 @@ namespace Welrano.Client.Mgram.V26
 		
 		///
 		
-		public static Mgram createMgram(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert)
+		public static Mgram createMgram(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert)
 		{
-			return createMgram(is_Renamed, sis, mp, csc, null, null, tteTTLConvert);
+			return createMgram(inputStream, sis, mp, csc, null, null, tteTTLConvert);
 		}
 		
-		public static Mgram createMgram(sbyte version, System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert)
+		public static Mgram createMgram(sbyte version, System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, bool tteTTLConvert)
 		{
-			return createMgram(version, is_Renamed, sis, mp, csc, null, null, tteTTLConvert);
+			return createMgram(version, inputStream, sis, mp, csc, null, null, tteTTLConvert);
 		}
 
-		public static Mgram createMgram(sbyte version, System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc, bool tteTTLConvert)
+		public static Mgram createMgram(sbyte version, System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, StreamUtilCounter sc, bool tteTTLConvert)
 		{
-			return createMgram(version, is_Renamed, sis, mp, csc, null, sc, tteTTLConvert);
+			return createMgram(version, inputStream, sis, mp, csc, null, sc, tteTTLConvert);
 		}
 		
-		public static Mgram createMgram(System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
+		public static Mgram createMgram(System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
 		{
 			Mgram mg = new Mgram(false);
 			mg.setStatusListener(listener);
-			mg.initMgramFromStream(is_Renamed, sis, mp, csc, tteTTLConvert, sc);
+			mg.initMgramFromStream(inputStream, sis, mp, csc, tteTTLConvert, sc);
 			
 			return mg;
 		}
 
-		public static Mgram createMgram(sbyte version, System.IO.Stream is_Renamed, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
+		public static Mgram createMgram(sbyte version, System.IO.Stream inputStream, ISecureInputStream sis, IMessageProtection mp, SecurityContext csc, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
 		{
 			Mgram mg = new Mgram(false);
 			mg.setStatusListener(listener);
-			mg.initMgramFromStream(version, is_Renamed, sis, mp, csc, tteTTLConvert, sc);
+			mg.initMgramFromStream(version, inputStream, sis, mp, csc, tteTTLConvert, sc);
 			
 			return mg;
 		}
 
-        public static Mgram createMgramNonSecure(System.IO.Stream is_Renamed, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
+        public static Mgram createMgramNonSecure(System.IO.Stream inputStream, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
         {
             Mgram mg = new Mgram(false);
             mg.setStatusListener(listener);
-            mg.initMgramFromStream(is_Renamed, null, null, null, tteTTLConvert, sc);
+            mg.initMgramFromStream(inputStream, null, null, null, tteTTLConvert, sc);
 
             return mg;
         } // Ends Method createMgramNonSecure
 
-        public static Mgram createMgramNonSecure(sbyte version, System.IO.Stream is_Renamed, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
+        public static Mgram createMgramNonSecure(sbyte version, System.IO.Stream inputStream, IMgramStatusListener listener, StreamUtilCounter sc, bool tteTTLConvert)
         {
             Mgram mg = new Mgram(false);
             mg.setStatusListener(listener);
-            mg.initMgramFromStream(version, is_Renamed, null, null, null, tteTTLConvert, sc);
+            mg.initMgramFromStream(version, inputStream, null, null, null, tteTTLConvert, sc);
 
             return mg;
         } // Ends Method createMgramNonSecure

@@ -22,9 +22,9 @@ namespace Welrano.Client.Mgram.V26
 			return false;
 		}
 
-		protected internal override void initPayloadFromStream(Stream is_Renamed, StreamUtilCounter sc)
+		protected internal override void initPayloadFromStream(Stream inputStream, StreamUtilCounter sc)
 		{
-			StreamUtil.readBytes(is_Renamed, m_body, 0, NACK_PAYLOAD_LENGTH);
+			StreamUtil.readBytes(inputStream, m_body, 0, NACK_PAYLOAD_LENGTH);
 			m_mgram.setStatus(3);
 		}
 

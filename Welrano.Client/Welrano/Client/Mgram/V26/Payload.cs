@@ -25,12 +25,12 @@ namespace Welrano.Client.Mgram.V26
 		
 		public abstract bool isDirty();
 		
-		protected internal virtual void  initPayloadFromStream(System.IO.Stream is_Renamed)
+		protected internal virtual void  initPayloadFromStream(System.IO.Stream inputStream)
 		{
-			initPayloadFromStream(is_Renamed, null);
+			initPayloadFromStream(inputStream, null);
 		}
 		private int m_tid;
-		protected internal abstract void  initPayloadFromStream(System.IO.Stream is_Renamed, StreamUtilCounter sc);
+		protected internal abstract void  initPayloadFromStream(System.IO.Stream inputStream, StreamUtilCounter sc);
 		
 		public abstract byte[] toByteArray();
 		
@@ -368,7 +368,7 @@ namespace Welrano.Client.Mgram.V26
 		{
 		}
 		
-		public virtual void  readPreSecureData(System.IO.Stream is_Renamed)
+		public virtual void  readPreSecureData(System.IO.Stream inputStream)
 		{
 		}
 		

@@ -22,10 +22,10 @@ namespace Welrano.Client.Mgram.V26
 			return false;
 		}
 
-		protected internal override void initPayloadFromStream(Stream is_Renamed, StreamUtilCounter sc)
+		protected internal override void initPayloadFromStream(Stream inputStream, StreamUtilCounter sc)
 		{
-			m_routing = StreamUtil.readBoolean(is_Renamed);
-			m_utf = StreamUtil.readUTFString(is_Renamed);
+			m_routing = StreamUtil.readBoolean(inputStream);
+			m_utf = StreamUtil.readUTFString(inputStream);
 			m_mgram.setStatus(3);
 		}
 

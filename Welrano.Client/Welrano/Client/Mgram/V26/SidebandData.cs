@@ -803,12 +803,12 @@ public class SidebandData : ISidebandData, ICloneable {
    }
 
    //-----------------------------------------------------
-   public virtual int readFromStream(System.IO.Stream	is_Renamed){
+   public virtual int readFromStream(System.IO.Stream	inputStream){
       checkReadOnly();
-      int length = StreamUtil.readInt(is_Renamed);
+      int length = StreamUtil.readInt(inputStream);
       m_sidebandBuffer = new byte[length];
       ArrayUtil.writeInt(m_sidebandBuffer,0,length);
-      StreamUtil.readBytes(is_Renamed,m_sidebandBuffer,4,length-4);
+      StreamUtil.readBytes(inputStream,m_sidebandBuffer,4,length-4);
       fromByteArray(m_sidebandBuffer,0);
       return length;
    }

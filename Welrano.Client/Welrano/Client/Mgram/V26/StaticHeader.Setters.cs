@@ -7,9 +7,9 @@ namespace Welrano.Client.Mgram.V26
 		internal const int MGRAM_OPERATION = MgramConstants_Fields.MGRAM_OPERATION;
 		internal const int MGRAM_BATCH = MgramConstants_Fields.MGRAM_BATCH;
 
-		private static void setBit(bool value_Renamed, int loc, int mask, byte[] buffer)
+		private static void setBit(bool value, int loc, int mask, byte[] buffer)
 		{
-			buffer[loc] = (byte) (value_Renamed ? buffer[loc] | mask : buffer[loc] & ~mask);
+			buffer[loc] = (byte) (value ? buffer[loc] | mask : buffer[loc] & ~mask);
 		}
 
 		internal static void setRequestReplyType(int type, byte[] buffer)
@@ -28,44 +28,44 @@ namespace Welrano.Client.Mgram.V26
 			setBit((routeLimit & 1) != 0, s_bitField2Loc, RTE_MASK2, buffer);
 		}
 
-		internal static void setJMSPersistent(bool value_Renamed, byte[] buffer)
+		internal static void setJMSPersistent(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField1Loc, JMS_PERSIST_MASK, buffer);
+			setBit(value, s_bitField1Loc, JMS_PERSIST_MASK, buffer);
 		}
 
-		internal static void setTxn(bool value_Renamed, byte[] buffer)
+		internal static void setTxn(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField1Loc, TXN_MASK, buffer);
+			setBit(value, s_bitField1Loc, TXN_MASK, buffer);
 		}
 
-		internal static void setSucessor(bool value_Renamed, byte[] buffer)
+		internal static void setSucessor(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField1Loc, SUCSR_MASK, buffer);
+			setBit(value, s_bitField1Loc, SUCSR_MASK, buffer);
 		}
 
-		internal static void setTxnPublish(bool value_Renamed, byte[] buffer)
+		internal static void setTxnPublish(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField1Loc, TXNPUBLISH_MASK, buffer);
+			setBit(value, s_bitField1Loc, TXNPUBLISH_MASK, buffer);
 		}
 
-		internal static void setGuarenteed(bool value_Renamed, byte[] buffer)
+		internal static void setGuarenteed(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField2Loc, GUAR_MASK, buffer);
+			setBit(value, s_bitField2Loc, GUAR_MASK, buffer);
 		}
 
-		internal static void enableTTE(bool value_Renamed, byte[] buffer)
+		internal static void enableTTE(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField2Loc, TTE_MASK, buffer);
+			setBit(value, s_bitField2Loc, TTE_MASK, buffer);
 		}
 
-		internal static void setMgramSecure(bool value_Renamed, byte[] buffer)
+		internal static void setMgramSecure(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField2Loc, SECURITY_MASK, buffer);
+			setBit(value, s_bitField2Loc, SECURITY_MASK, buffer);
 		}
 
-		internal static void setDiscardable(bool value_Renamed, byte[] buffer)
+		internal static void setDiscardable(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_bitField2Loc, DISCARDABLE_MASK, buffer);
+			setBit(value, s_bitField2Loc, DISCARDABLE_MASK, buffer);
 		}
 
 		internal static void enableID(byte[] buffer)
@@ -74,9 +74,9 @@ namespace Welrano.Client.Mgram.V26
 		}
 
 		/// <summary>Version mgrams: byte 2 holds flags instead of the priority.</summary>
-		internal static void setPostV22(bool value_Renamed, byte[] buffer)
+		internal static void setPostV22(bool value, byte[] buffer)
 		{
-			setBit(value_Renamed, s_postSV22Loc, POST_V22_MASK, buffer);
+			setBit(value, s_postSV22Loc, POST_V22_MASK, buffer);
 		}
 
 		/// <summary>Flags that the session version byte follows the header (the mgram holds the value).</summary>

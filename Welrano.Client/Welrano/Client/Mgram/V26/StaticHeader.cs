@@ -114,9 +114,9 @@ namespace Welrano.Client.Mgram.V26 {
             return ((buffer[s_bitField2Loc] & SECURITY_MASK) != 0);
         }
 
-        public static void setPriority(byte value_Renamed, byte[] buffer)
+        public static void setPriority(byte value, byte[] buffer)
         {
-            buffer[s_priorityLoc] = value_Renamed;
+            buffer[s_priorityLoc] = value;
         }
 
         internal static bool hasID(byte[] buffer)
@@ -139,15 +139,15 @@ namespace Welrano.Client.Mgram.V26 {
             return ((buffer[s_bitField1Loc] & TXN_MASK) != 0);
         }
 
-        internal static void setTTE(long value_Renamed, byte[] buffer)
+        internal static void setTTE(long value, byte[] buffer)
         {
-            if (value_Renamed == 0)
+            if (value == 0)
             {
                 enableTTE(false, buffer);
                 return ;
             }
             enableTTE(true, buffer);
-            Util.ArrayUtil.writeLong(buffer, s_tteLoc, value_Renamed);
+            Util.ArrayUtil.writeLong(buffer, s_tteLoc, value);
         }
 
         internal static bool isTxnPublish(byte[] buffer)

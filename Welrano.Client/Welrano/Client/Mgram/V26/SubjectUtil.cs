@@ -530,7 +530,7 @@ namespace Welrano.Client.Mgram.V26
 				}
 				else
 				{
-					buf.Append((System.String) s_mappingTable.get_Renamed(vector[i]));
+					buf.Append((System.String) s_mappingTable.get(vector[i]));
 				}
 			}
 			return buf.ToString();

@@ -109,9 +109,9 @@ namespace Welrano.Client.Mgram.V26
 		{
 		}
 		
-		protected internal override void  initPayloadFromStream(System.IO.Stream is_Renamed, StreamUtilCounter sc)
+		protected internal override void  initPayloadFromStream(System.IO.Stream inputStream, StreamUtilCounter sc)
 		{
-			base.initPayloadFromStream(is_Renamed, sc);
+			base.initPayloadFromStream(inputStream, sc);
 			
 			initRemainingPayload();
 		}
