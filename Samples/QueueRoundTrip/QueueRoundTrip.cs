@@ -74,14 +74,14 @@ public class QueueRoundTrip
             Console.Out.WriteLine("Sending Messages to Temporary Queue...");
             BytesMessage sendIt = sendSession.createBytesMessage();
             sendIt.writeBytes(msgBody);
-            long start = DateTime.Now.Ticks/10000;
+            long start = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
             for (int count = 0; count < numTests; count++)
             {
                 sender.send(sendIt);
                 sendIt = (BytesMessage)(receiver.receive());
             }
 
-            long runTime = (DateTime.Now.Ticks/10000) - start;
+            long runTime = (DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond) - start;
             Console.Out.WriteLine("\nTime for " + numTests + " sends and receives:\t\t" + runTime + "ms" +
                                   "\nAverage Time per message:\t\t\t" + (((float)runTime/(float)numTests)) + "ms" + "\n");
 

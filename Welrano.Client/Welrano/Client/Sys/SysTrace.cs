@@ -141,7 +141,7 @@ namespace Welrano.Client.Sys
 						levelStr = "debug";
 					else
 						levelStr = "unkwn";
-					logger.Write(((DateTime.Now.Ticks - 621355968000000000L) / 10000) + ":" + Thread.CurrentThread.Name + "[" + prefix + "] (" + levelStr + ") " + s);
+					logger.Write(((DateTime.Now.Ticks - 621355968000000000L) / System.TimeSpan.TicksPerMillisecond) + ":" + Thread.CurrentThread.Name + "[" + prefix + "] (" + levelStr + ") " + s);
 				
 			}
 		}

@@ -595,7 +595,7 @@ namespace Welrano.Client.Evs.Cs
                     {
                         if (timeout != int.MaxValue)
                         {
-                            num = (DateTime.Now.Ticks - 621355968000000000L) / 10000L;
+                            num = (DateTime.Now.Ticks - 621355968000000000L) / System.TimeSpan.TicksPerMillisecond;
                         }
                         flag = this.dispatchReadyEvents();
                         if (!flag || this.numCriticalNetworkEventsScheduled > 0)
@@ -617,7 +617,7 @@ namespace Welrano.Client.Evs.Cs
                         }
                         if (timeout != int.MaxValue)
                         {
-                            timeout = (int)(timeout - ((DateTime.Now.Ticks - 621355968000000000L) / 10000L - num));
+                            timeout = (int)(timeout - ((DateTime.Now.Ticks - 621355968000000000L) / System.TimeSpan.TicksPerMillisecond - num));
                         }
                     }
                     while (timeout > 0);

@@ -92,13 +92,13 @@ namespace Welrano.Client.Evs.Cs {
     
     // ScheduleTime - timestamp when event was enqueued 
     internal void setScheduleTime() {
-      this.scheduleTime = (DateTime.Now.Ticks - EPOCH_TICKS_OFFSET) / 10000; }
+      this.scheduleTime = (DateTime.Now.Ticks - EPOCH_TICKS_OFFSET) / TimeSpan.TicksPerMillisecond; }
     internal void setScheduleTime(long scheduleTime) {
       this.scheduleTime = scheduleTime; }
     
     // DispatchTime - timestamp when event was dispatched 
     internal void setDispatchTime() {
-      this.dispatchTime = (DateTime.Now.Ticks - EPOCH_TICKS_OFFSET) / 10000; }
+      this.dispatchTime = (DateTime.Now.Ticks - EPOCH_TICKS_OFFSET) / TimeSpan.TicksPerMillisecond; }
     internal void setDispatchTime(long dispatchTime) {
       this.dispatchTime = dispatchTime; }
     

@@ -2217,7 +2217,7 @@ namespace Welrano.Client.Evs.Cs
 				/* set up some defaults */
 
 				startTime = deltaStartTime = 
-					(DateTime.Now.Ticks - 621355968000000000L)/10000;
+					(DateTime.Now.Ticks - 621355968000000000L)/TimeSpan.TicksPerMillisecond;
 
 				numBitsWrittenLast = numBitsWritten;
 				numBitsReadLast = numBitsRead;
@@ -2238,7 +2238,7 @@ namespace Welrano.Client.Evs.Cs
 				long	deltaInterval;
 
 				DateTime	currDateTime = DateTime.Now;
-				currTime      = (currDateTime.Ticks - 621355968000000000L)/10000;
+				currTime      = (currDateTime.Ticks - 621355968000000000L)/TimeSpan.TicksPerMillisecond;
 
 				long	totalBitsWritten =
 					numBitsWritten;

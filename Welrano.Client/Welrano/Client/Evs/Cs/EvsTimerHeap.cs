@@ -30,7 +30,7 @@ namespace Welrano.Client.Evs.Cs
 		{
 			if (currentTime == 0)
 			{
-				currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / 10000);
+				currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 			}
 
 			SysListElement element = timerList;
@@ -98,7 +98,7 @@ namespace Welrano.Client.Evs.Cs
 			}
 
 			Timer timer;
-			long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / 10000);
+			long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 
 			if ((timer = (Timer) evnt.getAttachement()) == null)
 			{
@@ -129,7 +129,7 @@ namespace Welrano.Client.Evs.Cs
 
 			if (lastDispatchTime == 0)
 			{
-				lastDispatchTime = ((System.DateTime.Now.Ticks - 621355968000000000) / 10000);
+				lastDispatchTime = ((System.DateTime.Now.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 			}
 
 			Timer timer;
@@ -145,7 +145,7 @@ namespace Welrano.Client.Evs.Cs
 
 		internal int getMinExpiryTime()
 		{
-			long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / 10000);
+			long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 			SysListElement firstNode = timerList.getNext();
 
 			return (int) System.Math.Max((firstNode == null)?System.Int32.MaxValue:((Timer) firstNode).nextDispatchTime - currentTime, 0);
@@ -162,7 +162,7 @@ namespace Welrano.Client.Evs.Cs
 
 			if ((timer = (Timer) timerList.getNext()) != null)
 			{
-				long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / 10000);
+				long currentTime = ((System.DateTime.Now.Ticks - 621355968000000000) / TimeSpan.TicksPerMillisecond);
 
 				if (currentTime >= timer.nextDispatchTime)
 				{

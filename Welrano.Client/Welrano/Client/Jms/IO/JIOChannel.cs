@@ -1122,10 +1122,10 @@ namespace Welrano.Client.Jms.IO
 					{
 						m_blocked = true;
 						m_blockedAtPriority = m_sendQueue.getMaxNonEmptyPriorityBelow(m_minSendPriority);
-						m_blockedTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000L;
+						m_blockedTime = (DateTime.Now.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 						return ;
 					}
-					long currentTime = (DateTime.Now.Ticks - 621355968000000000L) / 10000L;
+					long currentTime = (DateTime.Now.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 					long elapsed = currentTime - m_blockedTime;
 					m_reportedBlocked = true;
 					sendTopicBlockedEvent(elapsed);

@@ -141,7 +141,7 @@ namespace Welrano.Client.Jms.Impl
 			System.Collections.IEnumerator iter = workingTable.GetEnumerator();
 
 
-			long now = (DateTime.Now.Ticks-621355968000000000)/10000;
+			long now = (DateTime.Now.Ticks-621355968000000000)/TimeSpan.TicksPerMillisecond;
 			// Calculate least time that reconnect[ion] [attempts] must respect
 			long breakAfterMillis = (timeout <= 0) ? long.MaxValue : now+timeout;
 			// Indicates that reconnection [attempts] must try forever. 
@@ -317,7 +317,7 @@ namespace Welrano.Client.Jms.Impl
 						// Decrement this count to make sure we retry the broker list
 						currTotalWeight--;
 
-						long now2 = (DateTime.Now.Ticks-621355968000000000)/10000;
+						long now2 = (DateTime.Now.Ticks-621355968000000000)/TimeSpan.TicksPerMillisecond;
 						if (!retryForever && now2 > breakAfterMillis) 
 						{
 							if (isSecondAttemptAtHosts) 

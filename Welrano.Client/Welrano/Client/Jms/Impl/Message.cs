@@ -1059,7 +1059,7 @@ namespace Welrano.Client.Jms.Impl
 
 		public void acknowledgeAndForward(Welrano.Jms.Destination destination, int deliveryMode, int priority, long timeToLive)
 		{
-			long expiration = timeToLive > 0 ? (System.DateTime.UtcNow.Ticks - 621355968000000000) / 10000 + timeToLive : 0; //in Java: System.currentTimeMillis()
+			long expiration = timeToLive > 0 ? (System.DateTime.UtcNow.Ticks - 621355968000000000) / System.TimeSpan.TicksPerMillisecond + timeToLive : 0; //in Java: System.currentTimeMillis()
 			acknowledgeAndForwardInternal(destination, deliveryMode, priority, expiration);
 		}
 

@@ -919,7 +919,7 @@ namespace Welrano.Client.Jms.Impl
 			}
 			Mgram.IMgram destinationMgram = null;
 			// set brokerRecdTime to be very cautious
-			long timestamp = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
+			long timestamp = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 			mgram.getSidebandData().setTimestamp(timestamp);
 			// for Durable + Txn, buffered msgs for pressure-lite can be enqueued,
 			// thus also apply same routing policy
@@ -1165,11 +1165,11 @@ namespace Welrano.Client.Jms.Impl
 					case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;
@@ -2293,11 +2293,11 @@ namespace Welrano.Client.Jms.Impl
 				case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;
@@ -2907,11 +2907,11 @@ namespace Welrano.Client.Jms.Impl
 				case TXN_INDEX_ACTIVE:
 					if (verificationTime > 0)
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000 + verificationTime;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond + verificationTime;
 					}
 					else
 					{
-						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / 10000;
+						verificationTime = (DateTime.UtcNow.Ticks - 621355968000000000L) / TimeSpan.TicksPerMillisecond;
 					}
 					EChannelTransactionFailure channel_exception = new EChannelTransactionFailure(retVal, "Channel active");
 					channel_exception.Time = verificationTime;

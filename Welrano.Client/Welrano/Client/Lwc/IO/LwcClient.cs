@@ -284,7 +284,7 @@ namespace Welrano.Client.Lwc.IO
 				long currentTime;
 				DateTime dateTime = DateTime.Now;
 
-				currentTime = (dateTime.Ticks - 0x089f7ff5f7b58000L) / 10000;
+				currentTime = (dateTime.Ticks - 0x089f7ff5f7b58000L) / TimeSpan.TicksPerMillisecond;
 
 				lock(flushContext)
 				{
@@ -338,7 +338,7 @@ namespace Welrano.Client.Lwc.IO
 						long currentTime;
 						DateTime dateTime = DateTime.Now;
 
-						currentTime = (dateTime.Ticks - 0x089f7ff5f7b58000L) / 10000;
+						currentTime = (dateTime.Ticks - 0x089f7ff5f7b58000L) / TimeSpan.TicksPerMillisecond;
 
 						lock(flushContext)
 						{
@@ -441,7 +441,7 @@ namespace Welrano.Client.Lwc.IO
 
 		private LwcClient(bool flgDetached)
 		{
-			id = (System.DateTime.Now.Ticks / 10000).ToString();
+			id = (System.DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond).ToString();
 
 			trace.updateLevelFromConfigParam(SysConfigParams.PARAM_LWC_CLIENT_TRACE_LEVEL);
 			trace.updatePrefix("Lwc Client (" + id + ")");

@@ -198,7 +198,7 @@ namespace Welrano.Client.Lwc.IO
         {
             if (id == null)
             {
-                id = ((System.DateTime.Now.Ticks)/10000).ToString();
+                id = ((System.DateTime.Now.Ticks)/TimeSpan.TicksPerMillisecond).ToString();
             }
             this.id = id;
             this.client = client;
@@ -435,11 +435,11 @@ namespace Welrano.Client.Lwc.IO
                                     break;
 
                                 case PingContext.STATE_EVENT_DATA_RCVD:
-                                    pingContext.timer.port.reset((System.DateTime.Now.Ticks-621355968000000000) / 10000);
+                                    pingContext.timer.port.reset((System.DateTime.Now.Ticks-621355968000000000) / TimeSpan.TicksPerMillisecond);
                                     break;
 
                                 case PingContext.STATE_EVENT_PING_REPLY_RCVD:
-                                    pingContext.timer.port.reset((System.DateTime.Now.Ticks-621355968000000000) / 10000);
+                                    pingContext.timer.port.reset((System.DateTime.Now.Ticks-621355968000000000) / TimeSpan.TicksPerMillisecond);
                                     pingContext.state = PingContext.STATE_SEND_TIMER_EXPIRY_WAIT;
                                     break;
 

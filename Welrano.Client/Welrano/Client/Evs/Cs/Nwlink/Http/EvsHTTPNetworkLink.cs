@@ -204,7 +204,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http
 			{
 				lock (lastResponseTimeSyncObject)
 				{
-					lastResponseTime = DateTime.Now.Ticks / 10000;
+					lastResponseTime = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 				}
 			}
 
@@ -249,12 +249,12 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http
 		  
 		  internal void setReadConnIdle(bool idle)
 		  {
-		    readConnIdleTime = idle ? (DateTime.Now.Ticks / 10000) : 0;
+		    readConnIdleTime = idle ? (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond) : 0;
 		  }
 		  
 		  internal void setWriteConnIdle(bool idle)
 		  {
-		    writeConnIdleTime = idle ? (DateTime.Now.Ticks / 10000) : 0;
+		    writeConnIdleTime = idle ? (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond) : 0;
 		  }
 		  
 		  internal long getReadConnIdleTime()
@@ -608,7 +608,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http
 					// monitor decides for us whether to break, or continue with the iteration
 					if ( pingContext.running )
 					{
-						timeToLastResponse = (DateTime.Now.Ticks / 10000) - pingContext.getLastResponseTime();
+						timeToLastResponse = (DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond) - pingContext.getLastResponseTime();
 						// compute timeout for the next iteration
 						if (timeToLastResponse >= interval) {
 							timeout = interval;
@@ -668,7 +668,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http
 		        lock(this)
 		        {
 		          // compute current time, get idle times
-		          long now = DateTime.Now.Ticks / 10000,
+		          long now = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond,
 		               idleTime;
 		          
 		          // peek at read and write sides

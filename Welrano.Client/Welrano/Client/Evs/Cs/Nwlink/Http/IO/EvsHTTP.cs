@@ -82,7 +82,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
         private long write(WriteBufferArray data, int waitTimeout, ref IAsyncResult asyncResult, IEvsNetworkLink link)
         {
             long bytesSent = 0;
-            long startTime = waitTimeout != 0 ? DateTime.Now.Ticks/10000 : 0;
+            long startTime = waitTimeout != 0 ? DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond : 0;
             do
             {
                 bytesSent += link.write(data, ref asyncResult);
@@ -93,7 +93,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
                         timeout = int.MaxValue;
                     else
                     {
-                        long curTime = DateTime.Now.Ticks/10000;
+                        long curTime = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
                         timeout = waitTimeout - (int)(curTime - startTime);
                     }
                     if (timeout > 0)
@@ -112,7 +112,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
         private int read(EvsByteBuffer data, int waitTimeout, ref IAsyncResult asyncResult, IEvsNetworkLink link)
         {
             int nRead = 0;
-            long startTime = waitTimeout != 0 ? DateTime.Now.Ticks/10000 : 0;
+            long startTime = waitTimeout != 0 ? DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond : 0;
             do
             {
                 int bytesRead = link.read(data, ref asyncResult);
@@ -131,7 +131,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
                         timeout = int.MaxValue;
                     else
                     {
-                        long curTime = DateTime.Now.Ticks/10000;
+                        long curTime = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
                         timeout = waitTimeout - (int)(curTime - startTime);
                     }
                     if (timeout > 0)
@@ -511,7 +511,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
                 controlBlock = new WriteBufferArray(ctlBufferArray, 0);
             }
 
-            long opStartTime = waitTimeout != 0 ? DateTime.Now.Ticks/10000 : 0;
+            long opStartTime = waitTimeout != 0 ? DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond : 0;
             int actualWaitTimeout = waitTimeout;
             int dblockWaitTimeout = 0;
             bool mustSendDataBlock = (dataBlock != null);
@@ -527,7 +527,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
                         dblockWaitTimeout = waitTimeout;
                     else
                     {
-                        long curTime = DateTime.Now.Ticks/10000;
+                        long curTime = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
                         dblockWaitTimeout = Math.Max(waitTimeout - (int) (curTime - opStartTime), 0);
                         if (dblockWaitTimeout == 0 && waitTimeout != 0)
                             dblockWaitTimeout = 1;
@@ -558,7 +558,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
             if (asyncResult == null)
                 controlBlock = EvsByteBuffer.AllocateDirect(MAX_HTTP_RECV_CONTROL_BLOCK_SIZE);
 
-            long opStartTime = waitTimeout != 0 ? DateTime.Now.Ticks/10000 : 0;
+            long opStartTime = waitTimeout != 0 ? DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond : 0;
             waitTimeout = waitTimeout == -1 ? int.MaxValue : waitTimeout;
             int actualWaitTimeout = waitTimeout;
 
@@ -575,7 +575,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
                 {
                     if (actualWaitTimeout > 0)
                     {
-                        long curTime = DateTime.Now.Ticks/10000;
+                        long curTime = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
                         actualWaitTimeout = Math.Max(waitTimeout - (int) (curTime - opStartTime), 0);
                     }
                     recvHTTPMessageDataBlock(headers, dataBlock,
@@ -593,7 +593,7 @@ namespace Welrano.Client.Evs.Cs.Nwlink.Http.IO
 
                 if (actualWaitTimeout > 0)
                 {
-                    long curTime = DateTime.Now.Ticks/10000;
+                    long curTime = DateTime.Now.Ticks/TimeSpan.TicksPerMillisecond;
                     actualWaitTimeout = Math.Max(waitTimeout - (int)(curTime - opStartTime), 0);
                 }
 
