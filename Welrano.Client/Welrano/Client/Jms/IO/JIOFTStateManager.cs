@@ -152,7 +152,7 @@ namespace Welrano.Client.Jms.IO
             // if NACK, return
             if (type == 3) return;
                 
-            bool endOfChannel = bodyIn.ReadBoolean(); // should be true always
+            bool more = bodyIn.ReadBoolean(); // should be false always
             bodyIn.ReadBoolean(); // sequential delivery byte
             bodyIn.ReadBoolean(); // has remaining state byte
 
@@ -197,8 +197,8 @@ namespace Welrano.Client.Jms.IO
                 // end of the list.
             }
 
-            // if endOfChannel == false, wait for next one, before deciding what to receive/discard
-            if (!endOfChannel && type == 2)
+            // if more == true, wait for next one, before deciding what to receive/discard
+            if (!more && type == 2)
             {
                 channel.processIDRLists();
                 IMgram mgramToSend = MgramFactory.getMgramFactory().buildIDRAckMgram();
