@@ -54,7 +54,9 @@ namespace Welrano.Broker
 		{
 			using (RSA key = RSA.Create(2048))
 			{
-				CertificateRequest request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+				// a subject of its own: a machine's CN=localhost certificate among the trusted roots (ssl-cert's
+				// snakeoil) would otherwise be taken for its issuer, and the chain fail
+				CertificateRequest request = new CertificateRequest("CN=localhost, O=Welrano stand-in broker", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
 				using (X509Certificate2 certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)))
 					return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
 			}
