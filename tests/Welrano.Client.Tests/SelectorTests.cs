@@ -1,3 +1,5 @@
+using System.Reflection;
+using System.Threading;
 using Welrano.Client.Jms.Impl.Parser;
 using Welrano.Jms;
 using Xunit;
@@ -68,7 +70,11 @@ namespace Welrano.Client.Tests
 				Assert.Equal("red", ((TextMessage) receiver.receive(10000)).getText());
 				Assert.Null(subscriber.receive(500));
 				Assert.Equal("blue", ((TextMessage) session.createConsumer(queue).receive(10000)).getText());
+				// a client-side selector starts the connection's ack thread; close ends it
+				object ackProcessor = connection.GetType().GetField("m_connectionAckProcessor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(connection);
+				Thread ackThread = (Thread) ackProcessor.GetType().GetField("m_Thread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(ackProcessor);
 				connection.close();
+				Assert.True(atBroker || ackThread.Join(10000));
 			}
 		}
 	}

@@ -851,6 +851,7 @@ namespace Welrano.Client.Jms.Impl
 					    }
 				    }
 			    }
+			    stopAckProcessorThread();
 			    checkAndRemoveTemporaryQueues();
 			    checkAndRemoveTemporaryTopics();
 			    try

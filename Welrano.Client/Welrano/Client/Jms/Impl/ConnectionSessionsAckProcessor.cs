@@ -11,7 +11,7 @@ namespace Welrano.Client.Jms.Impl
 		private ThreadStart m_threadStart = null;
 		private ConnectionSessionsAckProcessorQueue m_ackProcessorQueue = null;
 		
-		private bool m_stopAckProcessor = false;
+		private volatile bool m_stopAckProcessor = false;
 		
 		internal ConnectionSessionsAckProcessor(ConnectionSessionsAckProcessorQueue queue) 
 		{
@@ -54,6 +54,8 @@ namespace Welrano.Client.Jms.Impl
 		internal void stopAckProcessor()
 		{
 			m_stopAckProcessor = true;
+			// wake the thread if it waits on an empty queue
+			m_ackProcessorQueue.addAckContext(null);
 		}
 		
 	}

@@ -9,9 +9,9 @@ namespace Welrano.Client.Jms.Impl
 		//
 		internal void addAckContext(MsgAckContext msgAckContext)
 		{
-			this.enqueue(msgAckContext);
 			lock (this)
 			{
+				this.enqueue(msgAckContext);
 				System.Threading.Monitor.PulseAll(this);
 			}
 		}
@@ -21,18 +21,18 @@ namespace Welrano.Client.Jms.Impl
 		//
 		internal MsgAckContext nextAckContext()
 		{
-			while (Empty)
+			lock (this)
 			{
-				try
+				while (Empty)
 				{
-					lock (this)
+					try
 					{
 						System.Threading.Monitor.Wait(this); 
 					}
+					catch (System.Threading.ThreadInterruptedException) {}
 				}
-				catch (System.Threading.ThreadInterruptedException) {}
+				return (MsgAckContext) this.dequeue();
 			}
-			return (MsgAckContext) this.dequeue();
 		}
 	}
 }
