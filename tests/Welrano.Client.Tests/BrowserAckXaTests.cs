@@ -43,7 +43,28 @@ namespace Welrano.Client.Tests
 				QueueReceiver receiver = session.createReceiver(queue);
 				Assert.Equal("one", ((TextMessage) receiver.receive(10000)).getText());
 				Assert.Equal("two", ((TextMessage) receiver.receive(10000)).getText());
+				receiver.close();
+				foreach (string text in new[] { "three", "four" })
+					sender.send(session.createTextMessage(text));
+				e = session.createBrowser(queue).getEnumeration();
+				Assert.True(e.MoveNext());
+				Assert.Equal("three", ((TextMessage) e.Current).getText());
+				BrokerLost lost = new BrokerLost();
+				connection.setExceptionListener(lost);
+				broker.Dispose();
+				Assert.True(lost.seen.WaitOne(30000));
+				Assert.Throws<JMSException>(() => e.MoveNext());
 				connection.close();
+			}
+		}
+
+		private sealed class BrokerLost : ExceptionListener
+		{
+			internal readonly System.Threading.ManualResetEvent seen = new System.Threading.ManualResetEvent(false);
+
+			public void onException(JMSException exception)
+			{
+				seen.Set();
 			}
 		}
 

@@ -80,7 +80,7 @@ namespace Welrano.Client.Tests
 		{
 			if (!process.HasExited)
 				process.Kill(true);
-			process.Dispose();
+			process.WaitForExit();
 		}
 
 		private void append(string line)

@@ -446,7 +446,7 @@ namespace Welrano.Client.Jms.Impl
                     }
                     catch (EGeneralException e)
                     {
-                        System.Console.WriteLine(e.StackTrace);
+                        throw JMSExceptionUtil.createJMSException(e);
                     }
 
                     Message msg = thisBrowser.m_rxQueue.nextMessage(10000);
@@ -479,7 +479,7 @@ namespace Welrano.Client.Jms.Impl
                 }
                 catch (EGeneralException e)
                 {
-                    System.Console.WriteLine(e.StackTrace);
+                    throw JMSExceptionUtil.createJMSException(e);
                 }
 
                 if (thisBrowser.m_rxQueue.anyMessage(5000))
