@@ -369,8 +369,6 @@ namespace Welrano.Client.Jms.Impl
 			if (m_jSession == null)
 				throw new Welrano.Jms.Xa.XAException(-3);
 			
-			m_unackQueue.removeAllMessages();
-			
 			try
 			{
 				m_jSession.commitGlobalTransaction(m_xid);
@@ -415,6 +413,7 @@ namespace Welrano.Client.Jms.Impl
 				throw new Welrano.Jms.Xa.XAException(-3);
 			}	
 
+			m_unackQueue.removeAllMessages();
 			m_status = COMMITED;
 		}
 		
