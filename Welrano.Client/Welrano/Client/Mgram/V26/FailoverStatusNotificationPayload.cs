@@ -278,6 +278,8 @@ namespace Welrano.Client.Mgram.V26
 			MsgSupport.PutElement(res, IFailoverStatusNotificationHandle_Fields.FSN_PAYLOAD,m_payload);
 			MsgSupport.PutElement(res, IFailoverStatusNotificationHandle_Fields.FSN_STATE,m_state);
 			MsgSupport.PutElement(res, IFailoverStatusNotificationHandle_Fields.FSN_URLS,m_urls);
+			MsgSupport.PutElement(res, IFailoverStatusNotificationHandle_Fields.FSN_LOCAL_URLS,m_localURLs);
+			MsgSupport.PutElement(res, IFailoverStatusNotificationHandle_Fields.FSN_STANDBY_URLS,m_standbyURLs);
 			
 			return res;
 		}
@@ -288,6 +290,8 @@ namespace Welrano.Client.Mgram.V26
 			m_payload = (byte[])map[IFailoverStatusNotificationHandle_Fields.FSN_PAYLOAD];
 			m_state = (int)map[IFailoverStatusNotificationHandle_Fields.FSN_STATE];
 			m_urls = (string[])map[IFailoverStatusNotificationHandle_Fields.FSN_URLS];
+			m_localURLs = (string[])map[IFailoverStatusNotificationHandle_Fields.FSN_LOCAL_URLS];
+			m_standbyURLs = (string[])map[IFailoverStatusNotificationHandle_Fields.FSN_STANDBY_URLS];
 		}
 
 		static FailoverStatusNotificationPayload() 

@@ -348,7 +348,7 @@ namespace Welrano.Client.Jms.Impl.Ext
 			if (m_datain == null)
 				throw JMSExceptionUtil.createJMSException("NO_INPUTSTREAM", null);
 
-			if (m_parts != null)
+			if (m_parts == null)
 				m_parts = new ArrayList();
 			
 			//unpack headers
