@@ -490,6 +490,10 @@ namespace Welrano.Client.Jms.Impl
                 {
                     return false;
                 }
+                else if (thisBrowser.isClosing())
+                {
+                    throw thisBrowser.m_jsession.getJMSObjectClosedException();
+                }
                 else 
                 {
                     return true;
