@@ -9,6 +9,12 @@ namespace Welrano.Client.Tests
 		{
 			using (RunningProgram broker = RunningProgram.startBroker(out int port))
 				chat(broker, "localhost:" + port);
+			// a broker URL without a port names the default port, 2506
+			using (RunningProgram broker = new RunningProgram("stubs/Broker/Broker.csproj", "-ssl", "0", "-http", "0"))
+			{
+				broker.waitFor("listening");
+				chat(broker, "localhost");
+			}
 		}
 
 		/// <summary>Two Chats with the broker at url: each prints the other's line.</summary>

@@ -243,7 +243,9 @@ namespace Welrano.Client.IO.Broker
                 linkProps = new Hashtable();
 
             linkProps[EvsNetworkLinkProperties.PROPNAME_LOCAL_IP_PORT] = "0";
-            linkProps[EvsNetworkLinkProperties.PROPNAME_REMOTE_IP_PORT] = portNum.ToString();
+            // a URL without a port leaves the link's default port
+            if (portNum > 0)
+                linkProps[EvsNetworkLinkProperties.PROPNAME_REMOTE_IP_PORT] = portNum.ToString();
             linkProps[EvsNetworkLinkProperties.PROPNAME_REMOTE_IP_ADDR] = hostName;
 
             portProps[EvsNetworkPort.PROPNAME_LINK_CLASS] = linkClassName;
