@@ -86,6 +86,8 @@ namespace Welrano.Client.Security.Cs
             Array.Copy(messageDigest.digest(getSalt()), 6, key, 0, DES_KEY_LENGTH);
 
             Cipher cipher = Cipher.getInstance("DES");
+            // the blocks are padded here, not by the cipher
+            cipher.setPaddingMode(System.Security.Cryptography.PaddingMode.None);
             cipher.init(Cipher.ENCRYPT_MODE, key);
             byte[] encrypted = new byte[clearBytes.Length];
             cipher.doFinal(clearBytes, 0, clearBytes.Length, encrypted, 0);
@@ -136,6 +138,8 @@ namespace Welrano.Client.Security.Cs
             Array.Copy(messageDigest.digest(getSalt()), 6, key, 0, DES_KEY_LENGTH);
 
             Cipher cipher = Cipher.getInstance("DES");
+            // the blocks are padded here, not by the cipher
+            cipher.setPaddingMode(System.Security.Cryptography.PaddingMode.None);
             cipher.init(Cipher.DECRYPT_MODE, key);
             data = new byte[encrypted.Length];
             cipher.doFinal(encrypted, 0, encrypted.Length, data, 0);

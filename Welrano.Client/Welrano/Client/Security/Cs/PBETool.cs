@@ -147,9 +147,9 @@ namespace Welrano.Client.Security.Cs
 			buffer = inMemory.ToArray();
 			inMemory.Close();
 			
-			byte[] shaData = new byte[MessageDigest.SHA_HASH_LENGTH];
+			byte[] shaData = pbeStrInput.ReadBytes(MessageDigest.SHA_HASH_LENGTH);
 			
-			int shaBytes = UtilSupport.ReadInput(pbeStrInput.BaseStream, shaData, 0, shaData.Length);
+			int shaBytes = shaData.Length;
 			pbeStrInput.Close();
 			
 			if (shaBytes != MessageDigest.SHA_HASH_LENGTH)
@@ -276,8 +276,10 @@ namespace Welrano.Client.Security.Cs
 		private static byte[] doDES(int mode, byte[] key, byte[] input)
 		{
 			Cipher cipher = Cipher.getInstance("DES");
+			// the input is padded to whole blocks by the caller, not by the cipher
+			cipher.setPaddingMode(PaddingMode.None);
 			cipher.init(mode, key);
-			byte[] output = new byte[input.Length + 1024];
+			byte[] output = new byte[input.Length];
 			cipher.doFinal(input, 0, (input.Length), output, 0);
 			return output;
 		}
