@@ -666,11 +666,12 @@ namespace Welrano.Client.Util {
 		int m_size;
 		int index;
 		bool keys;
+		Object current;
 		
 		public EnumList(LongHashTable ht, bool returnKeys)
 		{
 			table = ht;
-			m_size = table.Count;
+			m_size = table.size();
 			keys = returnKeys;
 			index = count = 0;
 			if ((ptr = table.HTab[index]) == null)
@@ -715,11 +716,14 @@ namespace Welrano.Client.Util {
 		}
 		
 		public  bool MoveNext() {		
+			if (!hasMoreElements())
+				return false;
+			current = nextElement();
 			return true;	
 		}
 		
 		public  Object Current {
-			get { return count; }
+			get { return current; }
 		}
 	}
 
