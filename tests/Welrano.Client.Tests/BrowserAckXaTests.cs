@@ -39,6 +39,14 @@ namespace Welrano.Client.Tests
 					texts.Add(((TextMessage) e.Current).getText());
 				selecting.close();
 				Assert.Equal(new[] { "two" }, texts);
+				Queue lateQueue = session.createQueue("LateQ");
+				QueueBrowser late = session.createBrowser(lateQueue);
+				Assert.False(late.getEnumeration().MoveNext());
+				session.createSender(lateQueue).send(session.createTextMessage("late"));
+				e = late.getEnumeration();
+				Assert.True(e.MoveNext());
+				Assert.Equal("late", ((TextMessage) e.Current).getText());
+				late.close();
 				Assert.Throws<InvalidSelectorException>(() => session.createBrowser(queue, "w = 'a' AND"));
 				QueueReceiver receiver = session.createReceiver(queue);
 				Assert.Equal("one", ((TextMessage) receiver.receive(10000)).getText());

@@ -381,6 +381,8 @@ namespace Welrano.Client.Jms.Impl
                 thisQueueBrowser.m_endOfBrowse = true;
                 lock (thisQueueBrowser.m_rxQueue)
                 {
+                    // the broker has answered every get it was sent
+                    thisQueueBrowser.m_outstandingRequested = 0;
                     thisQueueBrowser.m_rxQueue.receiveEndOfBrowse();
                 }
             }
