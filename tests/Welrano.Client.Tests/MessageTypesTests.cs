@@ -114,6 +114,11 @@ namespace Welrano.Client.Tests
 				Assert.Equal(7, partBytes.getIntProperty("n"));
 				Assert.Equal(5L, partBytes.getLongProperty("l"));
 				Assert.Equal(9, partBytes.readInt());
+				producer.send(multi);
+				producer.send(m);
+				MultipartMessage resent = (MultipartMessage) consumer.receive(10000), forwarded = (MultipartMessage) consumer.receive(10000);
+				Assert.Equal(m.getPart(1).getContentBytes().Length, resent.getPart(1).getContentBytes().Length);
+				Assert.Equal("inner", ((TextMessage) forwarded.getMessageFromPart(1)).getText());
 				connection.close();
 			}
 		}

@@ -62,6 +62,11 @@ namespace Welrano.Client.Jms.Impl.Ext
         internal void serializeMessage()
         {
           Stream outstream = getOutputStream();
+          // a message sent again is written afresh, not after its last serialization
+          outstream.SetLength(0);
+          // a part that arrived in a message holds its message but no mgram
+          if (m_mgram == null)
+              m_mgram = convertJMSMessageToMgram(m_message);
           TypedOutputStream mStream = new TypedOutputStream(new BinaryWriter(outstream));
 
 	        // Write the message body type
