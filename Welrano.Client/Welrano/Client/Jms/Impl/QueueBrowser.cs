@@ -321,7 +321,8 @@ namespace Welrano.Client.Jms.Impl
                 }
             }
             else
-                throw new Welrano.Jms.JMSException("Queue Browser Close Request failed");
+                // no reply: the channel is closed, as when the broker has gone away
+                throw new ENotConnected();
         }
 
         /// <summary>
